@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using GPSData;
+
+namespace BRANOVO
+{
+    /// <summary>
+    /// Injects artificial cycle slips into a copy of the observations to test the detector.
+    /// </summary>
+    public class CycleSlipTool
+    {
+        /// <summary>
+        /// 对prn号卫星加周跳
+        /// </summary>
+        /// <param name="prn">卫星PRN号</param>
+        /// <param name="epochTime">周跳时间之后添加周跳</param>
+        /// <param name="slipNum">添加周跳数</param>
+        /// <param name="addGnssObs">返回添加周跳后的观测文件（浅克隆）</param>
+        /// <param name="freq">添加周跳的频率(1/2/3)</param>
+        /// <param name="gnssObs">待添加周跳的观测数据</param>
+        /// <param name="sysMark">选择要添加周跳的系统(为1有效)</param>
+        /// <returns>恒返回1</returns>
+        public static int AddSlip(int prn, GPStime epochTime, int slipNum,List<EpochObserv> gnssObs,int freq, int[] sysMark, out List<EpochObserv> addGnssObs)
+        {
+            // Builds a new list so the input epochs are not altered; only the GPS Prn, C1, L1 and
+            // P1 are copied over.
+            addGnssObs = new List<EpochObserv>();
+            for (int i = 0; i < gnssObs.Count; i++)//第i个历元
+            {
+                EpochObserv obs = new EpochObserv();
+                // The epoch time is cloned so the copy does not share the time object with the
+                // input epoch.
+                obs.EpochTime = gnssObs[i].EpochTime.Clone();
+                obs.Gps.GpsObsevN = new GpsObsev[gnssObs[i].Gps.obsnum];
+                obs.Gps.Gpstime = gnssObs[i].Gps.Gpstime;
+                obs.Gps.obsnum = gnssObs[i].Gps.obsnum;
+                for (int j = 0; j < gnssObs[i].Gps.obsnum; j++)
+                {
+                    obs.Gps.GpsObsevN[j] = new GpsObsev();
+                    obs.Gps.GpsObsevN[j].Prn = gnssObs[i].Gps.GpsObsevN[j].Prn;
+                    obs.Gps.GpsObsevN[j].C1 = gnssObs[i].Gps.GpsObsevN[j].C1;
+                    obs.Gps.GpsObsevN[j].L1 = gnssObs[i].Gps.GpsObsevN[j].L1;
+                    obs.Gps.GpsObsevN[j].P1 = gnssObs[i].Gps.GpsObsevN[j].P1;
+                }
+                addGnssObs.Add(obs);
+            }
+
+            for (int i = 0; i < addGnssObs.Count; i++)//第i个历元
+            {
+                // Every epoch at or after epochTime gets the same offset, which makes a single
+                // step in L1 starting at that epoch.
+                if (addGnssObs[i].EpochTime >= epochTime)
+                {
+                    // sysMark indices 0, 1 and 2 select GPS, GLONASS and the Cmp system; it needs
+                    // at least three entries.
+                    if (sysMark[0] == 1)
+                    {
+                        for (int j = 0; j < addGnssObs[i].Gps.obsnum; j++)
+                        {
+                            if (addGnssObs[i].Gps.GpsObsevN[j].Prn == prn)
+                            {
+                                // slipNum is added straight to L1, so the step is slipNum in
+                                // whatever units L1 holds; freq is not used.
+                                addGnssObs[i].Gps.GpsObsevN[j].L1 = addGnssObs[i].Gps.GpsObsevN[j].L1 + slipNum;
+                            }
+                        }
+                    }
+                    if(sysMark[1] ==1)
+                    {
+                        // The GLONASS and Cmp observation arrays are not built in the copy loop
+                        // above, so these loops depend on what EpochObserv's constructor provides.
+                        for (int j = 0; j < addGnssObs[i].Glo.obsnum; j++)
+                        {
+                            if (addGnssObs[i].Glo.GlonassObsevN[j].Prn == prn)
+                            {
+                                addGnssObs[i].Glo.GlonassObsevN[j].L1 = addGnssObs[i].Glo.GlonassObsevN[j].L1 + slipNum;
+                            }
+                        }
+                    }
+                    if (sysMark[2] == 1)
+                    {
+                        for (int j = 0; j < addGnssObs[i].Cmp.obsnum; j++)
+                        {
+                            if (addGnssObs[i].Cmp.CmpObsevN[j].Prn == prn)
+                            {
+                                addGnssObs[i].Cmp.CmpObsevN[j].L1 = addGnssObs[i].Cmp.CmpObsevN[j].L1 + slipNum;
+                            }
+                        }
+                    }
+                }
+            }
+            return 1;
+        }
+    }
+}

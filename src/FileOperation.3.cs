@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using System.Runtime.CompilerServices;
+
+using GPSData;
+
+namespace BRANOVO
+{
+	public partial class FileOperation
+	{
+		/// <summary>
+		/// Reads a GLONASS navigation file into listSat. Returns false and empties the list if
+		/// anything outside a single record's parameter lines throws; a record whose parameter
+		/// lines fail to parse is skipped and loading goes on.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool Load_GFile(string FILESTRING, ref List<GPSData.GLONav> listSat, ref double LeapSeconds)
+		{
+			try
+			{
+				string text = "";
+				bool flag = false;
+				StreamReader streamReader = new StreamReader(FILESTRING);
+				while (!flag)
+				{
+					text = streamReader.ReadLine();
+					if (text == null)
+					{
+						break;
+					}
+					if (text.IndexOf("END OF HEADER") != -1)
+					{
+						flag = true;
+					}
+					else
+					{
+						int num;
+						// Leap seconds are taken from the first six columns of the header line
+						// labelled LEAP SECONDS; if that line is absent or unparsable, the
+						// incoming value is kept.
+						if (text.IndexOf("LEAP SECONDS") != -1 && int.TryParse(text.Substring(0, 6), out num))
+						{
+							LeapSeconds = (double)num;
+						}
+					}
+				}
+				listSat.Clear();
+				while (!streamReader.EndOfStream)
+				{
+					GLONav gLONav = new GLONav();
+					gLONav.leapseconds = (int)LeapSeconds;
+					text = streamReader.ReadLine();
+					// A record starts only where the first two columns hold a number; lines that
+					// do not parse are passed over one at a time.
+					if (int.TryParse(text.Substring(0, 2), out gLONav.prn))
+					{
+						int num = Convert.ToInt32(text.Substring(2, 3));
+						// Two-digit years pivot at 80, so 79 becomes 2079 and 80 becomes 1980.
+						if (num < 80)
+						{
+							num += 2000;
+						}
+						else
+						{
+							num += 1900;
+						}
+						int num2 = Convert.ToInt32(text.Substring(5, 3));
+						int num3 = Convert.ToInt32(text.Substring(8, 3));
+						int num4 = Convert.ToInt32(text.Substring(11, 3));
+						int num5 = Convert.ToInt32(text.Substring(14, 3));
+						double num6 = Convert.ToDouble(text.Substring(17, 5));
+						GPSData.GPStime gpstime = new GPSData.GPStime((double)num, (double)num2, (double)num3, (double)num4, (double)num5, num6);
+						gLONav.referenceTime = gpstime;
+						gLONav.Tb = Sysp2_Function.LeapTime2GPSTime(gpstime);
+						try
+						{
+							gLONav.TauN = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
+							gLONav.GammaN = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
+							gLONav.Tk = Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+							text = streamReader.ReadLine();
+							gLONav.x = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"));
+							gLONav.u = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
+							gLONav.xls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
+							gLONav.status = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+							text = streamReader.ReadLine();
+							gLONav.y = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"));
+							gLONav.v = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
+							gLONav.yls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
+							gLONav.channel = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+							text = streamReader.ReadLine();
+							gLONav.z = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"));
+							gLONav.w = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
+							gLONav.zls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
+							gLONav.rundays = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+						}
+						catch (Exception)
+						{
+							// The broken record is dropped without being added; the lines already
+							// read are not re-read.
+							continue;
+						}
+						listSat.Add(gLONav);
+					}
+				}
+				streamReader.Close();
+				return true;
+			}
+			catch (Exception)
+			{
+				// On failure the caller gets an empty list rather than a partial one.
+				listSat.Clear();
+				return false;
+			}
+		}
+	}
+}
