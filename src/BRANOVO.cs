@@ -1,8 +1,6 @@
 using System;
 
 using System.Collections;
-using CMathLib;
-using GPSData;
 
 
 
@@ -189,6 +187,16 @@ namespace BRANOVO
         public static short gloFreqNum = 2;
         public static short cmpFreqNum = 3;
         public static short galFreqNum = 0;
+
+        /// <summary>
+        /// Observation columns of the single-file HTML report: "C", "C,P", "C,D", "C,S", "C,P,D" or "C,P,S".
+        /// </summary>
+        public static string outputSentaceList = "C";
+
+        /// <summary>
+        /// Seconds of slipped data (slips times the interval) above which a satellite is marked in the report.
+        /// </summary>
+        public static double changeEpoch = 120;
     }
 
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Position;
-using Param = PostProcess.param;
+using Param = BRANOVO.Param;
 using BRANOVO.Properties;
 
 namespace BRANOVO

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO.Ports;
-using GPSData;
 
 namespace BRANOVO
 {

@@ -1,7 +1,4 @@
-using GPSData;
-using CMathAligorithm;
 using BRANOVO;
-using PostProcess;
 namespace BRANOVO
 {
     public partial class BinexDecoder
@@ -12,14 +9,14 @@ namespace BRANOVO
         {
 			//-----------原始数据-----------------
 			uint length = 0, length_z;
-			uint position = _recordEnd;
+			uint position = _parsedlength;
 
 			//查找帧头(0xE2)与记录号,校验通过后解码,并把已解码的数据移出缓冲区
-			while (position < _dataLength - 1u)
+			while (position < _buflength - 1u)
 			{
 				// A record starts with the frame byte 0xE2 followed by record ID 0x01 or 0x7F. At
 				// least 4 bytes must remain before the length field is read.
-				if ((_data[position + 1u] == 0x01 || _data[position + 1u] == 0x7F) && _data[position] == 0xE2 && _dataLength - position >= 4u)
+				if ((_data[position + 1u] == 0x01 || _data[position + 1u] == 0x7F) && _data[position] == 0xE2 && _buflength - position >= 4u)
 				{
 					length = getlength_big_endian(_data, position, out length_z);
 					// The CRC covers length + length_z + 1 bytes starting at the frame byte. The
@@ -30,21 +27,21 @@ namespace BRANOVO
 						// Move past the whole record: the frame byte, the length field of length_z
 						// bytes and the body of length bytes.
 						position = position + length + length_z + 1u;
-						_recordEnd = position;
+						_parsedlength = position;
 						// Step back one because position++ at the bottom of the loop adds it
 						// again.
 						position--;
 						// Shift the bytes after the decoded record to the front of the buffer. If
 						// nothing follows the record, the loop does not run and the buffer becomes
 						// empty.
-						for (int P = 0; P < _dataLength - _recordEnd; P++)
+						for (int P = 0; P < _buflength - _parsedlength; P++)
 						{
-							_data[P] = _data[_recordEnd + P];
+							_data[P] = _data[_parsedlength + P];
 						}
 						// After the shift, only the undecoded tail counts as data, so the record
 						// end is reset to the buffer start.
-						_dataLength -= _recordEnd;
-						_recordEnd = 0;
+						_buflength -= _parsedlength;
+						_parsedlength = 0;
 					}
 				}
 				position++;
@@ -56,9 +53,9 @@ namespace BRANOVO
 			GPSData.Channel channel;
 
 			//每条记录生成一个历元
-			for (int k = 0; k < _binexRecords.Count; k++)
+			for (int k = 0; k < _epochdata_list.Count; k++)
 			{
-				var pro = _binexRecords[k];
+				var pro = _epochdata_list[k];
 				GPSData.EpochObserv epochobs = new GPSData.EpochObserv();
 				// Time is in seconds and is split into a GPS week and seconds of week. For
 				// example, 1234567.5 s gives week 2, because 2 × 604800 = 1209600, and 24967.5
@@ -269,7 +266,7 @@ namespace BRANOVO
 						// satellite from a system with no case here adds nothing.
 						case 0:
 							gpsephatandinfo.Prn = pro.guancezhi[nn].sv_id;
-							_gpsObsList.Add(gpsephatandinfo);
+							_gpsdata.Add(gpsephatandinfo);
 							// A new object is created after each add, so later satellites never
 							// write into an entry already stored in the list.
 							gpsephatandinfo = new GPSData.GpsObsev();
@@ -279,12 +276,12 @@ namespace BRANOVO
 							// The GLONASS frequency channel is read from the first observation
 							// block, so every GLONASS satellite must have at least one block.
 							gloephatandinfo.channel = pro.guancezhi[nn].obs_block[0].obsflag_2.glonass_channel_number;
-							_gloObsList.Add(gloephatandinfo);
+							_glodata.Add(gloephatandinfo);
 							gloephatandinfo = new GPSData.GlonassObsev();
 							break;
 						case 4:
 							cmpephatandinfo.Prn = pro.guancezhi[nn].sv_id;
-							_cmpObsList.Add(cmpephatandinfo);
+							_cmpdata.Add(cmpephatandinfo);
 							cmpephatandinfo = new GPSData.CmpObsev();
 							break;
 					}
@@ -292,31 +289,28 @@ namespace BRANOVO
 
 				// The array built here is replaced on the next line by ToArray, which sets the
 				// length to the list count.
-				epochobs.Gps.GpsObsevN = new GPSData.GpsObsev[_gpsObsList.Count];
-				epochobs.Gps.GpsObsevN = _gpsObsList.ToArray();
-				epochobs.Gps.obsnum = _gpsObsList.Count;
-				epochobs.Glo.GlonassObsevN = new GPSData.GlonassObsev[_gloObsList.Count];
-				epochobs.Glo.GlonassObsevN = _gloObsList.ToArray();
-				epochobs.Glo.obsnum = _gloObsList.Count;
-				epochobs.Cmp.CmpObsevN = new GPSData.CmpObsev[_cmpObsList.Count];
-				epochobs.Cmp.CmpObsevN = _cmpObsList.ToArray();
-				epochobs.Cmp.obsnum = _cmpObsList.Count;
-				_epochList.Add(epochobs);
+				epochobs.Gps.GpsObsevN = new GPSData.GpsObsev[_gpsdata.Count];
+				epochobs.Gps.GpsObsevN = _gpsdata.ToArray();
+				epochobs.Gps.obsnum = _gpsdata.Count;
+				epochobs.Glo.GlonassObsevN = new GPSData.GlonassObsev[_glodata.Count];
+				epochobs.Glo.GlonassObsevN = _glodata.ToArray();
+				epochobs.Glo.obsnum = _glodata.Count;
+				epochobs.Cmp.CmpObsevN = new GPSData.CmpObsev[_cmpdata.Count];
+				epochobs.Cmp.CmpObsevN = _cmpdata.ToArray();
+				epochobs.Cmp.obsnum = _cmpdata.Count;
+				_epochdatas.Add(epochobs);
 				// The flag is set once at least one epoch has been built from a record.
 				_bIs_3001Finished = true;
 				// The lists are emptied after each epoch so that each epoch holds only its own
 				// satellites.
-				_gpsObsList.Clear();
-				_cmpObsList.Clear();
-				_gloObsList.Clear();
+				_gpsdata.Clear();
+				_cmpdata.Clear();
+				_glodata.Clear();
 			}
 
-			// Decoded records and the temporary buffers are cleared after conversion, so the next
-			// call cannot emit the same epochs again.
-			_binexRecords.Clear();
-			_bufferList1.Clear();
-			_bufferList2.Clear();
-			_bufferList3.Clear();
+			// Decoded records are cleared after conversion, so the next call cannot emit the same
+			// epochs again.
+			_epochdata_list.Clear();
 		}
 
 		//GPS观测码对应的频段与通道

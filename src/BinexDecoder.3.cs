@@ -1,5 +1,3 @@
-using BASE;
-using CMathAligorithm;
 using System;
 using System.Runtime.CompilerServices;
 

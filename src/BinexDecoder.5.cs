@@ -1,4 +1,3 @@
-using CMathAligorithm;
 using System.Runtime.CompilerServices;
 
 namespace BRANOVO
@@ -13,7 +12,7 @@ namespace BRANOVO
 			{
 				// Fails rather than reading past the buffered length when the message plus
 				// checksum would reach or pass it.
-				if (i + mess_length + 1U >= this.y32Uig1fUq)
+				if (i + mess_length + 1U >= this._buflength)
 				{
 					return false;
 				}
@@ -28,7 +27,7 @@ namespace BRANOVO
 			}
 			if (mess_length <= 4095U)
 			{
-				if (i + mess_length + 2U >= this.y32Uig1fUq)
+				if (i + mess_length + 2U >= this._buflength)
 				{
 					return false;
 				}
@@ -40,7 +39,7 @@ namespace BRANOVO
 			}
 			if (mess_length <= 1048575U)
 			{
-				if (i + mess_length + 4U >= this.y32Uig1fUq)
+				if (i + mess_length + 4U >= this._buflength)
 				{
 					return false;
 				}
@@ -50,7 +49,7 @@ namespace BRANOVO
 				}
 				return crc == 0U;
 			}
-			if (i + mess_length + 16U >= this.y32Uig1fUq)
+			if (i + mess_length + 16U >= this._buflength)
 			{
 				return false;
 			}
@@ -81,7 +80,7 @@ namespace BRANOVO
 			uint crc = 0U;
 			if (mess_length <= 127U)
 			{
-				if (i + mess_length + 2U >= this.y32Uig1fUq)
+				if (i + mess_length + 2U >= this._buflength)
 				{
 					return false;
 				}
@@ -93,7 +92,7 @@ namespace BRANOVO
 			}
 			if (mess_length <= 1048575U)
 			{
-				if (i + mess_length + 4U >= this.y32Uig1fUq)
+				if (i + mess_length + 4U >= this._buflength)
 				{
 					return false;
 				}
@@ -103,7 +102,7 @@ namespace BRANOVO
 				}
 				return crc == 0U;
 			}
-			if (i + mess_length + 16U >= this.y32Uig1fUq)
+			if (i + mess_length + 16U >= this._buflength)
 			{
 				return false;
 			}
@@ -158,7 +157,7 @@ namespace BRANOVO
 						num3 <<= 8;
 					}
 				}
-				result = gR3ZYChLDYan7d151Ej(num3);
+				result = System.BitConverter.Int64BitsToDouble(num3);
 			}
 			if (shu == 4)
 			{
@@ -168,7 +167,7 @@ namespace BRANOVO
 				{
 					array[i] = shuju[ww++];
 				}
-				result = YX5OT4hovZ8MWSIbt7S(array, 0);
+				result = System.BitConverter.ToSingle(array, 0);
 			}
 			return result;
 		}

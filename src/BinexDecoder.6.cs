@@ -82,7 +82,7 @@ namespace BRANOVO
             {
                 return false;
             }
-            L4PU8AOvKP.Add(temp_navdataGPS_Week);
+            _gpsnav.Add(temp_navdataGPS_Week);
             // This flag is set only after a record has been stored successfully.
             _bIs_30031Finished = true;
             return true;
@@ -134,7 +134,7 @@ namespace BRANOVO
                     thans[l] = shuju[b + 1 + l];
                 }
                 chaogui.timeoffset = get_systimeoffset(thans);
-                b = b + chaogui.timeheader.number_n * 4 + 1;
+                b = (uint)(b + chaogui.timeheader.number_n * 4 + 1);
             }
 
             chaogui.guancezhi = new each_sv[(int)chaogui.nsv.satellites_number];
@@ -271,7 +271,7 @@ namespace BRANOVO
             // Any mismatch in the field widths above makes it return false and drops the epoch.
             if ((b - 1) == (mess_length + i + 1 + jishu))
             {
-                sY2UJjDLr6.Add(chaogui);
+                _epochdata_list.Add(chaogui);
                 return (true);
             }
             return (false);

@@ -10,17 +10,17 @@ namespace BRANOVO
     {
         public BinexDecoder()
         {
-            sY2UJjDLr6          = new List<obs_zhi>();
-            L4PU8AOvKP          = new List<NavData>();
-            jqlUelHhFe          = new List<GPS_Ephemeris>();
-            CBoUFgte6y          = new List<GlonassObsev>();
-            niVUL3NrxE          = new List<GLONav>();
-            Gj9U29xmm5          = new List<CmpObsev>();
-            cg3USnAfdB          = new List<CMPNav>();
-            s2jUa3Ftnh          = new List<Compass_Ephemeris>();
-            aY7UwgbQT5          = new List<EpochObserv>();
-            BecUd5xZjp          = new List<GpsObsev>();
-            jY9Um0w56v = new List<GLONASS_Ephemeris>();
+            _epochdata_list          = new List<obs_zhi>();
+            _gpsnav          = new List<NavData>();
+            _gpsnav_list          = new List<GPS_Ephemeris>();
+            _glodata          = new List<GlonassObsev>();
+            _glonav          = new List<GLONav>();
+            _cmpdata          = new List<CmpObsev>();
+            _cmpnav          = new List<CMPNav>();
+            _BDSnav_list          = new List<Compass_Ephemeris>();
+            _epochdatas          = new List<EpochObserv>();
+            _gpsdata          = new List<GpsObsev>();
+            _GLOnav_list = new List<GLONASS_Ephemeris>();
             // Scratch buffer of fixed size 6000 bytes.
             _data = new byte[6000];
         }
@@ -173,7 +173,7 @@ namespace BRANOVO
             if (ba_length - 1 != mess_length + i + 1 + jishu)
             { return false; }
 
-            cg3USnAfdB.Add(navCompass);
+            _cmpnav.Add(navCompass);
             // Set only after a record passes the length check.
             _bIs_30033Finished = true;
             return true;
@@ -274,7 +274,7 @@ namespace BRANOVO
             if (ba_length != mess_length + i + 1 + jishu)
             { return false; }
 
-            niVUL3NrxE.Add(navGLONASS);
+            _glonav.Add(navGLONASS);
             _bIs_30032Finished = true;
             return true;
         }

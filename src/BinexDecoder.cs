@@ -62,7 +62,7 @@ namespace BRANOVO
 
             _data[_buflength] = ReadByt;
             _buflength++;
-            ParseBynExess();
+            DecodeBinexBuffer();
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace BRANOVO
             int k2 = 0;
 
             // The loop repeats until all length bytes from start have been buffered. It still runs
-            // once when length is zero, so ParseBynExess is called at least once.
+            // once when length is zero, so DecodeBinexBuffer is called at least once.
             do
             {
                 // This also compacts when the array is full, so that the copy below always has
@@ -106,7 +106,7 @@ namespace BRANOVO
                     _data[_buflength++] = ReadByts[k2 + start];         //把接收到的字节流缓存到数组_data中
 
                 }
-                ParseBynExess();
+                DecodeBinexBuffer();
             } while (k2 < length);
         }
 

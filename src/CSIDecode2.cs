@@ -496,7 +496,7 @@ namespace BRANOVO
 
         public static void MACRO_MAKE_EPH_WORD(ref ushort e_wd, int w1, int b1, int w2, int b2, byte[,] hex_ephemeris)
         {
-            e_wd = (UInt16)((((iXyygaxXV5v0fI3P0aN(hex_ephemeris, w1, b1)) << 8) | (iXyygaxXV5v0fI3P0aN(hex_ephemeris, w2, b2))));
+            e_wd = (UInt16)((((hex_ephemeris[w1, b1]) << 8) | (hex_ephemeris[w2, b2])));
         }
 
         public CSIDecode2()

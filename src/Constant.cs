@@ -223,5 +223,12 @@ namespace BRANOVO
         /// GALILEO卫星形结束编号
         /// </summary>
         public static readonly Int32 PRN_GALILEO_END = 135;
+
+        /// <summary>
+        /// 各系统卫星编号个数
+        /// </summary>
+        public static readonly Int32 PRN_GPS_NUM = PRN_GPS_END - PRN_GPS_START + 1;
+        public static readonly Int32 PRN_GLONASS_NUM = PRN_GLONASS_END - PRN_GLONASS_START + 1;
+        public static readonly Int32 PRN_COMPASS_NUM = PRN_COMPASS_END - PRN_COMPASS_START + 1;
     }
 }

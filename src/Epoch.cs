@@ -1,7 +1,4 @@
 using System;
-using HQCore;
-using Aligorithm;
-using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
 namespace BRANOVO

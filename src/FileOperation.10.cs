@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System;
 using System.Runtime.CompilerServices;
-using CMathAligorithm;
-using GPSData;
 using Code;
 
 namespace BRANOVO

@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Windows.Forms;
 
 namespace BRANOVO
 {
-    public class FileOperation
+    public partial class FileOperation
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Load_CFile(string FILESTRING, ref List<GPSData.CMPNav> list, ref NFileHeader ion)

@@ -210,7 +210,7 @@ namespace BRANOVO
 
             // Converts the analysis span to hours. For example, 86400 seconds between the start
             // and end epochs gives 24, printed as "24.00".
-            time = (sData.endEpoch - sData.startEpoch).TotalSeconds / 3600d;
+            time = (sData.endEpoch - sData.startEpoch) / 3600d;
 
             strLabels = new string[15];
             strLabels[0] = str;
@@ -350,6 +350,14 @@ namespace BRANOVO
             file.WriteLine(str);
 
             file.Close();
+        }
+
+        /// <summary>
+        /// The text right-aligned in a field of the given width; longer text is kept whole.
+        /// </summary>
+        static string toStrChar(string text, int width)
+        {
+            return text.PadLeft(width);
         }
     }
 }

@@ -3,8 +3,6 @@ using System.IO;
 using System.Text;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
-using CMathAlgorithm;
-using GPSDataAnalysis;
 
 namespace BRANOVO
 {

@@ -1,6 +1,4 @@
 using System;
-using BaseGPSData;
-using Microsoft.Win32;
 using System.Security;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
@@ -14,7 +12,7 @@ namespace BRANOVO{
         /// footer with the local creation time. It only builds the string and does no file I/O
         /// itself.
         /// </summary>
-        public static string writeHtmlReportFile(BaseGPSData.SFileData sData)
+        public static string writeHtmlReportFile(SFileData sData)
         {
             string sRtn;
             
@@ -177,7 +175,7 @@ namespace BRANOVO{
                 num2 = 0;
                 // One table row is produced per svData entry, in array order. An empty array gives
                 // a table with only the header row.
-                numOfSvs = sData.svData.Length;
+                numOfSvs = sData.svData.Count;
                 while (num1 < numOfSvs)
                 {
                     // When no L1 observation was possible, the count and the percentage both read
@@ -550,7 +548,7 @@ namespace BRANOVO{
                         }
                         // The slip count is turned into seconds by multiplying by the sampling
                         // interval. For example, 12 slips at a 30 s interval give "360.0".
-                        s7 = ((double)sData.svData[num1].numOfSlipsAboveEM * sData.dInterval).ToString("0.0");
+                        s7 = ((double)sData.svData[num1].numOfSlipsAboveEM * sData.dt).ToString("0.0");
                         // This uses the same scaling as MP1, so for example 54321 prints as "5.4".
                         s8 = ((double)sData.svData[num1].mp2Rms / 10000.0).ToString("0.0");
                         // Elevations are stored in tenths of a degree. For example, 455 prints as
@@ -596,7 +594,7 @@ namespace BRANOVO{
                                         // Param.changeEpoch is compared with seconds, not with a
                                         // count. For example, 5 slips at a 30 s interval give 150,
                                         // which trips the check when changeEpoch is 120.
-                                        if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dInterval > Param.changeEpoch)
+                                        if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dt > Param.changeEpoch)
                                         {
                                             sRtn = sRtn + "<td class=\"warningtd\">" + s3 + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + s5 + "</td>" + "  <td class=\"warningtd\">" + s7 + "</td>" + "  <td>" + s8 + "</td>" + "  <td>" + s9 + "</td>" + "  <td>" + s10 + "</td>" + "  <td>" + s11 + "</td>" + "</tr>" + "\r\n";
 
@@ -622,7 +620,7 @@ namespace BRANOVO{
                                     }
                                     else
                                     {
-                                        if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dInterval > Param.changeEpoch)
+                                        if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dt > Param.changeEpoch)
                                         {
                                             sRtn = sRtn + "<td class=\"warningtd\">" + s3 + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + s5 + "</td>" + "  <td class=\"warningtd\">" + s7 + "</td>" + "  <td>" + s8 + "</td>" + "  <td>" + s9 + "</td>" + "  <td>" + s10 + "</td>" + "  <td>" + s11 + "</td>" + "</tr>" + "\r\n";
 
@@ -646,7 +644,7 @@ namespace BRANOVO{
                                         }
                                         else
                                         {
-                                            if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dInterval > Param.changeEpoch)
+                                            if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dt > Param.changeEpoch)
                                             {
                                                 sRtn = sRtn + "<td class=\"warningtd\">" + s3 + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + s5 + "</td>" + "  <td class=\"warningtd\">" + s7 + "</td>" + "  <td>" + s8 + "</td>" + "  <td>" + s9 + "</td>" + "  <td>" + s10 + "</td>" + "  <td>" + s11 + "</td>" + "</tr>" + "\r\n";
                                             }

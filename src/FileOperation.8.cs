@@ -1,7 +1,5 @@
 namespace BRANOVO
 {
-    using BaseGPSData;
-    using PostProcess;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;

@@ -1,5 +1,4 @@
 using GPSData;
-using CMathAligorithm;
 using System;
 
 using System.Collections.Generic;

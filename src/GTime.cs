@@ -1,5 +1,4 @@
 using System;
-using CMathAligorithm;
 
 namespace BRANOVO
 {
@@ -36,7 +35,7 @@ namespace BRANOVO
             {0,0,0,0,0,0,0}
         };
         private static double ctbase;
-        private static char[] timestrSeps;
+        private static char[] timestrSeps = { '/', '-', ':' };
         public static readonly Epoch epoch0 = Time2Epoch(gpst0);
 
         /// <summary>
@@ -460,7 +459,7 @@ namespace BRANOVO
 
         public static bool IsTimeChar(char sample)
         {
-            // timestrSeps must be set before use; it is never assigned here.
+            // Date and time separators of a time string; the rest are split on white space.
             for(int i=0;i<timestrSeps.Length;i++)
             {
                 if(sample==timestrSeps[i])
@@ -638,6 +637,43 @@ namespace BRANOVO
             // Epoch is copied by assignment, so the returned value is independent of the argument.
             Epoch epochcl = epoch;
             return epochcl;
+        }
+
+        private static readonly DateTime unixStart = new DateTime(1970, 1, 1);
+
+        /// <summary>
+        /// calendar {year, month, day, hour, minute, second} to epoch (seconds since 1970)
+        /// </summary>
+        /// <param name="time"></param>
+        /// <returns>default epoch for a date before 1970 or a month out of range</returns>
+        public static Epoch Time2Epoch(double[] time)
+        {
+            Epoch ep = default(Epoch);
+            if (time[0] < 1970 || time[1] < 1 || time[1] > 12)
+            {
+                return ep;
+            }
+            double seconds = (new DateTime((int)time[0], (int)time[1], 1) - unixStart).TotalSeconds
+                + (time[2] - 1) * 86400 + time[3] * 3600 + time[4] * 60 + time[5];
+            ep.time = (int)Math.Floor(seconds);
+            ep.sec = seconds - ep.time;
+            return ep;
+        }
+
+        /// <summary>
+        /// epoch to calendar {year, month, day, hour, minute, second}
+        /// </summary>
+        /// <param name="ep"></param>
+        /// <param name="time"></param>
+        public static void Epoch2Time(Epoch ep, ref double[] time)
+        {
+            DateTime dt = unixStart.AddSeconds(ep.time);
+            time[0] = dt.Year;
+            time[1] = dt.Month;
+            time[2] = dt.Day;
+            time[3] = dt.Hour;
+            time[4] = dt.Minute;
+            time[5] = dt.Second + ep.sec;
         }
     }
 }

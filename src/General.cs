@@ -1749,5 +1749,18 @@ namespace BRANOVO
 
             return status;
         }
+
+        /// <summary>
+        /// 无法计算时输出的占位字符串
+        /// </summary>
+        public const string errKey = "N/A";
+
+        /// <summary>
+        /// 数值输出为字符串
+        /// </summary>
+        public static string DoubleToStr(double value)
+        {
+            return value.ToString();
+        }
     }
 }

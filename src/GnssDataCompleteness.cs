@@ -1,7 +1,6 @@
 using GPSData;
 using System;
 using System.Collections.Generic;
-using CMathAligorithm.ArrayOper;
 using Position;
 namespace BRANOVO
 {

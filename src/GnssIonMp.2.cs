@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GPSData;
-using CMathAligorithm;
 using System.Runtime.CompilerServices;
 
 namespace BRANOVO
@@ -52,7 +51,7 @@ namespace BRANOVO
             // A gap can only be judged against a previous entry, so the first sample of a series
             // never counts as a gap.
             if (mpListCount > 1)
-                mCycleSlipLastEpoch = IsEpochGap(floatMpList[mpListCount - 1].epochTime, floatMpList[mpListCount - 2].epochTime);
+                mCycleSlipLastEpoch = IdentifyDataGap(floatMpList[mpListCount - 1].epochTime, floatMpList[mpListCount - 2].epochTime);
 
             // On an epoch gap no slip detection or slip counting runs, and the sample is marked as
             // not slipped, so a gap is never counted as a slip.
@@ -80,7 +79,7 @@ namespace BRANOVO
 
                 if (mpData.mp1Slip)
                 {
-                    if (IsAboveElevationMask(arcEle))
+                    if (General.TestAboveElevation(arcEle))
                     {
                         sData.numOfIODOrMpSlipAboveEM++;
                         // Only the first svData entry with a matching prn is counted; if none
@@ -192,7 +191,7 @@ namespace BRANOVO
 
             mCycleSlipLastEpoch = false;
             if (signalFreqMpListCount > 1)
-                mCycleSlipLastEpoch = IsEpochGap(qcpar.floatMpListToRealTime[prn][signalFreqMpListCount - 1].epochTime, qcpar.floatMpListToRealTime[prn][signalFreqMpListCount - 2].epochTime);
+                mCycleSlipLastEpoch = IdentifyDataGap(qcpar.floatMpListToRealTime[prn][signalFreqMpListCount - 1].epochTime, qcpar.floatMpListToRealTime[prn][signalFreqMpListCount - 2].epochTime);
 
             // As in the batch variant, a gap zeroes the output and re-levels the series without
             // counting a slip.
@@ -213,7 +212,7 @@ namespace BRANOVO
 
                 if (mpData.mp1Slip)
                 {
-                    if (IsAboveElevationMask(arcEle))
+                    if (General.TestAboveElevationRealtime(arcEle))
                     {
                         sData.numOfIODOrMpSlipAboveEM++;
                         for (int j = 0; j < sData.svData.Count; j++)

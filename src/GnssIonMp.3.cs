@@ -3,9 +3,6 @@ using System.Linq;
 using GPSData;
 using System.Runtime.CompilerServices;
 using static BRANOVO.Param;
-using static BRANOVO.CAlgorithm;
-using static BRANOVO.GPSLib;
-using static BRANOVO.CComm;
 
 namespace BRANOVO
 {
@@ -93,10 +90,10 @@ namespace BRANOVO
 
             if (floatMpList.Count > 1)
             {
-                // GipOnOrder compares this epoch with the previous window entry; a true result
+                // IdentifyDataGap compares this epoch with the previous window entry; a true result
                 // resets the arc instead of testing for slips. With a single entry there is
                 // nothing to compare, so no reset can happen.
-                tempDatumRest = GipOnOrder(mpData.epochTime, floatMpList[floatMpList.Count - 2].epochTime);
+                tempDatumRest = IdentifyDataGap(mpData.epochTime, floatMpList[floatMpList.Count - 2].epochTime);
             }
 
             if (tempDatumRest)
@@ -142,10 +139,10 @@ namespace BRANOVO
                 /* 对每颗卫星进行统计分析 */
                 if (mpData.mp1Slip || mpData.mp2Slip)
                 {
-                    // headSlice splits the count at the elevation limit. Each slipped epoch adds
+                    // General.TestAboveElevation splits the count at the elevation limit. Each slipped epoch adds
                     // one to the overall total, plus one per slipped frequency for the matching
                     // satellite.
-                    if (headSlice(arcEle))
+                    if (General.TestAboveElevation(arcEle))
                     {
                         sData.numOfIODOrMpSlipAboveEM++; /* 统计此弧段内总超门限的周跳数 */
 
@@ -234,6 +231,134 @@ namespace BRANOVO
 
             mpData.arcEle = arcEle;
 
+            return 1;
+        }
+
+        /// <summary>
+        /// 三频MP计算（事后处理），移动窗口为floatMpList，其余同GetTriMpToRealTime
+        /// </summary>
+        /// <returns>-1：该卫星历元内三个MP组合不全；1：成功</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int GetTriMp(int prn, GPStime epochTime, double P1, double P2, double P5, double L1, double L2, double L5,
+            double arcEle, int mpNum, bool mIodSlip, ref SFileData sData, ref MpData mpData)
+        {
+            double absMp1 = 0, absMp2 = 0, absMp3 = 0;
+            bool mp1Slip = false, mp2Slip = false, mp3Slip = false;
+            int count, i;
+
+            /* 超出移动窗口时剔除最早的记录 */
+            if (floatMpList.Count >= Param.moveAvePnts)
+            {
+                floatMpList.RemoveAt(0);
+            }
+            mpData.epochTime = new GPStime(epochTime.Week, epochTime.Second);
+
+            if (GetAbsoluteMp(prn, P1, L1, L2, 1, ref absMp1) != 1 || GetAbsoluteMp(prn, P2, L1, L2, 2, ref absMp2) != 1
+                || GetAbsoluteMp(prn, P5, L1, L5, 3, ref absMp3) != 1)
+            {
+                return -1;
+            }
+
+            FloatMp floatMp = new FloatMp();
+            floatMp.absoluteMp1 = absMp1;
+            floatMp.absoluteMp2 = absMp2;
+            floatMp.absoluteMp3 = absMp3;
+            floatMp.epochTime = new GPStime(epochTime.Week, epochTime.Second);
+            floatMpList.Add(floatMp);
+            count = floatMpList.Count;
+
+            /* 当前历元残差减去移动均值 */
+            double mp1 = floatMp.relativeMp1 = absMp1 - CalculateFloatMean(floatMpList, 1);
+            double mp2 = floatMp.relativeMp2 = absMp2 - CalculateFloatMean(floatMpList, 2);
+            double mp3 = floatMp.relativeMp3 = absMp3 - CalculateFloatMean(floatMpList, 3);
+
+            if (count > 1 && IdentifyDataGap(mpData.epochTime, floatMpList[count - 2].epochTime))
+            {
+                /* 重置弧段，以当前历元的残差作为基准 */
+                mp1 = mp2 = mp3 = 0;
+                floatMp.relativeMp1 = floatMp.relativeMp2 = floatMp.relativeMp3 = 0;
+                for (i = 0; i < count - 1; i++)
+                {
+                    floatMpList[i].absoluteMp1 = absMp1;
+                    floatMpList[i].absoluteMp2 = absMp2;
+                    floatMpList[i].absoluteMp3 = absMp3;
+                }
+            }
+            else
+            {
+                IdentifyTriMpSlip(floatMpList, mIodSlip, ref mp1Slip, ref mp2Slip, ref mp3Slip);
+                mpData.mp1Slip = mp1Slip;
+                mpData.mp2Slip = mp2Slip;
+                mpData.mp3Slip = mp3Slip;
+                if (mp1Slip && mp2Slip && mp3Slip)
+                {
+                    mpData.Mslip = true;
+                }
+
+                /* 对每颗卫星进行统计分析 */
+                if (mp1Slip || mp2Slip || mp3Slip)
+                {
+                    bool above = General.TestAboveElevation(arcEle);
+                    if (above)
+                    {
+                        sData.numOfIODOrMpSlipAboveEM++;
+                    }
+                    else
+                    {
+                        sData.numOfIODOrMpSlipBelowEM++;
+                    }
+                    foreach (SvData sv in sData.svData)
+                    {
+                        if (sv.prn == prn)
+                        {
+                            if (above)
+                            {
+                                sv.numOfSlipsAboveEM++;
+                                sv.numOfMp1SlipsAboveEM += mp1Slip ? 1 : 0;
+                                sv.numOfMp2SlipsAboveEM += mp2Slip ? 1 : 0;
+                                sv.numOfMp3SlipsAboveEM += mp3Slip ? 1 : 0;
+                            }
+                            else
+                            {
+                                sv.numOfSlipBelowEM++;
+                                sv.numOfMp1SlipBelowEM += mp1Slip ? 1 : 0;
+                                sv.numOfMp2SlipBelowEM += mp2Slip ? 1 : 0;
+                                sv.numOfMp3SlipBelowEM += mp3Slip ? 1 : 0;
+                            }
+                            break;
+                        }
+                    }
+                }
+
+                /* 发生周跳后，该频率以当前历元的残差作为新的基准 */
+                for (i = 0; i < count - 1; i++)
+                {
+                    floatMpList[i].absoluteMp1 = mp1Slip ? absMp1 : floatMpList[i].absoluteMp1;
+                    floatMpList[i].absoluteMp2 = mp2Slip ? absMp2 : floatMpList[i].absoluteMp2;
+                    floatMpList[i].absoluteMp3 = mp3Slip ? absMp3 : floatMpList[i].absoluteMp3;
+                }
+                if (mp1Slip)
+                {
+                    mp1 = floatMp.relativeMp1 = 0;
+                    floatMp.mp1Slip = true;
+                }
+                if (mp2Slip)
+                {
+                    mp2 = floatMp.relativeMp2 = 0;
+                    floatMp.mp2Slip = true;
+                }
+                if (mp3Slip)
+                {
+                    mp3 = floatMp.relativeMp3 = 0;
+                    floatMp.mp3Slip = true;
+                }
+            }
+
+            mpData.mp1 = mp1;
+            mpData.mp2 = mp2;
+            mpData.mp3 = mp3;
+            mpData.prn = prn;
+            mpData.arcEle = arcEle;
             return 1;
         }
 

@@ -84,8 +84,8 @@ namespace BRANOVO
 
             // The relative value is taken against a mean that already includes this epoch's
             // absolute value.
-            double mp1 = CalculateRelativeMp(absMp1, floatMean1);
-            double mp2 = CalculateRelativeMp(absMp2, floatMean2);
+            double mp1 = GetRelativeMp(absMp1, floatMean1);
+            double mp2 = GetRelativeMp(absMp2, floatMean2);
 
             // The new entry is the last item in the list, so index Count - 1 refers to it.
             floatMpList[floatMpList.Count - 1].relativeMp1 = mp1;
@@ -137,7 +137,7 @@ namespace BRANOVO
                 // to the matching satellite only if its prn is in svData.
                 if (mpData.mp1Slip || mpData.mp2Slip)
                 {
-                    if (IsAboveElevationMask(arcEle))
+                    if (General.TestAboveElevationRealtime(arcEle))
                     {
                         sData.numOfIODOrMpSlipAboveEM++;
                         for (int z = 0; z < sData.svData.Count; z++)

@@ -1,6 +1,5 @@
 #region using引用命名空间
 using System.Collections.Generic;
-using BRANOVO.post;
 #endregion
 
 namespace BRANOVO
@@ -97,7 +96,7 @@ namespace BRANOVO
                 // The previous epoch is the second-last entry, because the current epoch was
                 // already appended. With a single entry there is nothing to compare, and the arc
                 // is treated as continuous.
-                arcBroken = IsNotSameWeek(mpData.epochTime, qcpar.floatMpListToRealTime[prn][qcpar.floatMpListToRealTime[prn].Count - 2].epochTime);
+                arcBroken = IdentifyDataGap(mpData.epochTime, qcpar.floatMpListToRealTime[prn][qcpar.floatMpListToRealTime[prn].Count - 2].epochTime);
             }
 
             if (arcBroken)
@@ -149,12 +148,12 @@ namespace BRANOVO
                 // frequency that slipped.
                 if (mpData.mp1Slip || mpData.mp2Slip || mpData.mp3Slip)
                 {
-                    if (IsAboveElevationMask(arcEle))
+                    if (General.TestAboveElevationRealtime(arcEle))
                     {
                         sData.numOfIODOrMpSlipAboveEM++;
                         // The search stops at the first svData entry whose prn matches. If none
                         // matches, only the overall total changes.
-                        for (int j = 0; j < sData.svData.Length; j++)
+                        for (int j = 0; j < sData.svData.Count; j++)
                         {
                             if (sData.svData[j].prn == prn)
                             {
@@ -172,7 +171,7 @@ namespace BRANOVO
                     else
                     {
                         sData.numOfIODOrMpSlipBelowEM++;
-                        for (int j = 0; j < sData.svData.Length; j++)
+                        for (int j = 0; j < sData.svData.Count; j++)
                         {
                             if (sData.svData[j].prn == prn)
                             {

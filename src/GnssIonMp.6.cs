@@ -1,8 +1,5 @@
-using BaseGPSData;
 using System;
 using System.Runtime.CompilerServices;
-using CMathAligorithm;
-using PostProcess;
 
 namespace BRANOVO
 {
@@ -24,7 +21,7 @@ namespace BRANOVO
             double alpha = 0.0;
             double b = 0.0;
             double bb = 0.0;
-            if (IsGps(prn))
+            if (IdentifyGpsSys(prn))
             {
                 if (mark == 1 || mark == 2)
                 {
@@ -39,7 +36,7 @@ namespace BRANOVO
                     bb = Constant.gl3;
                 }
             }
-            else if (IsGlonass(prn))
+            else if (IdentifyGloSys(prn))
             {
                 int glo_prn = prn - Constant.PRN_GLONASS_START + 1;
                 int num;
@@ -57,12 +54,12 @@ namespace BRANOVO
                 {
                     // GLONASS factors depend on the per-satellite value num from the channel
                     // lookup, not on fixed constants.
-                    alpha = GetGloAlpha(num);
-                    b = GetGloL1Lambda(num);
-                    bb = GetGloL2Lambda(num);
+                    alpha = General.GLO_ALPHA(num);
+                    b = General.GLO_WAVELENGTH_L1(num);
+                    bb = General.GLO_WAVELENGTH_L2(num);
                 }
             }
-            else if (IsBds(prn))
+            else if (IdentifyCmpSys(prn))
             {
                 if (mark == 1 || mark == 2)
                 {
@@ -77,7 +74,7 @@ namespace BRANOVO
                     bb = Constant.cl3;      //B3
                 }
             }
-            else if (IsGalileo(prn))
+            else if (IdentifyGalSys(prn))
             {
                 if (mark == 1 || mark == 2)
                 {
@@ -114,11 +111,11 @@ namespace BRANOVO
         public static int GetSingleFreqAbsoluteMp(int prn, double P, double L1, double ionDelay, ref double mp)
         {
             double b = 0.0;
-            if (IsGps(prn))
+            if (IdentifyGpsSys(prn))
             {
                 b = Constant.gl1;
             }
-            else if (IsGlonass(prn))
+            else if (IdentifyGloSys(prn))
             {
                 int glo_prn = prn - Constant.PRN_GLONASS_START + 1;
                 int num;
@@ -128,9 +125,9 @@ namespace BRANOVO
                     return -1;
                 }
 
-                b = GetGloL1Lambda(num);
+                b = General.GLO_WAVELENGTH_L1(num);
             }
-            else if (IsBds(prn))
+            else if (IdentifyCmpSys(prn))
             {
                 b = Constant.cl1;
             }
@@ -153,13 +150,13 @@ namespace BRANOVO
             double alpha = 0.0;
             double freqB = 0.0;
             double lc_range = 0.0;
-            if (IsGps(prn))
+            if (IdentifyGpsSys(prn))
             {
                 alpha = Constant.galpha;
                 lc_range = Constant.gl1;
                 freqB = Constant.gl2;
             }
-            else if (IsGlonass(prn))
+            else if (IdentifyGloSys(prn))
             {
                 int glo_prn = prn - Constant.PRN_GLONASS_START + 1;
                 int num;
@@ -169,17 +166,17 @@ namespace BRANOVO
                     return -1;
                 }
 
-                alpha = GetGloAlpha(num);
-                lc_range = GetGloL1Lambda(num);
-                freqB = GetGloL2Lambda(num);
+                alpha = General.GLO_ALPHA(num);
+                lc_range = General.GLO_WAVELENGTH_L1(num);
+                freqB = General.GLO_WAVELENGTH_L2(num);
             }
-            else if (IsBds(prn))
+            else if (IdentifyCmpSys(prn))
             {
                 alpha = Constant.balpha;
                 lc_range = Constant.cl1;
                 freqB = Constant.cl2;
             }
-            else if (IsGalileo(prn))
+            else if (IdentifyGalSys(prn))
             {
                 alpha = Constant.galileoalpha;
                 lc_range = Constant.gal1;
@@ -262,7 +259,7 @@ namespace BRANOVO
             // A new arc or an epoch gap resets the reference to the current absolute ionosphere.
             // The relative value is then 0, and no IOD can be formed because there is no usable
             // previous epoch.
-            if (initialMark == 1 || IsEpochGap(ionData.epochTime, preEpochTime))
+            if (initialMark == 1 || IdentifyDataGap(ionData.epochTime, preEpochTime))
             {
                 referenceIon = ionoRange;
                 ionData.relativeIon = ionoRange - referenceIon;
@@ -294,7 +291,7 @@ namespace BRANOVO
                 // apart from measured ones.
                 reIonStr = relativeIono.ToString() + "#";
                 iodStr = (iod * 60.0).ToString() + "#";
-                if (IsAboveElevationMask(arcEle))
+                if (General.TestAboveElevation(arcEle))
                 {
                     sData.numOfIodSlipAboveEM++;
                 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GPSData;
 using static BRANOVO.General;
 
 namespace BRANOVO

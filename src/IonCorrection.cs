@@ -1,6 +1,5 @@
 using System;
 using Position;
-using PostProcess;
 
 namespace BRANOVO
 {

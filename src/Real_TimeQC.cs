@@ -1,9 +1,4 @@
 using System.Collections.Generic;
-using GPS_Analysis.Utility.GNSS;
-using ParameterSettings;
-using GPS_Analysis.Utility.General;
-using GPS_Analysis.Analysis.GNSSOrbit_Clock;
-using GPSDataPreGPSData;
 using BRANOVO;
 
 namespace BRANOVO

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GPSData;
 using Position;
 using Algorithm;
 
@@ -27,6 +26,30 @@ namespace BRANOVO
         public double[] G;//TGD
         public double[] I;//电离层延迟
         public double[] T;//对流层延迟
+
+        /// <summary>
+        /// orbitType 0 = broadcast, 1 = precise; usedSystem flags GPS, GLONASS, BeiDou. Every
+        /// PRN-indexed array gets GNSS_MAXSATS entries, as the base class arrays do.
+        /// </summary>
+        public SinglePosition(int orbitType, int[] usedSystem, TropAndIon.TropType troptype)
+        {
+            int n = Constant.GNSS_MAXSATS;
+            OrbitType = orbitType;
+            UsedSystem = usedSystem;
+            Troptype = troptype;
+            S1 = new double[n];
+            S2 = new double[n];
+            Ele = new double[n];
+            Azi = new double[n];
+            SatePos = new SpatialPosition[n];
+            Vx = new double[n];
+            Vy = new double[n];
+            Vz = new double[n];
+            SateClk = new double[n];
+            G = new double[n];
+            I = new double[n];
+            T = new double[n];
+        }
 
         /// <summary>
         /// Copies one raw epoch into the PRN-indexed arrays and rebuilds prnAll; slots of
@@ -191,7 +214,7 @@ namespace BRANOVO
                     tau = CA[prn] / Constant.C;
                     if (OrbitType == 0) //广播星历
                     {
-                        isSateExist = GPSData.Satellite.GetPositionBRDC(EpochTime - tau, prn, ref SatePos_try, ref SateClk_Save);
+                        isSateExist = GPSData.Satellite.GetPositionBRDC(EpochTime - tau, prn, out SatePos_try, out SateClk_Save);
                     }
                     else//精密星历
                     {
@@ -208,7 +231,7 @@ namespace BRANOVO
                     dt = 0.01;
                     if (OrbitType == 0) //广播星历
                     {
-                        isSateExist = GPSData.Satellite.GetPositionBRDC(EpochTime - tau - dt, prn, ref SatePos_before, ref SateClk_before);
+                        isSateExist = GPSData.Satellite.GetPositionBRDC(EpochTime - tau - dt, prn, out SatePos_before, out SateClk_before);
                     }
                     else//精密星历
                     {
@@ -241,13 +264,13 @@ namespace BRANOVO
                         continue;
                     }
 
-                    if (!GPSData.GloSatellite.GetGloSatPosInPZ90(prn - 35, EpochTime - tau, ref GloPos, ref GloClk, ref GloFreq))
+                    if (!GPSData.GloSatellite.GetGloSatPosInPZ90(prn - 35, EpochTime - tau, out GloPos, out GloClk, out GloFreq))
                     {
                         continue;
                     }
 
                     dt = 0.01;
-                    if (!GPSData.GloSatellite.GetGloSatPosInPZ90(prn - 35, EpochTime - tau - dt, ref GloPos_before, ref GloClk_before, ref GloFreq))
+                    if (!GPSData.GloSatellite.GetGloSatPosInPZ90(prn - 35, EpochTime - tau - dt, out GloPos_before, out GloClk_before, out GloFreq))
                     {
                         continue;
                     }
@@ -282,14 +305,14 @@ namespace BRANOVO
                         continue;
                     }
 
-                    isSateExist = GPSData.CmpSatellite.GetPositionBRDC(EpochTime - tau, prn - 67, ref CmpPos, ref CmpClk);
+                    isSateExist = GPSData.CmpSatellite.GetPositionBRDC(EpochTime - tau, prn - 67, out CmpPos, out CmpClk);
                     if (!isSateExist)
                     {
                         continue;
                     }
 
                     dt = 0.01;
-                    isSateExist = GPSData.CmpSatellite.GetPositionBRDC(EpochTime - tau - dt, prn - 67, ref CmpPos_before, ref CmpClk_before);
+                    isSateExist = GPSData.CmpSatellite.GetPositionBRDC(EpochTime - tau - dt, prn - 67, out CmpPos_before, out CmpClk_before);
                     if (!isSateExist)
                     {
                         continue;
@@ -483,7 +506,7 @@ namespace BRANOVO
                         // Standardized residual; CalPxishu_Yang with thresholds 2.5 and 3 returns
                         // a weight factor, and 0 marks the observation for removal.
                         stdRes = V[i, 0] / Math.Sqrt(Qvv[i, i]);
-                        factor = GPSData.Constant.CalPxishu_Yang(stdRes, 2.5, 3);
+                        factor = Tool.CalPxishu_Yang(stdRes, 2.5, 3);
 
                         if (factor != 0)
                         {

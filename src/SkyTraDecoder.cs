@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using PostProcess;
 namespace BRANOVO
 {
 public class SkyTraDecoder

@@ -30,6 +30,8 @@ namespace BRANOVO
         public float maxElev;
 
         public int numOfSlipsAboveEM;
+        public int numOfIodSlipAboveEM;
+        public int numOfIODOrMpSlipAboveEM;
         public int numOfSlipBelowEM;
 
         public int numOfMp1SlipsAboveEM;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using GPSData;
-using CMathAligorithm;
-using PostProcess;
 namespace BRANOVO
 {
     public class UBlox8TDecoder
