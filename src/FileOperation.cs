@@ -26,13 +26,13 @@ namespace BRANOVO
                     // The header scan ends at the first line carrying this label, or at end of
                     // file. Only lines read before it can set the ionospheric and leap-second
                     // values, and every line after it is handed to the record loop.
-                    if (line.IndexOf("RINEX VERSION / TYPE") != -1)
+                    if (line.IndexOf("END OF HEADER") != -1)
                     {
                         flag = true;
                     }
                     else
                     {
-                        if (line.IndexOf("IONOSPHERIC CORR") != -1)
+                        if (line.IndexOf("ION ALPHA") != -1)
                         {
                             // Values use the Fortran 'D' exponent, such as 0.1D-07. It is swapped
                             // for 'E' before parsing. The four 12-character fields start at column
@@ -42,7 +42,7 @@ namespace BRANOVO
                             ion.A2 = GPSBasicCalculation.Str2Double(line.Substring(26, 12).Replace('D', 'E'));
                             ion.A3 = GPSBasicCalculation.Str2Double(line.Substring(38, 12).Replace('D', 'E'));
                         }
-                        else if (line.IndexOf("IONOSPHERIC BETA") != -1)
+                        else if (line.IndexOf("ION BETA") != -1)
                         {
                             ion.B0 = GPSBasicCalculation.Str2Double(line.Substring(2, 12).Replace('D', 'E'));
                             ion.B1 = GPSBasicCalculation.Str2Double(line.Substring(14, 12).Replace('D', 'E'));
