@@ -121,7 +121,7 @@ namespace GPSData
     /// </summary>
     public static class GloSatellite
     {
-        public const double GM = 3.9860044e14;
+        public const double GM = 3.986004418e14;
         public const double J2 = 1082625.75e-9;
         public const double Ae = 6378136.0;
         public const double OmegaE = 7.292115e-5;

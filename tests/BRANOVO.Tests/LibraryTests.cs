@@ -3,6 +3,8 @@ using Algorithm;
 using GPSData;
 using Xunit;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BRANOVO.Tests
 {
     public class LibraryTests
