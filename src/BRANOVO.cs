@@ -152,7 +152,7 @@ namespace BRANOVO
         /// With fewer epochs than this, a satellite's multipath statistics are not produced.
         /// </summary>
         public static int minEpoch = 5;		// count at least 5 epochs for MP statistics
-        public static double iodThreshold = 0.0007;
+        public static double iodThreshold = 0.007;
 
         /// <summary>
         /// Must be a whole number of seconds and a multiple of 5, e.g. 5 or 10, to line up with GPS
@@ -160,7 +160,7 @@ namespace BRANOVO
         /// </summary>
         public static int interpolationDt = 5; //按gps时间调整，间隔属于整数,5的倍数
 
-        public static int[] satSystems = new int[] { 1, 1, 0 }; //gps,glonass,compass
+        public static int[] satSystems = new int[] { 1, 1, 0, 0 }; //gps,glonass,compass,galileo
         public static Hashtable GloChannelLookUp = new Hashtable();
 
         //自定义统计开始、结束时间，默认统计时间内所有历元		

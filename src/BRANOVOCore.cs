@@ -326,7 +326,11 @@ namespace BRANOVO
 
             Position.SpatialPosition staCoor = null;
 
-            return InnerQC(UsedObsData, gpsNavData, gloNavData, cmpNav, staCoor, out sData, sysMark, obsNum);
+            int result = InnerQC(UsedObsData, gpsNavData, gloNavData, cmpNav, staCoor, out sData, sysMark, obsNum);
+            // InnerQC hands back a new SFileData, so the file names that the reports print are set here.
+            sData.inputOFile = inputOFile;
+            sData.inputNFile = string.Join(NavFileSeparator, inputNFile);
+            return result;
         }
 
         /// <summary>
@@ -1642,12 +1646,10 @@ namespace BRANOVO
                 for (int i = 0;i < listSData.Count;i++)
                 {
                     // The report file name is the observation file name with its last character
-                    // replaced by "S", written into folderPath. Only backslash separators are
-                    // recognised.
-                    var pos = listSData[i].inputOFile.LastIndexOf("\\");
-                    var FileName = listSData[i].inputOFile.Substring(pos + 1);
+                    // replaced by "S", written into folderPath.
+                    var FileName = System.IO.Path.GetFileName(listSData[i].inputOFile);
                     var FileSuffix = FileName.Remove(FileName.Length - 1);
-                    string sPath = folderPath + "\\" + FileSuffix + "S";
+                    string sPath = System.IO.Path.Combine(folderPath, FileSuffix + "S");
 
                     FileOperation.writeSFile(sPath, listSData[i]);
                 }
@@ -1771,8 +1773,10 @@ namespace BRANOVO
         /// <param name="UsedObsData">采集间隔下的观测数据</param>
         public static int SetDt(List<GPSData.EpochObserv> obsData, double dt, out List<GPSData.EpochObserv> UsedObsData)
         {
-            // Only epochs that match the requested interval are kept.
+            // Only epochs that match the requested interval are kept, and their interval becomes
+            // the data interval beyond which two epochs count as a gap.
             General.GetUsedObs(obsData, dt, out UsedObsData);
+            Param.dataGap = Math.Max(DefaultParam.dataGap, (int)General.GetDt(UsedObsData));
 
             return 1;
         }
@@ -1786,7 +1790,7 @@ namespace BRANOVO
             {
                 obsType = ObsFileType.RINEX_FORMAT;
             }
-            else if (String.Compare(System.IO.Path.GetExtension(inpFile), "STK_00.dat", true) == 0)
+            else if (String.Compare(System.IO.Path.GetFileName(inpFile), "STK_00.dat", true) == 0)
             {
                 obsType = ObsFileType.TAIDOU_FORMAT;
             }

@@ -242,11 +242,13 @@ namespace BRANOVO
             strRowsMp2 = "";
             for (i = 0; i < sData.svData.Count; i++)
             {
-                // The global PRN index is converted to a GPS-relative number and every row is
-                // labelled "G".
+                // The global PRN index is converted to a number within its system, labelled "G",
+                // "R" or "C" as in the list of satellites without observations.
                 k = sData.svData[i].prn;
-                strSysLabel = "G";
-                k -= Constant.PRN_GPS_START - 1;
+                satSys = 0;
+                IdentifySatSys(k, ref satSys);
+                strSysLabel = satSys == 1 ? "R" : satSys == 2 ? "C" : "G";
+                k -= satSys == 1 ? Constant.PRN_GLONASS_START - 1 : satSys == 2 ? Constant.PRN_COMPASS_START - 1 : Constant.PRN_GPS_START - 1;
 
                 // MP1 and MP2 rows are built in the same pass over svData so both tables list
                 // satellites in the same order.
@@ -323,7 +325,7 @@ namespace BRANOVO
             strLabels[0] = str;
             strLabels[1] = toStrChar(strThreshold, 8);
             strLabels[2] = toStrChar(sData.snr.snrCount1[0].ToString(), 7);
-            strLabels[3] = toStrChar(sData.snr.snr1[0].ToString(), 9);
+            strLabels[3] = toStrChar(sData.snr.snr1[0].ToString("0.00"), 9);
             strLabels[4] = "\r\n";
             str = string.Concat(strLabels);
             file.WriteLine(str);

@@ -69,17 +69,17 @@ namespace BRANOVO
                     + "STATION COORD " + sData.X.ToString("0.0")
                     + " " + sData.Y.ToString("0.0") + " " + sData.Z.ToString("0.0")
                     + " NUMBER OF INVOLVED SATELLITES " + sData.numOfSvsWithObs.ToString()
-                    + " INVOLVED SATELLITE LIST " + sListOfSv
+                    + " SATELLITES WITHOUT OBSERVATIONS " + sListOfSv
                     + " POSSIBLE OBSERVATION OF EPOCH " + sData.numOfPossObsEpoch.ToString()
                     + " COMPLETED OBSERVATION OF EPOCH " + sData.numOfCompleteObsEpoch.ToString()
                     + " ELEVATION MASK " + sData.degElevationMask.ToString()
                     + " POSSIBLE OBSERVATON ABOVE EM " + sData.numOfPossObsAboveEM.ToString()
                     + " ELEVATION MASK " + sData.degElevationMask.ToString()
-                    + " POSSIBLE OBSERVATON ABOVE EM " + sData.numOfCompleteObsAboveEM.ToString()
+                    + " COMPLETED OBSERVATON ABOVE EM " + sData.numOfCompleteObsAboveEM.ToString()
                     + " ELEVATION MASK " + sData.degElevationMask.ToString()
-                    + " POSSIBLE OBSERVATON ABOVE EM " + sData.numOfMissedObsAboveEM.ToString()
+                    + " MISSED OBSERVATON ABOVE EM " + sData.numOfMissedObsAboveEM.ToString()
                     + " ELEVATION MASK " + sData.degElevationMask.ToString()
-                    + " POSSIBLE OBSERVATON ABOVE EM " + sData.numOfDelObsAboveEM.ToString()
+                    + " DELETED OBSERVATON ABOVE EM " + sData.numOfDelObsAboveEM.ToString()
                     + " MP1 MOVING AVERAGE COUNT " + sData.moveAveMp1.ToString()
                     + " MP2 MOVING AVERAGE COUNT " + sData.moveAveMp2.ToString()
                     + " MP3 MOVING AVERAGE COUNT " + sData.moveAveMp3.ToString()
@@ -217,33 +217,33 @@ namespace BRANOVO
                 string strSLR1Head = "SNR LEVEL = 1" + "OBSERVATIONS WITH SNR < " + " DEGREE";
                 strSLR1Head += "NUMBER OF OBSERVATIONS"
                     + "  AVERAGE SNR VALUE";
-                // Index 1 of the SNR arrays holds the below-threshold figures and index 0 the
-                // above-threshold ones. Each array therefore needs at least two elements.
+                // Index 0 of the SNR arrays holds the figures below the threshold and index 1 those
+                // at or above it. Each array therefore needs at least two elements.
                 string strSLR1 = strSLR1Head + (sData.snr.degThreshold.ToString() + "SNR < ").PadLeft(8)
-                    + sData.snr.snrCount1[1].ToString().PadLeft(7)
-                    + sData.snr.snr1[1].ToString("0.00").PadLeft(9) + "\r\n";
-                strSLR1 += ("SNR > " + sData.snr.degThreshold.ToString()).PadLeft(8) + sData.snr.snrCount1[0].ToString().PadLeft(7)
+                    + sData.snr.snrCount1[0].ToString().PadLeft(7)
                     + sData.snr.snr1[0].ToString("0.00").PadLeft(9) + "\r\n";
+                strSLR1 += ("SNR > " + sData.snr.degThreshold.ToString()).PadLeft(8) + sData.snr.snrCount1[1].ToString().PadLeft(7)
+                    + sData.snr.snr1[1].ToString("0.00").PadLeft(9) + "\r\n";
                 sw.WriteLine(strSLR1);
 
                 string strSLR2Head = "SNR LEVEL = 2" + "OBSERVATIONS WITH SNR < " + " DEGREE";
                 strSLR2Head += "NUMBER OF OBSERVATIONS"
                     + "  AVERAGE SNR VALUE";
                 string strSLR2 = strSLR2Head + (sData.snr.degThreshold.ToString() + "SNR < ").PadLeft(8)
-                    + sData.snr.snrCount2[1].ToString().PadLeft(7)
-                    + sData.snr.snr2[1].ToString("0.00").PadLeft(9) + "\r\n";
-                strSLR2 += ("SNR > " + sData.snr.degThreshold.ToString()).PadLeft(8) + sData.snr.snrCount2[0].ToString().PadLeft(7)
+                    + sData.snr.snrCount2[0].ToString().PadLeft(7)
                     + sData.snr.snr2[0].ToString("0.00").PadLeft(9) + "\r\n";
+                strSLR2 += ("SNR > " + sData.snr.degThreshold.ToString()).PadLeft(8) + sData.snr.snrCount2[1].ToString().PadLeft(7)
+                    + sData.snr.snr2[1].ToString("0.00").PadLeft(9) + "\r\n";
                 sw.WriteLine(strSLR2);
 
                 string strSLR3Head = "SNR LEVEL = 3" + "OBSERVATIONS WITH SNR < " + " DEGREE";
                 strSLR3Head += "NUMBER OF OBSERVATIONS"
                     + "  AVERAGE SNR VALUE";
                 string strSLR3 = strSLR3Head + (sData.snr.degThreshold.ToString() + "SNR < ").PadLeft(8)
-                    + sData.snr.snrCount3[1].ToString().PadLeft(7)
-                    + sData.snr.snr3[1].ToString("0.00").PadLeft(9) + "\r\n";
-                strSLR3 += ("SNR > " + sData.snr.degThreshold.ToString()).PadLeft(8) + sData.snr.snrCount3[0].ToString().PadLeft(7)
+                    + sData.snr.snrCount3[0].ToString().PadLeft(7)
                     + sData.snr.snr3[0].ToString("0.00").PadLeft(9) + "\r\n";
+                strSLR3 += ("SNR > " + sData.snr.degThreshold.ToString()).PadLeft(8) + sData.snr.snrCount3[1].ToString().PadLeft(7)
+                    + sData.snr.snr3[1].ToString("0.00").PadLeft(9) + "\r\n";
                 sw.WriteLine(strSLR3);
                 // The asterisk line closes one file's block, so readers can split the report per
                 // observation file.

@@ -213,7 +213,7 @@ namespace BRANOVO{
                             {
                                 if (sData.svData[num1].prn <= Constant.PRN_GLONASS_START + Constant.PRN_GLONASS_NUM - 1)
                                 {
-                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + (sData.svData[num1].prn - Constant.PRN_GLONASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                 }
                                 else
                                 {
@@ -221,7 +221,7 @@ namespace BRANOVO{
                                     // "<tr>" is opened for it. Its later cells are still appended.
                                     if (sData.svData[num1].prn <= Constant.PRN_COMPASS_START + Constant.PRN_COMPASS_NUM - 1)
                                     {
-                                        sRtn += "<tr>" + "  <td>" + "COM  C" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                        sRtn += "<tr>" + "  <td>" + "COM  C" + (sData.svData[num1].prn - Constant.PRN_COMPASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                     }
                                 }
                             }
@@ -236,13 +236,13 @@ namespace BRANOVO{
                             {
                                 if (sData.svData[num1].prn <= Constant.PRN_GLONASS_START + Constant.PRN_GLONASS_NUM - 1)
                                 {
-                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + (sData.svData[num1].prn - Constant.PRN_GLONASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                 }
                                 else
                                 {
                                     if (sData.svData[num1].prn <= Constant.PRN_COMPASS_START + Constant.PRN_COMPASS_NUM - 1)
                                     {
-                                        sRtn += "<tr>" + "  <td>" + "COM  C" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                        sRtn += "<tr>" + "  <td>" + "COM  C" + (sData.svData[num1].prn - Constant.PRN_COMPASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                     }
                                 }
                             }
@@ -257,13 +257,13 @@ namespace BRANOVO{
                             {
                                 if (sData.svData[num1].prn <= Constant.PRN_GLONASS_START + Constant.PRN_GLONASS_NUM - 1)
                                 {
-                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + (sData.svData[num1].prn - Constant.PRN_GLONASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                 }
                                 else
                                 {
                                     if (sData.svData[num1].prn <= Constant.PRN_COMPASS_START + Constant.PRN_COMPASS_NUM - 1)
                                     {
-                                        sRtn += "<tr>" + "  <td>" + "COM  C" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                        sRtn += "<tr>" + "  <td>" + "COM  C" + (sData.svData[num1].prn - Constant.PRN_COMPASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                     }
                                 }
                             }
@@ -278,13 +278,13 @@ namespace BRANOVO{
                             {
                                 if (sData.svData[num1].prn <= Constant.PRN_GLONASS_START + Constant.PRN_GLONASS_NUM - 1)
                                 {
-                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + (sData.svData[num1].prn - Constant.PRN_GLONASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                 }
                                 else
                                 {
                                     if (sData.svData[num1].prn <= Constant.PRN_COMPASS_START + Constant.PRN_COMPASS_NUM - 1)
                                     {
-                                        sRtn += "<tr>" + "  <td>" + "COM  C" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                        sRtn += "<tr>" + "  <td>" + "COM  C" + (sData.svData[num1].prn - Constant.PRN_COMPASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                     }
                                 }
                             }
@@ -299,13 +299,13 @@ namespace BRANOVO{
                             {
                                 if (sData.svData[num1].prn <= Constant.PRN_GLONASS_START + Constant.PRN_GLONASS_NUM - 1)
                                 {
-                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + (sData.svData[num1].prn - Constant.PRN_GLONASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                 }
                                 else
                                 {
                                     if (sData.svData[num1].prn <= Constant.PRN_COMPASS_START + Constant.PRN_COMPASS_NUM - 1)
                                     {
-                                        sRtn += "<tr>" + "  <td>" + "COM  C" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                        sRtn += "<tr>" + "  <td>" + "COM  C" + (sData.svData[num1].prn - Constant.PRN_COMPASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                     }
                                 }
                             }
@@ -320,13 +320,13 @@ namespace BRANOVO{
                             {
                                 if (sData.svData[num1].prn <= Constant.PRN_GLONASS_START + Constant.PRN_GLONASS_NUM - 1)
                                 {
-                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                    sRtn += "<tr>" + "  <td>" + "GLO  R" + (sData.svData[num1].prn - Constant.PRN_GLONASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                 }
                                 else
                                 {
                                     if (sData.svData[num1].prn <= Constant.PRN_COMPASS_START + Constant.PRN_COMPASS_NUM - 1)
                                     {
-                                        sRtn += "<tr>" + "  <td>" + "COM  C" + sData.svData[num1].prn + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
+                                        sRtn += "<tr>" + "  <td>" + "COM  C" + (sData.svData[num1].prn - Constant.PRN_COMPASS_START + 1) + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s2 + "</td>" + "  <td>" + sData.svData[num1].numOfPossL1.ToString() + "</td>" + "  <td>" + s4 + "</td>" + "  <td>";
                                     }
                                 }
                             }
@@ -334,9 +334,9 @@ namespace BRANOVO{
    
                     }
 
-                    // The stored MP1 RMS is divided by 10000 for the MP1(cm) column. For example,
-                    // 123456 prints as "12.3".
-                    s6 = ((double)sData.svData[num1].mp1Rms/ 10000.0).ToString("0.0");
+                    // The MP1 RMS is stored in metres and printed in cm. For example, 0.123 prints
+                    // as "12.3".
+                    s6 = ((double)sData.svData[num1].mp1Rms * 100.0).ToString("0.0");
                     sRtn += s6 + "</td>" + "\r\n";
 
 
@@ -549,13 +549,12 @@ namespace BRANOVO{
                         // The slip count is turned into seconds by multiplying by the sampling
                         // interval. For example, 12 slips at a 30 s interval give "360.0".
                         s7 = ((double)sData.svData[num1].numOfSlipsAboveEM * sData.dt).ToString("0.0");
-                        // This uses the same scaling as MP1, so for example 54321 prints as "5.4".
-                        s8 = ((double)sData.svData[num1].mp2Rms / 10000.0).ToString("0.0");
-                        // Elevations are stored in tenths of a degree. For example, 455 prints as
-                        // "45.5".
-                        s9 = ((double)sData.svData[num1].minElev / 10.0).ToString("0.0");
-                        s10 = ((double)sData.svData[num1].maxElev / 10.0).ToString("0.0");
-                        s11 = ((double)sData.svData[num1].aveElev / 10.0).ToString("0.0");
+                        // This uses the same scaling as MP1, so for example 0.054 prints as "5.4".
+                        s8 = ((double)sData.svData[num1].mp2Rms * 100.0).ToString("0.0");
+                        // Elevations are stored in degrees. For example, 45.5 prints as "45.5".
+                        s9 = ((double)sData.svData[num1].minElev).ToString("0.0");
+                        s10 = ((double)sData.svData[num1].maxElev).ToString("0.0");
+                        s11 = ((double)sData.svData[num1].aveElev).ToString("0.0");
                         // A satellite whose completeness ratio is below Param.dataComThreshold has
                         // all eight extended cells highlighted. Because the GPS bound is the
                         // lowest, any PRN up to the Compass bound with a low ratio matches. With
@@ -594,7 +593,7 @@ namespace BRANOVO{
                                         // Param.changeEpoch is compared with seconds, not with a
                                         // count. For example, 5 slips at a 30 s interval give 150,
                                         // which trips the check when changeEpoch is 120.
-                                        if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dt > Param.changeEpoch)
+                                        if (sData.svData[num1].numOfSlipsAboveEM * sData.dt > Param.changeEpoch)
                                         {
                                             sRtn = sRtn + "<td class=\"warningtd\">" + s3 + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + s5 + "</td>" + "  <td class=\"warningtd\">" + s7 + "</td>" + "  <td>" + s8 + "</td>" + "  <td>" + s9 + "</td>" + "  <td>" + s10 + "</td>" + "  <td>" + s11 + "</td>" + "</tr>" + "\r\n";
 
@@ -620,7 +619,7 @@ namespace BRANOVO{
                                     }
                                     else
                                     {
-                                        if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dt > Param.changeEpoch)
+                                        if (sData.svData[num1].numOfSlipsAboveEM * sData.dt > Param.changeEpoch)
                                         {
                                             sRtn = sRtn + "<td class=\"warningtd\">" + s3 + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + s5 + "</td>" + "  <td class=\"warningtd\">" + s7 + "</td>" + "  <td>" + s8 + "</td>" + "  <td>" + s9 + "</td>" + "  <td>" + s10 + "</td>" + "  <td>" + s11 + "</td>" + "</tr>" + "\r\n";
 
@@ -644,7 +643,7 @@ namespace BRANOVO{
                                         }
                                         else
                                         {
-                                            if (sData.svData[num1].numOfIODOrMpSlipAboveEM * sData.dt > Param.changeEpoch)
+                                            if (sData.svData[num1].numOfSlipsAboveEM * sData.dt > Param.changeEpoch)
                                             {
                                                 sRtn = sRtn + "<td class=\"warningtd\">" + s3 + "</td>" + "  <td>" + s4 + "</td>" + "  <td>" + s5 + "</td>" + "  <td class=\"warningtd\">" + s7 + "</td>" + "  <td>" + s8 + "</td>" + "  <td>" + s9 + "</td>" + "  <td>" + s10 + "</td>" + "  <td>" + s11 + "</td>" + "</tr>" + "\r\n";
                                             }

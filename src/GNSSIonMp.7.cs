@@ -59,6 +59,10 @@ namespace BRANOVO
                 if (General.TestAboveElevation(arcEle) == true)
                 {
                     sData.numOfIodSlipAboveEM++;
+                    foreach (SvData sv in sData.svData.FindAll(sv => sv.prn == prn))
+                    {
+                        sv.numOfIodSlipAboveEM++;
+                    }
                 }
                 else
                 {

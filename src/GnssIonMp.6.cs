@@ -205,10 +205,8 @@ namespace BRANOVO
             if ((t1 - t0) != 0)
             {
                 iod = (relativeIon1 - relativeIon0) / (t1 - t0);
-                // The IOD is in units per second. It is scaled by 60 to a per-minute value and by
-                // 100 before it is compared with Param.iodThreshold. For example, 0.001 per second
-                // gives 0.001 * 100 * 60 = 6.
-                if ((Math.Abs(iod) * 100.0 * 60.0) > Param.iodThreshold)
+                // The IOD is in metres per second, the unit of Param.iodThreshold.
+                if (Math.Abs(iod) > Param.iodThreshold)
                 {
                     iodSlip = true;
                 }
@@ -294,6 +292,10 @@ namespace BRANOVO
                 if (General.TestAboveElevation(arcEle))
                 {
                     sData.numOfIodSlipAboveEM++;
+                    foreach (SvData sv in sData.svData.FindAll(sv => sv.prn == prn))
+                    {
+                        sv.numOfIodSlipAboveEM++;
+                    }
                 }
                 else
                 {

@@ -57,7 +57,9 @@ namespace BRANOVO
                 Console.WriteLine(Usage);
                 return 2;
             }
-            foreach (string file in files.GetRange(decode ? 1 : 0, files.Count - (decode ? 1 : 0)))
+            List<string> inputs = files.GetRange(decode ? 1 : 0, files.Count - (decode ? 1 : 0));
+            inputs.AddRange(Array.ConvertAll(new[] { "-n", "-g", "-c" }, name => opt.ContainsKey(name) ? opt[name] : files[0]));
+            foreach (string file in inputs)
             {
                 if (!File.Exists(file))
                 {
@@ -149,7 +151,7 @@ namespace BRANOVO
                     !opt.ContainsKey("-freq"), freq[0], freq[1], freq[2]);
                 exit |= Report(file, rc, sData);
                 results.Add(sData);
-                if (opt.ContainsKey("-series") && rc == 1)
+                if (opt.ContainsKey("-series") && (rc == 1 || rc == -6))
                 {
                     string name = Path.Combine(dir, Path.GetFileName(file));
                     FileOperation.writeIonFile(name + ".ion", name + ".iod", GnssIonMp.ionAllSvs);

@@ -31,7 +31,6 @@ namespace BRANOVO
 
         public int numOfSlipsAboveEM;
         public int numOfIodSlipAboveEM;
-        public int numOfIODOrMpSlipAboveEM;
         public int numOfSlipBelowEM;
 
         public int numOfMp1SlipsAboveEM;

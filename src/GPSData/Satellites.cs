@@ -93,7 +93,7 @@ namespace GPSData
     /// </summary>
     public static class GalSatellite
     {
-        public static List<GALNav> BrdcEphemeris { get; set; }
+        public static List<GALNav> BrdcEphemeris { get; set; } = new List<GALNav>();
 
         public static bool GetPositionBRDC(GPStime t, int prn, out SpatialPosition pos, out double clk)
         {

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace BRANOVO.Tests
+{
+    public class StartTests
+    {
+        public static string NewDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "branovo-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static int Run(out string output, params string[] args)
+        {
+            TextWriter saved = Console.Out;
+            StringWriter writer = new StringWriter();
+            Console.SetOut(writer);
+            try
+            {
+                return Start.Main(args);
+            }
+            finally
+            {
+                Console.SetOut(saved);
+                output = writer.ToString();
+            }
+        }
+
+        [Fact]
+        public void QcWritesSummaryHtmlReportAndOneSFilePerObservationFile()
+        {
+            string dir = NewDir();
+            Assert.Equal(0, Run(out string output, "qc", RinexTests.Obs, "-mask", "10", "-ratio", "0.9", "-o", dir));
+            Assert.Contains("data/SITE1310.16O: 1", output);
+            Assert.Contains("step 6/6", output);
+            Assert.Contains("SITE1310.16O", File.ReadAllText(Path.Combine(dir, "qc.S")));
+            string html = File.ReadAllText(Path.Combine(dir, "qc.html"));
+            Assert.StartsWith("<!doctype html>", html.TrimStart('\uFEFF'));
+            Assert.EndsWith("</html>", html.TrimEnd());
+            string sFile = File.ReadAllText(Path.Combine(dir, "SITE1310.16S"));
+            Assert.Contains("#SVs with observations : 18", sFile);
+            Assert.Contains("R02  60  0", sFile);
+        }
+
+        [Fact]
+        public void QcSeriesWritesIonosphereAndMultipathBlocksPerSatellite()
+        {
+            string dir = NewDir();
+            Run(out _, "qc", RinexTests.Obs, "-mask", "10", "-series", "-o", dir);
+            string mp1 = File.ReadAllText(Path.Combine(dir, "SITE1310.16O.mp1"));
+            string ion = File.ReadAllText(Path.Combine(dir, "SITE1310.16O.ion"));
+            Assert.Equal(12, mp1.Split("***").Length - 1);
+            Assert.Equal(12, ion.Split("-999").Length - 1);
+            Assert.Contains("***5\n", mp1);
+            Assert.True(File.Exists(Path.Combine(dir, "SITE1310.16O.5.ionab")));
+        }
+
+        [Fact]
+        public void Qc2WritesSingleAndListReports()
+        {
+            string dir = NewDir();
+            Assert.Equal(0, Run(out string single, "qc2", RinexTests.Obs, "-mask", "10", "-ratio", "0.9", "-o", dir));
+            string s = File.ReadAllText(Path.Combine(dir, "qc2.S"));
+            Assert.Contains("Observation file : data/SITE1310.16O", s);
+            Assert.Contains("R02", s);
+            Assert.Contains("GLO  R2<", File.ReadAllText(Path.Combine(dir, "qc2.html")));
+
+            string two = NewDir();
+            File.Copy(RinexTests.Obs, Path.Combine(two, "SITF1310.16O"));
+            Assert.Equal(0, Run(out _, "qc2", RinexTests.Obs, Path.Combine(two, "SITF1310.16O"), "-n", "data/SITE1310.16N", "-g", "data/SITE1310.16G",
+                "-mask", "10", "-ratio", "0.9", "-o", two));
+            s = File.ReadAllText(Path.Combine(two, "qc2.S"));
+            Assert.Contains("SITE1310.16O", s);
+            Assert.Contains("SITF1310.16O", s);
+        }
+
+        [Fact]
+        public void BadInputsPrintTheReasonAndExitNonZero()
+        {
+            Assert.Equal(2, Run(out string usage));
+            Assert.Contains("usage", usage);
+            Assert.Equal(2, Run(out _, "check", RinexTests.Obs));
+            Assert.Equal(2, Run(out _, "qc", RinexTests.Obs, "-bogus"));
+            Assert.Equal(1, Run(out string missing, "qc", "data/NONE1310.16O"));
+            Assert.Contains("file not found", missing);
+            string dir = NewDir();
+            Assert.Equal(1, Run(out string noSystem, "qc", RinexTests.Obs, "-sys", "X", "-o", dir));
+            Assert.Contains("SITE1310.16O: -5", noSystem);
+            Assert.Equal(1, Run(out string notObs, "qc", "data/SITE1310.16N", "-o", dir));
+            Assert.Contains("SITE1310.16N: -8", notObs);
+            string notRinex = Path.Combine(dir, "TEXT1310.16O");
+            File.WriteAllText(notRinex, "not rinex\n");
+            Assert.Equal(1, Run(out string unreadable, "qc", notRinex, "-o", dir));
+            Assert.Contains("TEXT1310.16O: -7", unreadable);
+        }
+    }
+}
