@@ -1288,6 +1288,9 @@ namespace BRANOVO
         public int[] InnerTriQCToRealTime(List<GPSData.EpochObserv> obsData, ref SFileData[] sData, int[] sysNum, int gpsFrequencyNum, int cmpFrequencyNum, int gloFrequencyNum, double Sampling_Rate, Qcparameter qcpar)
         {
             var tempDt = Sampling_Rate;
+            // The sampling rate is the data interval beyond which two epochs count as a gap, as
+            // SetDt makes it for the offline checks.
+            Param.dataGap = Math.Max(DefaultParam.dataGap, (int)Sampling_Rate);
 
             var systemNum = sysNum.Length;
             var Result = new int[systemNum];
@@ -1448,7 +1451,6 @@ namespace BRANOVO
                 {
                     //初始化质检起止时间标记
                     qcpar.StartT = new GPSData.GPStime(UsedObsData[0].epochTime.Week, UsedObsData[0].epochTime.Second);
-                    sData[i].startEpoch = new GPSData.GPStime(qcpar.StartT.Week, qcpar.StartT.Second);
 
                     qcpar.StartEpochGPSTime = new GPSData.GPStime(qcpar.StartT.Week, qcpar.StartT.Second);
                     qcpar.StartEpochGPSTime -= Sampling_Rate;
@@ -1461,6 +1463,8 @@ namespace BRANOVO
 
 
                 }
+                // Every system's result starts at the first epoch of the stream.
+                sData[i].startEpoch = new GPSData.GPStime(qcpar.StartT.Week, qcpar.StartT.Second);
 
                 qcpar.EndT = new GPSData.GPStime(UsedObsData[UsedObsData.Count - 1].epochTime.Week, UsedObsData[UsedObsData.Count - 1].epochTime.Second);
 

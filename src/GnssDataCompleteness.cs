@@ -520,8 +520,8 @@ namespace BRANOVO
                         }
                     }
                     // A satellite is reported as unseen only if it has never been marked in any
-                    // earlier call.
-                    if (c == 0 && qcpar.SatelliteMark[i] == false)
+                    // earlier call, and it is listed once.
+                    if (c == 0 && qcpar.SatelliteMark[i] == false && !sData.listOfSvWithNoObs.Contains((short)i))
                     {
                         sData.listOfSvWithNoObs.Add((short)i);
                     }
@@ -568,13 +568,6 @@ namespace BRANOVO
             sData.MissedEpochs = sData.numOfPossObsEpoch - qcpar.CoorCount;
             for (int i3 = 0; i3 < sData.svData.Count; i3++)
             {
-                if (sData.svData[i3].numOfCompleteEM > 0)
-                {
-                    // In the live path the per-satellite SvData objects live on in qcpar. Dividing
-                    // aveElev here changes the stored sum, which the next call keeps adding to.
-                    sData.svData[i3].aveElev = sData.svData[i3].aveElev / sData.svData[i3].numOfCompleteEM;
-                }
-
                 sData.svData[i3].numOfDeletedEM = sData.svData[i3].greaterEMNum - sData.svData[i3].numOfCompleteEM;
                 sData.svData[i3].numOfPossL1 = sData.svData[i3].greaterEMNum;
                 sData.svData[i3].numOfPossL2 = sData.svData[i3].greaterEMNum;
@@ -1425,7 +1418,10 @@ namespace BRANOVO
                                 qcpar.tempSvDataToRealTime[i - 1].maxElev = (float)(it.GnssObservN[k1].Ele * 180.0 / Math.PI);
                             }
 
-                            qcpar.tempSvDataToRealTime[i - 1].aveElev += (float)(it.GnssObservN[k1].Ele * 180.0 / Math.PI);
+                            // The live path keeps a running mean, since the SvData lives on in qcpar
+                            // across calls.
+                            qcpar.tempSvDataToRealTime[i - 1].aveElev += ((float)(it.GnssObservN[k1].Ele * 180.0 / Math.PI) - qcpar.tempSvDataToRealTime[i - 1].aveElev)
+                                / qcpar.tempSvDataToRealTime[i - 1].numOfCompleteEM;
                         }
                         if ((it.GnssObservN[k1].P1 == 0.0 && it.GnssObservN[k1].C1 == 0.0)
                             || it.GnssObservN[k1].L1 == 0.0)

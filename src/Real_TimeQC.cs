@@ -46,9 +46,9 @@ namespace BRANOVO
             BRANOVOCore.SetParam2(eleMask, mp1limit, mp2limit, mp5limit, useRatiolimit / 100, slipevery1000obs);
             ///初始化质检类（创建对象）
             branovo = new BRANOVOCore();
-            // Holds three results; this array is handed to the checker on every epoch, so results
-            // build up across calls.
-            qcresult = new SFileData[3];
+            // Holds one result per system (GPS, GLONASS, BeiDou, Galileo); this array is handed to
+            // the checker on every epoch, so results build up across calls.
+            qcresult = new SFileData[4];
             qcpar = new Qcparameter();
             this.nfgps = nfgps;
             this.nfcmp = nfcmp;

@@ -256,12 +256,13 @@ namespace BRANOVO
                 Console.WriteLine(epoch.EpochTime.datetime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " status " + string.Join(" ", ckstatus));
             }
             List<SFileData> list = new List<SFileData>();
-            foreach (SFileData sData in results)
+            for (int i = 0; i < results.Length; i++)
             {
-                if (sData != null)
+                if (results[i] != null && sysMark[i] == 1)
                 {
-                    sData.inputOFile = file;
-                    list.Add(sData);
+                    results[i].inputOFile = file;
+                    results[i].inputNFile = string.Join(";", navFile, gloFile, cmpFile);
+                    list.Add(results[i]);
                 }
             }
             int exit = Report("summary", BRANOVOCore.WriteTriSFile(Path.Combine(dir, "realtime.S"), list), null);

@@ -33,7 +33,7 @@ namespace BRANOVO.Tests
         public void QcWritesSummaryHtmlReportAndOneSFilePerObservationFile()
         {
             string dir = NewDir();
-            Assert.Equal(0, Run(out string output, "qc", RinexTests.Obs, "-mask", "10", "-ratio", "0.9", "-o", dir));
+            Assert.Equal(0, Run(out string output, "qc", RinexTests.Obs, "-mask", "10", "-ratio", "0.9", "-slip", "5", "-o", dir));
             Assert.Contains("data/SITE1310.16O: 1", output);
             Assert.Contains("step 6/6", output);
             Assert.Contains("SITE1310.16O", File.ReadAllText(Path.Combine(dir, "qc.S")));
@@ -62,7 +62,7 @@ namespace BRANOVO.Tests
         public void Qc2WritesSingleAndListReports()
         {
             string dir = NewDir();
-            Assert.Equal(0, Run(out string single, "qc2", RinexTests.Obs, "-mask", "10", "-ratio", "0.9", "-o", dir));
+            Assert.Equal(0, Run(out string single, "qc2", RinexTests.Obs, "-mask", "10", "-ratio", "0.9", "-slip", "5", "-o", dir));
             string s = File.ReadAllText(Path.Combine(dir, "qc2.S"));
             Assert.Contains("Observation file : data/SITE1310.16O", s);
             Assert.Contains("R02", s);
@@ -71,7 +71,7 @@ namespace BRANOVO.Tests
             string two = NewDir();
             File.Copy(RinexTests.Obs, Path.Combine(two, "SITF1310.16O"));
             Assert.Equal(0, Run(out _, "qc2", RinexTests.Obs, Path.Combine(two, "SITF1310.16O"), "-n", "data/SITE1310.16N", "-g", "data/SITE1310.16G",
-                "-mask", "10", "-ratio", "0.9", "-o", two));
+                "-mask", "10", "-ratio", "0.9", "-slip", "5", "-o", two));
             s = File.ReadAllText(Path.Combine(two, "qc2.S"));
             Assert.Contains("SITE1310.16O", s);
             Assert.Contains("SITF1310.16O", s);

@@ -1,0 +1,65 @@
+using System.IO;
+using GPSData;
+using Xunit;
+
+namespace BRANOVO.Tests
+{
+    public class RealtimeTests
+    {
+        static string[] Blocks(string sFile)
+        {
+            return File.ReadAllText(sFile).Split(new string('*', 86));
+        }
+
+        [Fact]
+        public void RealtimeChecksEpochByEpochAndAgreesWithOfflineCheck()
+        {
+            string dir = StartTests.NewDir();
+            Assert.Equal(0, StartTests.Run(out string output, "realtime", RinexTests.Obs, "-o", dir));
+            Assert.Equal(60, output.Split(" status ").Length - 1);
+            Assert.Contains("2016-05-10 00:29:30 status 1 1 1", output);
+            string[] rt = Blocks(Path.Combine(dir, "realtime.S"));
+            Assert.Equal(4, rt.Length);
+
+            string offline = StartTests.NewDir();
+            StartTests.Run(out _, "qc", RinexTests.Obs, "-sys", "G", "-mask", "10", "-o", offline);
+            string gps = Blocks(Path.Combine(offline, "qc.S"))[0];
+            // Epochs, satellites, completeness and slips as the offline check of the same file.
+            foreach (string row in new[] { "0.49  30    455    389  85", "G05 60 0 41.89", "G15 54 0 38.00", "G20 60 60 0.00", "G24 35 0 11.47" })
+            {
+                Assert.Contains(row, gps);
+                Assert.Contains(row, rt[0]);
+            }
+            Assert.Matches(@"G05 60 0 41\.89 0\.\d+ 0 1", rt[0]);
+            Assert.Matches(@"G12 60 0 30\.07 0\.\d+ 0 1", rt[0]);
+            Assert.Contains("R02 60 0", rt[1]);
+            // Station from the real-time single point positions, within a few metres.
+            Assert.Matches(@"STATION COORD -226774\d\.\d 500915\d\.\d 322129\d\.\d", rt[0]);
+        }
+
+        [Fact]
+        public void SecondRealtimeCheckStartsClean()
+        {
+            string first = StartTests.NewDir(), second = StartTests.NewDir();
+            StartTests.Run(out _, "realtime", RinexTests.Obs, "-o", first);
+            StartTests.Run(out _, "realtime", RinexTests.Obs, "-o", second);
+            Assert.Equal(File.ReadAllText(Path.Combine(first, "realtime.S")), File.ReadAllText(Path.Combine(second, "realtime.S")));
+        }
+
+        [Fact]
+        public void FrequencyCountFollowsTheBandsOfTheEpoch()
+        {
+            Real_TimeQC qc = new Real_TimeQC(0, 0, 0);
+            EpochObserv epoch = new EpochObserv();
+            epoch.Gps.GpsObsevN = new[] { new GpsObsev { Prn = 1, C1 = 2e7 }, new GpsObsev { Prn = 2, L2 = 1e8, L5 = 1e8 } };
+            epoch.Gps.obsnum = 2;
+            epoch.Cmp.CmpObsevN = new[] { new CmpObsev { Prn = 6, C1 = 2e7, P2 = 2e7 } };
+            epoch.Cmp.obsnum = 1;
+            qc.DetectFrequencyNum(epoch, out int gps, out int cmp, out int glo);
+            Assert.Equal((3, 2, 0), (gps, cmp, glo));
+            epoch.Gps.obsnum = 1;
+            qc.DetectFrequencyNum(epoch, out gps, out _, out _);
+            Assert.Equal(1, gps);
+        }
+    }
+}
