@@ -283,9 +283,8 @@ namespace BRANOVO
                     L1 /= 0.19029367279836487;
                     gpsObs.L1 = L1;
                     gpsObs.D1 = doppler * 0.0001;
-                    // cnr/4 is integer division, done before the conversion. So 47 gives 11, not
-                    // 11.75.
-                    gpsObs.S1 = Convert.ToDouble(cnr / 4);
+                    // cnr is in steps of 0.25 dB-Hz, so 47 gives 11.75.
+                    gpsObs.S1 = cnr / 4.0;
                     GpsObsevList.Add(gpsObs);
                 }
                 else
@@ -307,7 +306,7 @@ namespace BRANOVO
                     L1 /= 0.19203948631027648;
                     cmpObs.L1 = L1;
                     cmpObs.D1 = doppler * 0.0001;
-                    cmpObs.S1 = Convert.ToDouble(cnr / 4);
+                    cmpObs.S1 = cnr / 4.0;
                     CmpObsevList.Add(cmpObs);
                 }
             }
@@ -410,7 +409,7 @@ namespace BRANOVO
                 pos += 24;
                 int tgd = Convert.ToInt32(BitData.Substring(pos, 8).PadLeft(32, BitData[pos]), 2);
                 pos += 8;
-                int health = Convert.ToInt32(BitData.Substring(pos, 6).PadLeft(32, BitData[pos]), 2);
+                int health = Convert.ToInt32(BitData.Substring(pos, 6).PadLeft(32, '0'), 2);
                 pos += 6;
 
                 // GPS and BeiDou are split at PRN 160 here as well. BeiDou PRNs are stored minus

@@ -58,7 +58,7 @@ namespace BRANOVO
                 return 2;
             }
             List<string> inputs = files.GetRange(decode ? 1 : 0, files.Count - (decode ? 1 : 0));
-            inputs.AddRange(Array.ConvertAll(new[] { "-n", "-g", "-c" }, name => opt.ContainsKey(name) ? opt[name] : files[0]));
+            inputs.AddRange(Array.ConvertAll(new[] { "-n", "-g", "-c" }, name => opt.ContainsKey(name) ? opt[name] : inputs[0]));
             foreach (string file in inputs)
             {
                 if (!File.Exists(file))
