@@ -627,11 +627,11 @@ namespace BRANOVO
             iweek = GetBitUInt32(data[1][2], 18, 13) + 1356u;
             uint toc1 = GetBitUInt32(data[1][2], 9, 9);
             uint toc2 = GetBitUInt32(data[1][3], 23, 8);
-            toc = GetBitInt32((toc1 << 8) + toc2, 1, 17) * 8;
+            toc = GetBitUInt32((toc1 << 8) + toc2, 1, 17) * 8;
             tgd = GetBitInt32(data[1][3], 13, 10) * 0.1 / 1E9;
             uint tgd21 = GetBitUInt32(data[1][3], 9, 4);
             uint tgd22 = GetBitUInt32(data[1][4], 25, 6);
-            tgd2 = GetBitUInt32((tgd21 << 6) + tgd22, 0, 10) * 0.1 / 1E9;
+            tgd2 = GetBitUInt32((tgd21 << 6) + tgd22, 1, 10) * 0.1 / 1E9;
 
             af2 = GetBitInt32(data[1][7], 16, 11) * NUM_2N66;
             uint af01 = GetBitUInt32(data[1][7], 9, 7);
@@ -668,7 +668,7 @@ namespace BRANOVO
 
             uint toe2 = GetBitUInt32(data[3][1], 9, 10);
             uint toe3 = GetBitUInt32(data[3][2], 26, 5);
-            toe = GetBitInt32((toe1 << 15) + (toe2 << 5) + toe3, 0, 17) * 8;
+            toe = GetBitUInt32((toe1 << 15) + (toe2 << 5) + toe3, 1, 17) * 8;
             uint i01 = GetBitUInt32(data[3][2], 9, 17);
             uint i02 = GetBitUInt32(data[3][3], 16, 15);
             i0 = GetBitInt32((i01 << 15) + i02, 1, 32) * NUM_2N31 * PI;
@@ -736,7 +736,7 @@ namespace BRANOVO
             iweek = GetBitUInt32(data[1][2], 14, 13) + 1356u;
             uint toc1 = GetBitUInt32(data[1][2], 9, 5);
             uint toc2 = GetBitUInt32(data[1][3], 19, 12);
-            toc = GetBitInt32((toc1 << 12) + toc2, 1, 17) * 8;
+            toc = GetBitUInt32((toc1 << 12) + toc2, 1, 17) * 8;
             tgd = GetBitInt32(data[1][3], 9, 10) * 0.1 / 1E9;
             tgd2 = GetBitUInt32(data[1][4], 21, 10) * 0.1 / 1E9;
 
@@ -777,7 +777,7 @@ namespace BRANOVO
             cis = GetBitInt32(data[7][2], 11, 18) * NUM_2N31;
             uint toe1 = GetBitUInt32(data[7][2], 9, 2);
             uint toe2 = GetBitUInt32(data[7][3], 16, 15);
-            toe = GetBitInt32((toe1 << 15) + toe2, 1, 17) * 8;
+            toe = GetBitUInt32((toe1 << 15) + toe2, 1, 17) * 8;
             uint i01 = GetBitUInt32(data[7][3], 9, 7);
             uint i02 = GetBitUInt32(data[7][4], 17, 14);
             uint i03 = GetBitUInt32(data[8][1], 9, 6);

@@ -159,5 +159,189 @@ namespace BRANOVO.Tests
             File.WriteAllBytes(path, file.ToArray());
             return path;
         }
+
+        /// <summary>
+        /// u-blox frame: 0xB5 0x62, class, id, little-endian length, payload, Fletcher checksum.
+        /// </summary>
+        public static byte[] Ubx(int cls, int id, byte[] payload)
+        {
+            byte[] frame = new byte[payload.Length + 8];
+            frame[0] = 0xB5;
+            frame[1] = 0x62;
+            frame[2] = (byte)cls;
+            frame[3] = (byte)id;
+            BitConverter.GetBytes((ushort)payload.Length).CopyTo(frame, 4);
+            payload.CopyTo(frame, 6);
+            byte a = 0, b = 0;
+            for (int i = 2; i < frame.Length - 2; i++)
+            {
+                a += frame[i];
+                b += a;
+            }
+            frame[frame.Length - 2] = a;
+            frame[frame.Length - 1] = b;
+            return frame;
+        }
+
+        /// <summary>
+        /// UBX-RXM-RAWX: one epoch of band-1 measurements (gnssId 0 GPS, 3 BeiDou, 6 GLONASS).
+        /// </summary>
+        public static byte[] UbxRawx(EpochObserv epoch, Func<int, int> gloChannel)
+        {
+            List<(int, GpsObsev, int)> sats = new List<(int, GpsObsev, int)>();
+            Array.ForEach(epoch.Gps.GpsObsevN, o => sats.Add((0, o, 0)));
+            Array.ForEach(epoch.Cmp.CmpObsevN, o => sats.Add((3, o, 0)));
+            Array.ForEach(epoch.Glo.GlonassObsevN, o => sats.Add((6, o, gloChannel(o.Prn) + 7)));
+            byte[] p = new byte[16 + 32 * sats.Count];
+            BitConverter.GetBytes(epoch.EpochTime.Second).CopyTo(p, 0);
+            BitConverter.GetBytes((ushort)epoch.EpochTime.Week).CopyTo(p, 8);
+            p[10] = 17;
+            p[11] = (byte)sats.Count;
+            for (int j = 0; j < sats.Count; j++)
+            {
+                (int gnss, GpsObsev o, int freq) = sats[j];
+                BitConverter.GetBytes(o.C1).CopyTo(p, 16 + 32 * j);
+                BitConverter.GetBytes(o.L1).CopyTo(p, 24 + 32 * j);
+                BitConverter.GetBytes((float)o.D1).CopyTo(p, 32 + 32 * j);
+                p[36 + 32 * j] = (byte)gnss;
+                p[37 + 32 * j] = (byte)o.Prn;
+                p[39 + 32 * j] = (byte)freq;
+                p[40 + 32 * j] = 100;
+                p[42 + 32 * j] = (byte)o.S1;
+            }
+            return Ubx(2, 0x15, p);
+        }
+
+        /// <summary>
+        /// Sets len bits of a 30-bit navigation word, its least significant bit at lsb.
+        /// </summary>
+        public static void Put(uint[] words, int word, int lsb, int len, long value)
+        {
+            uint mask = (uint)((1L << len) - 1);
+            words[word] = (words[word] & ~(mask << lsb)) | (((uint)value & mask) << lsb);
+        }
+
+        /// <summary>
+        /// Sets a field of a GPS LNAV subframe by its ICD bit number (1 to 300, parity bits
+        /// counted); fields may cross words.
+        /// </summary>
+        public static void PutLnav(uint[] words, int bit, int len, long value)
+        {
+            for (int i = 0; i < len; i++)
+            {
+                int n = bit + i - 1;
+                Put(words, n / 30, 29 - n % 30, 1, (value >> (len - 1 - i)) & 1);
+            }
+        }
+
+        /// <summary>
+        /// UBX-RXM-SFRBX: the ten words of one subframe.
+        /// </summary>
+        public static byte[] UbxSfrbx(int gnss, int sv, uint[] words)
+        {
+            byte[] p = new byte[8 + 4 * words.Length];
+            p[0] = (byte)gnss;
+            p[1] = (byte)sv;
+            p[4] = (byte)words.Length;
+            for (int i = 0; i < words.Length; i++)
+            {
+                BitConverter.GetBytes(words[i]).CopyTo(p, 8 + 4 * i);
+            }
+            return Ubx(2, 0x13, p);
+        }
+
+        /// <summary>
+        /// GPS LNAV subframes 1 to 5 of one record, fields at their ICD bit numbers.
+        /// </summary>
+        public static List<uint[]> Lnav(NavData e)
+        {
+            List<uint[]> frames = new List<uint[]>();
+            for (int id = 1; id <= 5; id++)
+            {
+                uint[] w = new uint[10];
+                PutLnav(w, 50, 3, id);
+                frames.Add(w);
+            }
+            const double sc = Math.PI;
+            uint[] f1 = frames[0], f2 = frames[1], f3 = frames[2];
+            PutLnav(f1, 61, 10, (long)e.ulRefWeek % 1024);
+            PutLnav(f1, 77, 6, e.iSatHealth);
+            PutLnav(f1, 83, 2, (long)e.dIODC >> 8);
+            PutLnav(f1, 197, 8, Scaled(e.dTGD, Math.Pow(2, -31)));
+            PutLnav(f1, 211, 8, (long)e.dIODC & 0xFF);
+            PutLnav(f1, 219, 16, Scaled(e.lToc, 16));
+            PutLnav(f1, 241, 8, Scaled(e.dAf2, Math.Pow(2, -55)));
+            PutLnav(f1, 249, 16, Scaled(e.dAf1, Math.Pow(2, -43)));
+            PutLnav(f1, 271, 22, Scaled(e.dAf0, Math.Pow(2, -31)));
+            PutLnav(f2, 61, 8, e.iIODE);
+            PutLnav(f2, 69, 16, Scaled(e.dCrs, Math.Pow(2, -5)));
+            PutLnav(f2, 91, 16, Scaled(e.dDlta_N / sc, Math.Pow(2, -43)));
+            PutLnav(f2, 107, 8, Scaled(e.dM0 / sc, Math.Pow(2, -31)) >> 24);
+            PutLnav(f2, 121, 24, Scaled(e.dM0 / sc, Math.Pow(2, -31)));
+            PutLnav(f2, 151, 16, Scaled(e.dCuc, Math.Pow(2, -29)));
+            PutLnav(f2, 167, 8, Scaled(e.dE, Math.Pow(2, -33)) >> 24);
+            PutLnav(f2, 181, 24, Scaled(e.dE, Math.Pow(2, -33)));
+            PutLnav(f2, 211, 16, Scaled(e.dCus, Math.Pow(2, -29)));
+            PutLnav(f2, 227, 8, Scaled(e.dSqr_A, Math.Pow(2, -19)) >> 24);
+            PutLnav(f2, 241, 24, Scaled(e.dSqr_A, Math.Pow(2, -19)));
+            PutLnav(f2, 271, 16, Scaled(e.lToe, 16));
+            PutLnav(f3, 61, 16, Scaled(e.dCic, Math.Pow(2, -29)));
+            PutLnav(f3, 77, 8, Scaled(e.dOmega / sc, Math.Pow(2, -31)) >> 24);
+            PutLnav(f3, 91, 24, Scaled(e.dOmega / sc, Math.Pow(2, -31)));
+            PutLnav(f3, 121, 16, Scaled(e.dCis, Math.Pow(2, -29)));
+            PutLnav(f3, 137, 8, Scaled(e.dI / sc, Math.Pow(2, -31)) >> 24);
+            PutLnav(f3, 151, 24, Scaled(e.dI / sc, Math.Pow(2, -31)));
+            PutLnav(f3, 181, 16, Scaled(e.dCrc, Math.Pow(2, -5)));
+            PutLnav(f3, 197, 8, Scaled(e.dW / sc, Math.Pow(2, -31)) >> 24);
+            PutLnav(f3, 211, 24, Scaled(e.dW / sc, Math.Pow(2, -31)));
+            PutLnav(f3, 241, 24, Scaled(e.dOmegaDot / sc, Math.Pow(2, -43)));
+            PutLnav(f3, 271, 8, e.iIODE);
+            PutLnav(f3, 279, 14, Scaled(e.dIdot / sc, Math.Pow(2, -43)));
+            return frames;
+        }
+
+        /// <summary>
+        /// BeiDou D1 subframes 1 to 5 (FraID in word 1) with week, toc, TGD2 and toe set.
+        /// </summary>
+        public static List<uint[]> BdsD1(int week, double toc, double tgd2, double toe)
+        {
+            List<uint[]> frames = new List<uint[]>();
+            for (int id = 1; id <= 5; id++)
+            {
+                uint[] w = new uint[10];
+                Put(w, 0, 12, 3, id);
+                frames.Add(w);
+            }
+            long toc8 = (long)(toc / 8), toe8 = (long)(toe / 8), tgd = (long)Math.Round(tgd2 * 1e10);
+            Put(frames[0], 2, 17, 13, week);
+            Put(frames[0], 2, 8, 9, toc8 >> 8);
+            Put(frames[0], 3, 22, 8, toc8);
+            Put(frames[0], 3, 8, 4, tgd >> 6);
+            Put(frames[0], 4, 24, 6, tgd);
+            Put(frames[1], 9, 8, 2, toe8 >> 15);
+            Put(frames[2], 1, 8, 10, toe8 >> 5);
+            Put(frames[2], 2, 25, 5, toe8);
+            return frames;
+        }
+
+        public static string UbxFile(string dir)
+        {
+            List<byte> file = new List<byte>();
+            foreach (NavData nav in ReadNav("data/SITE1310.16N"))
+            {
+                Lnav(nav).ForEach(f => file.AddRange(UbxSfrbx(0, (int)nav.ulPRN, f)));
+            }
+            BdsD1(540, 561600, 12.3e-9, 561600).ForEach(f => file.AddRange(UbxSfrbx(3, 6, f)));
+            List<GLONav> glo = new List<GLONav>();
+            double leap = 0;
+            FileOperation.Load_GFile("data/SITE1310.16G", ref glo, ref leap);
+            foreach (EpochObserv epoch in RinexTests.Read(RinexTests.Obs, out _))
+            {
+                file.AddRange(UbxRawx(epoch, prn => glo.Find(g => g.prn == prn).channel));
+            }
+            string path = Path.Combine(dir, "raw.ubx");
+            File.WriteAllBytes(path, file.ToArray());
+            return path;
+        }
     }
 }
