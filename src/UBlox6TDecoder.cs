@@ -201,8 +201,13 @@ namespace BRANOVO
                     payload = BitConverter.ToUInt16(Buffer, i + 4);
 
                     // The frame is handled only when all of it, 6 header bytes, the payload and 2
-                    // checksum bytes, is already in the buffer; otherwise it is passed over.
-                    if (classID == 2 && qq == 16 && Buffer.Length - i > payload + 8)
+                    // checksum bytes, is already in the buffer; otherwise the scan stops here, so
+                    // the frame stays buffered for the next call.
+                    if (Buffer.Length - i < payload + 8)
+                    {
+                        break;
+                    }
+                    if (classID == 2 && qq == 16 && Buffer.Length - i >= payload + 8)
                     {
                         // RXM-RAW
                         if (ubloxchecksum(Buffer, i, payload))
@@ -217,6 +222,11 @@ namespace BRANOVO
                             // satellites.
                             int satCount = Math.Min((int)Buffer[i + 6], (payload - 8) / 24);
                             i += 8;
+                            // Each message is one epoch of GPS carrier phase (cycles), range (m)
+                            // and Doppler (Hz), handed on to the epoch list.
+                            currentEpoch = new EpochObserv();
+                            currentEpoch.EpochTime = new GPStime((int)week, st);
+                            List<GpsObsev> sats = new List<GpsObsev>();
 
                             for (int n = 0; n < satCount; n++)
                             {
@@ -225,10 +235,16 @@ namespace BRANOVO
                                 double x = BitConverter.ToDouble(Buffer, svIndex + 8);
                                 double y = BitConverter.ToSingle(Buffer, svIndex + 16);
                                 int sv = Buffer[svIndex + 20];
+                                sats.Add(new GpsObsev { Prn = (short)sv, L1 = t, C1 = x, D1 = y });
                             }
+                            currentEpoch.Gps.GpsObsevN = sats.ToArray();
+                            currentEpoch.Gps.obsnum = sats.Count;
+                            currentEpoch.Gps.Gpstime = currentEpoch.EpochTime;
+                            epochList.Add(currentEpoch);
+                            _bIs_1004Finished = true;
                         }
                     }
-                    else if (classID == 2 && qq == 49 && Buffer.Length - i > payload + 8)
+                    else if (classID == 2 && qq == 49 && Buffer.Length - i >= payload + 8)
                     {
                         // RXM-EPH
                         if (ubloxchecksum(Buffer, i, payload) && payload != 8)
@@ -236,7 +252,8 @@ namespace BRANOVO
                             i += 6;
                             byte[] ieps = new byte[payload];
                             Array.Copy(Buffer, i, ieps, 0, payload);
-                            DecodeUbxEph.decode(ieps);
+                            gpsNavList.Add(DecodeUbxEph.decode(ieps));
+                            _bIs_1019Finished = true;
                         }
                     }
                 }

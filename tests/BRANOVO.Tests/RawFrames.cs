@@ -343,5 +343,48 @@ namespace BRANOVO.Tests
             File.WriteAllBytes(path, file.ToArray());
             return path;
         }
+
+        /// <summary>
+        /// u-blox 6 file: UBX-RXM-EPH (words 3 to 10 of subframes 1 to 3, parity removed) for each
+        /// GPS record, then UBX-RXM-RAW for each epoch (phase, range, Doppler, sv).
+        /// </summary>
+        public static string Ubx6File(string dir)
+        {
+            List<byte> file = new List<byte>();
+            foreach (NavData nav in ReadNav("data/SITE1310.16N"))
+            {
+                List<uint[]> frames = Lnav(nav);
+                byte[] p = new byte[104];
+                BitConverter.GetBytes((uint)nav.ulPRN).CopyTo(p, 0);
+                for (int f = 0; f < 3; f++)
+                {
+                    for (int w = 2; w < 10; w++)
+                    {
+                        BitConverter.GetBytes(frames[f][w] >> 6).CopyTo(p, 8 + 32 * f + 4 * (w - 2));
+                    }
+                }
+                file.AddRange(Ubx(2, 0x31, p));
+            }
+            foreach (EpochObserv epoch in RinexTests.Read(RinexTests.Obs, out _))
+            {
+                byte[] p = new byte[8 + 24 * epoch.Gps.obsnum];
+                BitConverter.GetBytes((int)Math.Round(epoch.EpochTime.Second * 1000)).CopyTo(p, 0);
+                BitConverter.GetBytes((short)epoch.EpochTime.Week).CopyTo(p, 4);
+                p[6] = (byte)epoch.Gps.obsnum;
+                for (int j = 0; j < epoch.Gps.obsnum; j++)
+                {
+                    GpsObsev o = epoch.Gps.GpsObsevN[j];
+                    BitConverter.GetBytes(o.L1).CopyTo(p, 8 + 24 * j);
+                    BitConverter.GetBytes(o.C1).CopyTo(p, 16 + 24 * j);
+                    BitConverter.GetBytes((float)o.D1).CopyTo(p, 24 + 24 * j);
+                    p[28 + 24 * j] = (byte)o.Prn;
+                    p[30 + 24 * j] = (byte)o.S1;
+                }
+                file.AddRange(Ubx(2, 0x10, p));
+            }
+            string path = Path.Combine(dir, "raw6.ubx");
+            File.WriteAllBytes(path, file.ToArray());
+            return path;
+        }
     }
 }
