@@ -600,7 +600,7 @@ public class SkyTraDecoder
 	{
 		Boolean OK = true;
 		Byte[] str = new Byte[30];
-		String str2 = "00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00";
+		String str2 = BitConverter.ToString(new Byte[30]);
 		for (Int32 i = 0; i < Data.Count; ++i)
 		{
 			str = Data[i];
@@ -620,7 +620,7 @@ public class SkyTraDecoder
 	{
 		Boolean OK = true;
 		Byte[] str = new Byte[30];
-		String str2 = "00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00-00";
+		String str2 = BitConverter.ToString(new Byte[30]);
 		for (Int32 i = 0; i < 5; i++)
 		{
 			Array.Copy(Data, i * 30, str, 0, 30);
@@ -770,6 +770,7 @@ public class SkyTraDecoder
 			//子帧1
 			PositionPoint = 18;
 			GetBitUInt64(dat, PositionPoint, 20);
+			PositionPoint += 20;
 			health = (Int32) GetBitUInt64(dat, PositionPoint, 1);//卫星健康状况
 			PositionPoint += 1;
 			PositionPoint += 5;

@@ -386,5 +386,95 @@ namespace BRANOVO.Tests
             File.WriteAllBytes(path, file.ToArray());
             return path;
         }
+
+        /// <summary>
+        /// SkyTraq binary frame: 0xA0 0xA1, big-endian length, message id and body, XOR
+        /// checksum, 0x0D 0x0A.
+        /// </summary>
+        public static byte[] SkyTraq(byte id, byte[] body)
+        {
+            List<byte> frame = new List<byte> { 0xA0, 0xA1, (byte)((body.Length + 1) >> 8), (byte)(body.Length + 1), id };
+            frame.AddRange(body);
+            byte cs = id;
+            Array.ForEach(body, b => cs ^= b);
+            frame.AddRange(new byte[] { cs, 0x0D, 0x0A });
+            return frame.ToArray();
+        }
+
+        static byte[] BigEndian(byte[] bytes)
+        {
+            Array.Reverse(bytes);
+            return bytes;
+        }
+
+        /// <summary>
+        /// Subframes as SkyTraq sends them: 24 data bits a word, parity removed, 30 bytes.
+        /// </summary>
+        public static byte[] Compact(uint[] words30)
+        {
+            byte[] bytes = new byte[30];
+            for (int w = 0; w < 10; w++)
+            {
+                uint d = words30[w] >> 6;
+                bytes[3 * w] = (byte)(d >> 16);
+                bytes[3 * w + 1] = (byte)(d >> 8);
+                bytes[3 * w + 2] = (byte)d;
+            }
+            return bytes;
+        }
+
+        public static string SkyTraqFile(string dir)
+        {
+            List<byte> file = new List<byte>();
+            foreach (NavData nav in ReadNav("data/SITE1310.16N"))
+            {
+                List<uint[]> frames = Lnav(nav);
+                for (int f = 0; f < 5; f++)
+                {
+                    List<byte> body = new List<byte> { (byte)nav.ulPRN, (byte)(f + 1) };
+                    body.AddRange(Compact(frames[f]));
+                    file.AddRange(SkyTraq(0xE0, body.ToArray()));
+                }
+            }
+            // BeiDou D1 C06: subframe 1 with SatH1 = 1, week 540 and toc 172800 s; FraID in each.
+            for (int f = 1; f <= 5; f++)
+            {
+                Bits bits = new Bits().Add(0x712, 11).Add(0, 4).Add(f, 3).Add(0, 20);
+                if (f == 1)
+                {
+                    bits.Add(1, 1).Add(0, 9).Add(540, 13).Add(172800 / 8, 17);
+                }
+                byte[] sub = new byte[30];
+                bits.ToBytes().CopyTo(sub, 0);
+                List<byte> body = new List<byte> { 206, (byte)f };
+                body.AddRange(sub);
+                file.AddRange(SkyTraq(0xE2, body.ToArray()));
+            }
+            int iod = 0;
+            foreach (EpochObserv epoch in RinexTests.Read(RinexTests.Obs, out _))
+            {
+                iod = (iod + 1) % 256;
+                List<byte> time = new List<byte> { (byte)iod, (byte)(epoch.EpochTime.Week >> 8), (byte)epoch.EpochTime.Week };
+                time.AddRange(BigEndian(BitConverter.GetBytes((uint)Math.Round(epoch.EpochTime.Second * 1000))));
+                file.AddRange(SkyTraq(0xDC, time.ToArray()));
+                List<(int, GpsObsev)> sats = new List<(int, GpsObsev)>();
+                Array.ForEach(epoch.Gps.GpsObsevN, o => sats.Add((o.Prn, o)));
+                Array.ForEach(epoch.Cmp.CmpObsevN, o => sats.Add((o.Prn + 200, o)));
+                List<byte> obs = new List<byte> { (byte)iod, (byte)sats.Count };
+                foreach ((int prn, GpsObsev o) in sats)
+                {
+                    obs.Add((byte)prn);
+                    obs.Add((byte)Math.Round(o.S1 / 2 + 32));
+                    obs.AddRange(BigEndian(BitConverter.GetBytes(o.C1)));
+                    obs.AddRange(BigEndian(BitConverter.GetBytes(o.L1)));
+                    obs.AddRange(BigEndian(BitConverter.GetBytes((float)o.D1)));
+                    obs.Add(7);
+                }
+                file.AddRange(SkyTraq(0xDD, obs.ToArray()));
+            }
+            string path = Path.Combine(dir, "raw.stq");
+            File.WriteAllBytes(path, file.ToArray());
+            return path;
+        }
     }
 }
