@@ -139,6 +139,9 @@ namespace BRANOVO
                 buffer_raw[count_raw++] = ReadByts[start + i]; //数据
             }
 
+            // The segment is parsed before the buffer is trimmed, so complete frames in it are
+            // not dropped.
+            ParseFrames();
             if (count_raw > 4800)
             {
                 for (len = 0; len < 1000; len++)
@@ -148,7 +151,6 @@ namespace BRANOVO
                 count_raw = 1000;
                 head = 0;
             }
-            ParseFrames();
         }
 
         /// <summary>

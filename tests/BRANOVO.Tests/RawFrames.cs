@@ -476,5 +476,62 @@ namespace BRANOVO.Tests
             File.WriteAllBytes(path, file.ToArray());
             return path;
         }
+
+        /// <summary>
+        /// Hemisphere frame: "$BIN", message id, payload length, payload, 16-bit byte sum, CR LF.
+        /// </summary>
+        public static byte[] Bin(int id, byte[] payload)
+        {
+            List<byte> frame = new List<byte>(System.Text.Encoding.ASCII.GetBytes("$BIN"));
+            frame.AddRange(BitConverter.GetBytes((ushort)id));
+            frame.AddRange(BitConverter.GetBytes((ushort)payload.Length));
+            frame.AddRange(payload);
+            int sum = 0;
+            Array.ForEach(payload, b => sum += b);
+            frame.AddRange(BitConverter.GetBytes((ushort)sum));
+            frame.AddRange(new byte[] { 13, 10 });
+            return frame.ToArray();
+        }
+
+        /// <summary>
+        /// $BIN95 ephemerides (subframes 1 to 3 as 30-bit words) and $BIN96 epochs of 12
+        /// channels (PRN, C/N0, range in m, phase in m).
+        /// </summary>
+        public static string HemisphereFile(string dir)
+        {
+            List<byte> file = new List<byte>();
+            foreach (NavData nav in ReadNav("data/SITE1310.16N"))
+            {
+                List<uint[]> frames = Lnav(nav);
+                byte[] p = new byte[128];
+                BitConverter.GetBytes((ushort)nav.ulPRN).CopyTo(p, 0);
+                for (int f = 0; f < 3; f++)
+                {
+                    for (int w = 0; w < 10; w++)
+                    {
+                        BitConverter.GetBytes(frames[f][w]).CopyTo(p, 8 + 40 * f + 4 * w);
+                    }
+                }
+                file.AddRange(Bin(95, p));
+            }
+            foreach (EpochObserv epoch in RinexTests.Read(RinexTests.Obs, out _))
+            {
+                byte[] p = new byte[12 + 12 * 24];
+                BitConverter.GetBytes((ushort)epoch.EpochTime.Week).CopyTo(p, 2);
+                BitConverter.GetBytes(epoch.EpochTime.Second).CopyTo(p, 4);
+                for (int j = 0; j < epoch.Gps.obsnum; j++)
+                {
+                    GpsObsev o = epoch.Gps.GpsObsevN[j];
+                    p[12 + 24 * j] = (byte)o.Prn;
+                    p[13 + 24 * j] = 200;
+                    BitConverter.GetBytes(o.C1).CopyTo(p, 20 + 24 * j);
+                    BitConverter.GetBytes(o.L1 * 0.190293672798365).CopyTo(p, 28 + 24 * j);
+                }
+                file.AddRange(Bin(96, p));
+            }
+            string path = Path.Combine(dir, "raw.bin");
+            File.WriteAllBytes(path, file.ToArray());
+            return path;
+        }
     }
 }
