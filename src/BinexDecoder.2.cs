@@ -28,9 +28,6 @@ namespace BRANOVO
 						// bytes and the body of length bytes.
 						position = position + length + length_z + 1u;
 						_parsedlength = position;
-						// Step back one because position++ at the bottom of the loop adds it
-						// again.
-						position--;
 						// Shift the bytes after the decoded record to the front of the buffer. If
 						// nothing follows the record, the loop does not run and the buffer becomes
 						// empty.
@@ -42,6 +39,10 @@ namespace BRANOVO
 						// end is reset to the buffer start.
 						_buflength -= _parsedlength;
 						_parsedlength = 0;
+						// The scan goes on at the start of the shifted buffer, where the next
+						// record now begins.
+						position = 0;
+						continue;
 					}
 				}
 				position++;

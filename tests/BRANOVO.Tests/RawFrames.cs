@@ -533,5 +533,174 @@ namespace BRANOVO.Tests
             File.WriteAllBytes(path, file.ToArray());
             return path;
         }
+
+        /// <summary>
+        /// BINEX big-endian record: 0xE2, record id, length (1 or 2 bytes), message, then an XOR
+        /// byte (up to 127 bytes) or a CRC-16 (0x1021) over record id, length and message.
+        /// </summary>
+        public static byte[] Binex(byte record, byte[] message)
+        {
+            List<byte> body = new List<byte> { record };
+            if (message.Length < 128)
+            {
+                body.Add((byte)message.Length);
+            }
+            else
+            {
+                body.Add((byte)(0x80 | (message.Length >> 7)));
+                body.Add((byte)(message.Length & 0x7F));
+            }
+            body.AddRange(message);
+            List<byte> frame = new List<byte> { 0xE2 };
+            frame.AddRange(body);
+            if (body.Count <= 128)
+            {
+                byte x = 0;
+                body.ForEach(b => x ^= b);
+                frame.Add(x);
+            }
+            else
+            {
+                uint crc = 0;
+                foreach (byte b in body)
+                {
+                    crc ^= (uint)b << 8;
+                    for (int k = 0; k < 8; k++)
+                    {
+                        crc = (crc & 0x8000) != 0 ? (ushort)(crc << 1) ^ 0x1021u : (ushort)(crc << 1);
+                    }
+                }
+                frame.Add((byte)(crc >> 8));
+                frame.Add((byte)crc);
+            }
+            return frame.ToArray();
+        }
+
+        static void Be(List<byte> m, long value, int n)
+        {
+            for (int i = n - 1; i >= 0; i--)
+            {
+                m.Add((byte)(value >> (8 * i)));
+            }
+        }
+
+        static void BeReal(List<byte> m, double value, int n)
+        {
+            if (n == 8)
+            {
+                Be(m, BitConverter.DoubleToInt64Bits(value), 8);
+            }
+            else
+            {
+                m.AddRange(BigEndian(BitConverter.GetBytes((float)value)));
+            }
+        }
+
+        /// <summary>
+        /// BINEX 0x01-01 GPS ephemeris.
+        /// </summary>
+        public static byte[] BinexGpsEphemeris(NavData e)
+        {
+            List<byte> m = new List<byte> { 0x01, (byte)(e.ulPRN - 1) };
+            Be(m, (long)e.ulRefWeek, 2);
+            Be(m, (long)e.lToc, 4);
+            Be(m, (long)e.lToc, 4);
+            BeReal(m, e.dTGD, 4);
+            Be(m, (long)e.dIODC, 4);
+            BeReal(m, e.dAf2, 4);
+            BeReal(m, e.dAf1, 4);
+            BeReal(m, e.dAf0, 4);
+            Be(m, e.iIODE, 4);
+            BeReal(m, e.dDlta_N / Math.PI, 4);
+            BeReal(m, e.dM0, 8);
+            BeReal(m, e.dE, 8);
+            BeReal(m, e.dSqr_A, 8);
+            foreach (double v in new[] { e.dCic, e.dCrc, e.dCis, e.dCrs, e.dCuc, e.dCus })
+            {
+                BeReal(m, v, 4);
+            }
+            BeReal(m, e.dOmega, 8);
+            BeReal(m, e.dW, 8);
+            BeReal(m, e.dI, 8);
+            BeReal(m, e.dOmegaDot / Math.PI, 4);
+            BeReal(m, e.dIdot / Math.PI, 4);
+            BeReal(m, 2.0, 4);
+            Be(m, e.iSatHealth, 2);
+            Be(m, 0, 2);
+            return Binex(0x01, m.ToArray());
+        }
+
+        /// <summary>
+        /// BINEX 0x7F-05 observations: each satellite's band-1 and band-2 code, phase (cycles, moved
+        /// by whole cycles to lie within 800 m of the code, as a receiver aligns it), Doppler and
+        /// C/N0. Returns the aligned band-1 phase of every satellite by system letter and PRN.
+        /// </summary>
+        public static byte[] Binex7F05(EpochObserv epoch, Func<int, int> gloChannel, Dictionary<string, double> alignedL1)
+        {
+            List<(int sys, GpsObsev o, double l1, double l2, int[] codes)> sats = new List<(int, GpsObsev, double, double, int[])>();
+            Array.ForEach(epoch.Gps.GpsObsevN, o => sats.Add((0, o, 0.190293672798365, 0.244210213424568, new[] { 1, 12 })));
+            Array.ForEach(epoch.Glo.GlonassObsevN, o => sats.Add((1, o, 299792458.0 / ((1602.0 + gloChannel(o.Prn) * 0.5625) * 1e6),
+                299792458.0 / ((1246.0 + gloChannel(o.Prn) * 0.4375) * 1e6), new[] { 1, 11 })));
+            Array.ForEach(epoch.Cmp.CmpObsevN, o => sats.Add((4, o, 0.192039486310276, 0.248349369584307, new[] { 1, 5 })));
+            List<byte> m = new List<byte> { 0x05 };
+            double seconds = epoch.EpochTime.Week * 604800.0 + epoch.EpochTime.Second;
+            long minutes = (long)Math.Floor(seconds / 60);
+            Be(m, minutes, 4);
+            Be(m, (long)Math.Round((seconds - minutes * 60) * 1000), 2);
+            m.Add((byte)(sats.Count - 1));
+            foreach ((int sys, GpsObsev o, double l1, double l2, int[] codes) in sats)
+            {
+                double[] code = { o.C1, o.P2 }, phase = { o.L1, o.L2 }, lambda = { l1, l2 }, doppler = { o.D1, o.D2 }, snr = { o.S1, o.S2 };
+                int blocks = o.P2 != 0 ? 2 : 1;
+                m.Add((byte)o.Prn);
+                m.Add((byte)((blocks << 4) | sys));
+                for (int b = 0; b < blocks; b++)
+                {
+                    m.Add((byte)(0x80 | codes[b]));
+                    m.Add((byte)(sys == 1 && b == 0 ? 0xC4 : 0x44));
+                    if (sys == 1 && b == 0)
+                    {
+                        m.Add((byte)(0x02 | ((gloChannel(o.Prn) & 0xF) << 2)));
+                    }
+                    m.Add((byte)Math.Round(snr[b] / 0.4));
+                    long range = (long)Math.Round(code[b] * 1000);
+                    double rangeM = range / 1000.0;
+                    if (b == 0)
+                    {
+                        Be(m, range, 5);
+                    }
+                    else
+                    {
+                        long first = (long)Math.Round(code[0] * 1000);
+                        rangeM = (range - first) / 1000.0 + first / 1000.0;
+                        Be(m, (range - first) & 0xFFFFF, 3);
+                    }
+                    double cycles = phase[b] - Math.Round((phase[b] * lambda[b] - rangeM) / lambda[b]);
+                    if (b == 0)
+                    {
+                        alignedL1[(sys == 0 ? "G" : sys == 1 ? "R" : "C") + o.Prn] = cycles;
+                    }
+                    Be(m, (long)Math.Round((cycles * lambda[b] - rangeM) / 0.00002), 3);
+                    Be(m, (long)Math.Round(doppler[b] * 256), 3);
+                }
+            }
+            return Binex(0x7F, m.ToArray());
+        }
+
+        public static string BinexFile(string dir, Dictionary<string, double> alignedL1)
+        {
+            List<byte> file = new List<byte>();
+            ReadNav("data/SITE1310.16N").ForEach(nav => file.AddRange(BinexGpsEphemeris(nav)));
+            List<GLONav> glo = new List<GLONav>();
+            double leap = 0;
+            FileOperation.Load_GFile("data/SITE1310.16G", ref glo, ref leap);
+            foreach (EpochObserv epoch in RinexTests.Read(RinexTests.Obs, out _))
+            {
+                file.AddRange(Binex7F05(epoch, prn => glo.Find(g => g.prn == prn).channel, alignedL1));
+            }
+            string path = Path.Combine(dir, "raw.bnx");
+            File.WriteAllBytes(path, file.ToArray());
+            return path;
+        }
     }
 }
