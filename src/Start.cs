@@ -279,7 +279,7 @@ namespace BRANOVO
             {
                 case "binex":
                     BinexDecoder binex = new BinexDecoder();
-                    foreach (byte b in File.ReadAllBytes(rawFile))
+                    foreach (byte b in binex.ReadBytes(rawFile))
                     {
                         binex.ParseByte(b);
                     }

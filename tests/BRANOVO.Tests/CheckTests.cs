@@ -72,5 +72,20 @@ namespace BRANOVO.Tests
             // counts them as possible, so the data use ratio falls under 90 % and the check fails.
             Assert.True(sData.dataUseRatio < 90);
         }
+
+        [Fact]
+        public void AddedSlipIsCountedByTheCheck()
+        {
+            List<GPSData.EpochObserv> epochs = RinexTests.Read(RinexTests.Obs, out _);
+            List<GPSData.NavData> nav = RawFrames.ReadNav("data/SITE1310.16N");
+            int[] gps = { 1, 0, 0, 0 };
+            CycleSlipTool.AddSlip(2, epochs[0].EpochTime, 0, epochs, 1, gps, out List<GPSData.EpochObserv> clean);
+            CycleSlipTool.AddSlip(2, epochs[30].EpochTime, 200, epochs, 1, gps, out List<GPSData.EpochObserv> slipped);
+            BRANOVOCore.SetParam2(10, 1.0, 1.0, 0.5, 0.9, 200);
+            SFileData before = new SFileData(), after = new SFileData();
+            BRANOVOCore.InnerTriQC2(clean, nav, null, null, null, null, ref before, gps, 1, 1, 1, 1);
+            BRANOVOCore.InnerTriQC2(slipped, nav, null, null, null, null, ref after, gps, 1, 1, 1, 1);
+            Assert.Equal(before.numOfIodSlipAboveEM + 1, after.numOfIodSlipAboveEM);
+        }
     }
 }
