@@ -65,5 +65,14 @@ namespace BRANOVO.Tests
             a[1, 1] = 4;
             Assert.ThrowsAny<Exception>(() => a.InvertGaussJordan());
         }
+
+        [Fact]
+        public void EpochCalendarConversionsAndLeapSeconds()
+        {
+            Epoch t = GTime.Gpst2Epoch(1896, 172830.5);
+            Assert.Equal("2016/05/10 00:00:30.500", GTime.Epoch2Str(t, 3));
+            Assert.Equal(-17.0, GTime.EpochDiff(GTime.Gpst2Utc(t), t), 9);
+            Assert.Equal(0.0, GTime.EpochDiff(GTime.Str2Epoch("2016/05/10 00:00:30.5"), t), 9);
+        }
     }
 }
