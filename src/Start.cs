@@ -256,6 +256,7 @@ namespace BRANOVO
                 Console.WriteLine(epoch.EpochTime.datetime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " status " + string.Join(" ", ckstatus));
             }
             List<SFileData> list = new List<SFileData>();
+            int exit = 0;
             for (int i = 0; i < results.Length; i++)
             {
                 if (results[i] != null && sysMark[i] == 1)
@@ -263,9 +264,10 @@ namespace BRANOVO
                     results[i].inputOFile = file;
                     results[i].inputNFile = string.Join(";", navFile, gloFile, cmpFile);
                     list.Add(results[i]);
+                    exit |= Report("GRC"[i] + " result", results[i].errCode, results[i]);
                 }
             }
-            int exit = Report("summary", BRANOVOCore.WriteTriSFile(Path.Combine(dir, "realtime.S"), list), null);
+            exit |= Report("summary", BRANOVOCore.WriteTriSFile(Path.Combine(dir, "realtime.S"), list), null);
             return exit | Report("html report", BRANOVOCore.WriteTriHtmlReport(Path.Combine(dir, "realtime.html"), list), null);
         }
 

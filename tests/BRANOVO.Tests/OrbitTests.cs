@@ -50,6 +50,7 @@ namespace BRANOVO.Tests
             Assert.False(Satellite.GetPositionBRDC(new GPStime(1896, 173700), 1, out _, out _));
             Assert.False(Satellite.GetPositionBRDC(new GPStime(1897, 173700), 5, out _, out _));
             Assert.False(GloSatellite.GetGloSatPosInPZ90(1, new GPStime(1896, 173700), out _, out _, out _));
+            CmpSatellite.broadcastEphemeris = new List<CMPNav>();
             Assert.False(CmpSatellite.GetPositionBRDC(new GPStime(1896, 173700), 6, out _, out _));
         }
 

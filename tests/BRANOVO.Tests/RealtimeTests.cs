@@ -15,7 +15,10 @@ namespace BRANOVO.Tests
         public void RealtimeChecksEpochByEpochAndAgreesWithOfflineCheck()
         {
             string dir = StartTests.NewDir();
-            Assert.Equal(0, StartTests.Run(out string output, "realtime", RinexTests.Obs, "-o", dir));
+            // GPS misses the 95 % completeness of the real-time check and BeiDou has no orbits.
+            Assert.Equal(1, StartTests.Run(out string output, "realtime", RinexTests.Obs, "-o", dir));
+            Assert.Contains("G result: -6", output);
+            Assert.Contains("C result: -5", output);
             Assert.Equal(60, output.Split(" status ").Length - 1);
             Assert.Contains("2016-05-10 00:29:30 status 1 1 1", output);
             string[] rt = Blocks(Path.Combine(dir, "realtime.S"));
