@@ -21,17 +21,8 @@ namespace GPSData
         {
             pos = new SpatialPosition();
             clk = 0;
-            NavData eph = null;
-            double best = MaxAge;
-            foreach (NavData nav in broadcastEphemeris ?? new List<NavData>())
-            {
-                double age = Math.Abs(t - new GPStime((int)nav.ulRefWeek, nav.lToe));
-                if ((int)nav.ulPRN == prn && age <= best)
-                {
-                    best = age;
-                    eph = nav;
-                }
-            }
+            NavData eph = Kepler.Nearest(broadcastEphemeris, MaxAge, nav => (int)nav.ulPRN == prn,
+                nav => Math.Abs(t - new GPStime((int)nav.ulRefWeek, nav.lToe)));
             if (eph == null)
             {
                 return false;
@@ -63,17 +54,8 @@ namespace GPSData
             pos = new SpatialPosition();
             clk = 0;
             GPStime bdt = t - BdtToGpst;
-            CMPNav eph = null;
-            double best = MaxAge;
-            foreach (CMPNav nav in broadcastEphemeris ?? new List<CMPNav>())
-            {
-                double age = Math.Abs(bdt - new GPStime((int)nav.ulRefWeek, nav.lToe));
-                if ((int)nav.ulPRN == prn && age <= best)
-                {
-                    best = age;
-                    eph = nav;
-                }
-            }
+            CMPNav eph = Kepler.Nearest(broadcastEphemeris, MaxAge, nav => (int)nav.ulPRN == prn,
+                nav => Math.Abs(bdt - new GPStime((int)nav.ulRefWeek, nav.lToe)));
             if (eph == null)
             {
                 return false;
@@ -139,17 +121,8 @@ namespace GPSData
             pos = new SpatialPosition();
             clk = 0;
             channel = 0;
-            GLONav eph = null;
-            double best = MaxAge;
-            foreach (GLONav nav in EphemerisLists ?? new List<GLONav>())
-            {
-                double age = Math.Abs(t - nav.leapseconds - nav.referenceTime);
-                if (nav.prn == prn && age <= best)
-                {
-                    best = age;
-                    eph = nav;
-                }
-            }
+            GLONav eph = Kepler.Nearest(EphemerisLists, MaxAge, nav => nav.prn == prn,
+                nav => Math.Abs(t - nav.leapseconds - nav.referenceTime));
             if (eph == null)
             {
                 return false;
@@ -209,6 +182,23 @@ namespace GPSData
     static class Kepler
     {
         const double C = 299792458.0;
+
+        /// <summary>
+        /// The record of the pool that matches and lies nearest in time, within maxAge seconds.
+        /// </summary>
+        public static T Nearest<T>(List<T> pool, double maxAge, Func<T, bool> match, Func<T, double> age) where T : class
+        {
+            T best = null;
+            foreach (T nav in pool ?? new List<T>())
+            {
+                if (match(nav) && age(nav) <= maxAge)
+                {
+                    maxAge = age(nav);
+                    best = nav;
+                }
+            }
+            return best;
+        }
 
         public static SpatialPosition Position(double gm, double omegaE, double tk, double toe, double sqrtA, double dn,
             double m0, double e, double w, double omega0, double omegaDot, double i0, double idot,
