@@ -55,9 +55,8 @@ namespace BRANOVO
 
                 _buflength = j1;
                 // The parsed position is moved back by the same 3000 bytes, so it still points at
-                // the same data after the shift. This assumes at least 3000 bytes had already been
-                // parsed.
-                _parsedlength -= 3000U;
+                // the same data after the shift. A position inside the discarded bytes becomes 0.
+                _parsedlength = Math.Max(_parsedlength, 3000U) - 3000U;
             }
 
             _data[_buflength] = ReadByt;
@@ -95,7 +94,7 @@ namespace BRANOVO
                     }
 
                     _buflength = j1;
-                    _parsedlength -= 3000U;
+                    _parsedlength = Math.Max(_parsedlength, 3000U) - 3000U;
                 }
 
                 // Only as many bytes are copied as fit in the free tail of _data. Any remaining

@@ -202,11 +202,13 @@ namespace BRANOVO
             {
                 case 3001:
                     DecodeObs();
+                    result = true;
                     break;
                 case 3002:
                     break;
                 case 3003:
                     DecodeEphemeris();
+                    result = true;
                     break;
             }
             return result;

@@ -212,8 +212,8 @@ namespace BRANOVO
                         // RXM-RAW
                         if (ubloxchecksum(Buffer, i, payload))
                         {
-                            // The index moves to the start of the payload; the i++ below then
-                            // resumes scanning one byte past it, not past the whole frame.
+                            // The index moves to the start of the payload; once the message is
+                            // decoded it moves past the whole frame.
                             i += 6;
                             double st = BitConverter.ToInt32(Buffer, i) * 0.001;
                             double week = BitConverter.ToInt16(Buffer, i + 4);
@@ -235,13 +235,17 @@ namespace BRANOVO
                                 double x = BitConverter.ToDouble(Buffer, svIndex + 8);
                                 double y = BitConverter.ToSingle(Buffer, svIndex + 16);
                                 int sv = Buffer[svIndex + 20];
-                                sats.Add(new GpsObsev { Prn = (short)sv, L1 = t, C1 = x, D1 = y });
+                                // C/N0 (dBHz) is the signed byte after the quality byte that follows sv.
+                                sats.Add(new GpsObsev { Prn = (short)sv, L1 = t, C1 = x, D1 = y, S1 = (sbyte)Buffer[svIndex + 22] });
                             }
                             currentEpoch.Gps.GpsObsevN = sats.ToArray();
                             currentEpoch.Gps.obsnum = sats.Count;
                             currentEpoch.Gps.Gpstime = currentEpoch.EpochTime;
                             epochList.Add(currentEpoch);
                             _bIs_1004Finished = true;
+                            // i is 14 bytes into the frame of payload + 8 bytes; the i++ below
+                            // adds the last byte, so the scan resumes after the checksum.
+                            i += payload - 7;
                         }
                     }
                     else if (classID == 2 && qq == 49 && Buffer.Length - i >= payload + 8)
@@ -254,6 +258,8 @@ namespace BRANOVO
                             Array.Copy(Buffer, i, ieps, 0, payload);
                             gpsNavList.Add(DecodeUbxEph.decode(ieps));
                             _bIs_1019Finished = true;
+                            // Past the payload and checksum, as for RXM-RAW.
+                            i += payload + 1;
                         }
                     }
                 }

@@ -102,7 +102,7 @@ namespace BRANOVO.Tests
                 long mod = Scaled(o.C1 - amb * 299792.458, 0.02);
                 double code = mod * 0.02 + amb * 299792.458;
                 bits.Add(prn, 8).Add(0, 1).Add(mod, 24).Add(Scaled(o.L1 * lambda - code, 0.0005), 28).Add(amb, 8)
-                    .Add((long)Math.Round(o.S1 * 4), 8).Add(Scaled(o.D1, 0.0001), 38).Add(0, 7);
+                    .Add((long)Math.Round(o.S1 * 4), 8).Add(Scaled(o.D1, 0.0001), 38).Add(127, 7);
             }
             return Rtcm3(bits.ToBytes());
         }
@@ -380,6 +380,10 @@ namespace BRANOVO.Tests
                     p[28 + 24 * j] = (byte)o.Prn;
                     p[30 + 24 * j] = (byte)o.S1;
                 }
+                // The first satellite's loss-of-lock byte and the low byte of the next phase read
+                // B5 62 inside the payload, like the start of another frame.
+                p[31] = 0xB5;
+                p[32] = 0x62;
                 file.AddRange(Ubx(2, 0x10, p));
             }
             string path = Path.Combine(dir, "raw6.ubx");
@@ -690,6 +694,11 @@ namespace BRANOVO.Tests
         public static string BinexFile(string dir, Dictionary<string, double> alignedL1)
         {
             List<byte> file = new List<byte>();
+            // Over 6000 bytes of records of a kind the decoder does not use come first.
+            for (int i = 0; i < 60; i++)
+            {
+                file.AddRange(Binex(0x7E, new byte[100]));
+            }
             ReadNav("data/SITE1310.16N").ForEach(nav => file.AddRange(BinexGpsEphemeris(nav)));
             List<GLONav> glo = new List<GLONav>();
             double leap = 0;
