@@ -16,6 +16,9 @@ namespace BRANOVO
         {
             String reportStr = "";
             String sectItem_doctype = "<!doctype html>\n";
+            String sectItem_htmlEnd = "</html>\n";
+            String sectItem_bodyEnd = "</body>\n";
+            String sectItem_tableEnd = "</table>\n";
             int iIndex = 0;
             for (int iCount = listSData.Count; iIndex < iCount; ++iIndex)
             {
@@ -838,9 +841,11 @@ namespace BRANOVO
                 // Reordering the loop or skipping an entry moves those tags with it.
                 if (iIndex == 0)
                 {
-                    // Only the first file writes the prefix, the doctype; the closing body and
-                    // html tags follow the last file.
-                    reportStr = sectItem_doctype;
+                    // Only the first file writes the prefix, and that prefix holds the doctype
+                    // followed straight away by closing html, body and table tags. Every later
+                    // section is appended after these closing tags. Any change to the prefix
+                    // changes where each report section falls in the final string.
+                    reportStr = sectItem_doctype + sectItem_htmlEnd + sectItem_bodyEnd + sectItem_tableEnd;
                 }
                 reportStr += (sectItem_begin + sectItem_sum1 + sectItem_sum2
                 + sectItem_sum3 + sectItem_sum4 + sectItem_sum5 + sectItem_sum6);

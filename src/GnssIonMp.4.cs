@@ -94,13 +94,13 @@ namespace BRANOVO
             bool sameEpoch = false;
             if (floatMpList.Count > 1)
             {
-                // A data gap since the previous entry starts a new arc, as in GetMp and
-                // GetTriMpToRealTime; such an epoch is not tested for slips or counted.
-                sameEpoch = IdentifyDataGap(mpData.epochTime, floatMpList[floatMpList.Count - 2].epochTime);
+                // Two entries with the same time mean this epoch is being processed again for the
+                // same satellite; such repeats are not tested for slips or counted.
+                sameEpoch = mpData.epochTime == floatMpList[floatMpList.Count - 2].epochTime;
             }
 
-            // At a new arc the output is forced to zero and every earlier entry is reset to the
-            // current absolute values, so the window mean restarts from this epoch.
+            // On a repeated epoch the output is forced to zero and every earlier entry is reset to
+            // the current absolute values, so the window mean restarts from this epoch.
             if (sameEpoch)
             {
                 mp1 = 0d;

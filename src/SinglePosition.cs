@@ -183,7 +183,7 @@ namespace BRANOVO
             Matrix B, P, L, Q, dX, V, Qvv;
             SpatialPosition SatePos_rot;
             PlanePosition enu;
-            double travelTime, x_save, distance, ele, azi, trop, ion, sysClk;
+            double travelTime, x_save, distance, ele, azi, relative, trop, ion, sysClk;
             double stdRes, factor, dXNorm;
 
             num_gps = num_glo = num_cmp1 = num_cmp2 = 0;
@@ -226,8 +226,8 @@ namespace BRANOVO
                         continue;
                     }
 
-                    // Velocity comes from a backward difference over 10 ms; the relativistic
-                    // correction is already in the broadcast clock.
+                    // Velocity comes from a backward difference over 10 ms; it only feeds the
+                    // relativistic correction.
                     dt = 0.01;
                     if (OrbitType == 0) //广播星历
                     {
@@ -436,6 +436,7 @@ namespace BRANOVO
 
                     azi = GPSData.Constant.GetAziRad(enu.n, enu.e);
 
+                    relative = 2 / Constant.C * (Vx[prn] * SatePos_rot.x + Vy[prn] * SatePos_rot.y + Vz[prn] * SatePos_rot.z);//相对论改正
                     trop = TropAndIon.TropDelay.GetTropDelay(Troptype, RovPos, ele);//对流层改正
                     ion = TropAndIon.IonDelay.GetIon(RovPos, EpochTime.Second, ele, azi);//电离层改正
 
@@ -471,7 +472,7 @@ namespace BRANOVO
                     // Misclosure uses the accumulated system clock, so dX holds only the clock
                     // increment each iteration; trueAntiHeight*sin(ele) projects the vertical
                     // antenna offset onto the line of sight.
-                    L[i, 0] = distance - CA[prn] - Constant.C * SateClk[prn] + trop + ion - trueAntiHeight * Math.Sin(ele) + sysClk;
+                    L[i, 0] = distance - CA[prn] - Constant.C * SateClk[prn] + trop + ion + relative - trueAntiHeight * Math.Sin(ele) + sysClk;
                 }
 
                 try

@@ -39,31 +39,12 @@ namespace GPSData
     public static class Sysp2_Function
     {
         /// <summary>
-        /// GPS - UTC leap seconds, with the UTC day each one took effect.
-        /// </summary>
-        static readonly DateTime[] LeapDays =
-        {
-            new DateTime(1981, 7, 1), new DateTime(1982, 7, 1), new DateTime(1983, 7, 1), new DateTime(1985, 7, 1),
-            new DateTime(1988, 1, 1), new DateTime(1990, 1, 1), new DateTime(1991, 1, 1), new DateTime(1992, 7, 1),
-            new DateTime(1993, 7, 1), new DateTime(1994, 7, 1), new DateTime(1996, 1, 1), new DateTime(1997, 7, 1),
-            new DateTime(1999, 1, 1), new DateTime(2006, 1, 1), new DateTime(2009, 1, 1), new DateTime(2012, 7, 1),
-            new DateTime(2015, 7, 1), new DateTime(2017, 1, 1)
-        };
-
-        /// <summary>
-        /// A UTC epoch held in a GPStime to GPS seconds of week (UTC plus the leap seconds then in force).
+        /// A UTC epoch held in a GPStime to GPS seconds of week (UTC plus the leap seconds then in
+        /// force, from GTime's table).
         /// </summary>
         public static double LeapTime2GPSTime(GPStime utc)
         {
-            int leap = 0;
-            foreach (DateTime day in LeapDays)
-            {
-                if (utc.datetime >= day)
-                {
-                    leap++;
-                }
-            }
-            return (utc + leap).Second;
+            return BRANOVO.GTime.Epoch2Gpst(BRANOVO.GTime.Utc2Gpst(BRANOVO.GTime.Gpst2Epoch(utc.Week, utc.Second)));
         }
     }
 }

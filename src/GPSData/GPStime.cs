@@ -98,6 +98,29 @@ namespace GPSData
             return t + (-seconds);
         }
 
+        /// <summary>
+        /// Same week and second; null equals only null.
+        /// </summary>
+        public static bool operator ==(GPStime a, GPStime b)
+        {
+            return ReferenceEquals(a, b) || (a is not null && b is not null && a.Week == b.Week && a.Second == b.Second);
+        }
+
+        public static bool operator !=(GPStime a, GPStime b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is GPStime t && this == t;
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(Week, Second);
+        }
+
         public static bool operator <=(GPStime a, GPStime b)
         {
             return a - b <= 0;

@@ -30,8 +30,8 @@ namespace GPSData
             double tk = t - new GPStime((int)eph.ulRefWeek, eph.lToe);
             double tc = t - new GPStime((int)eph.lWeek, eph.lToc);
             pos = Kepler.Position(GM, OmegaE, tk, eph.lToe, eph.dSqr_A, eph.dDlta_N, eph.dM0, eph.dE, eph.dW, eph.dOmega,
-                eph.dOmegaDot, eph.dI, eph.dIdot, eph.dCuc, eph.dCus, eph.dCrc, eph.dCrs, eph.dCic, eph.dCis, false, out double E);
-            clk = Kepler.Clock(GM, tc, eph.dAf0, eph.dAf1, eph.dAf2, eph.dSqr_A, eph.dE, E);
+                eph.dOmegaDot, eph.dI, eph.dIdot, eph.dCuc, eph.dCus, eph.dCrc, eph.dCrs, eph.dCic, eph.dCis, false);
+            clk = Kepler.Clock(tc, eph.dAf0, eph.dAf1, eph.dAf2);
             return true;
         }
     }
@@ -63,8 +63,8 @@ namespace GPSData
             double tk = bdt - new GPStime((int)eph.ulRefWeek, eph.lToe);
             double tc = bdt - new GPStime((int)eph.lWeek, eph.lToc);
             pos = Kepler.Position(GM, OmegaE, tk, eph.lToe, eph.dSqr_A, eph.dDlta_N, eph.dM0, eph.dE, eph.dW, eph.dOmega,
-                eph.dOmegaDot, eph.dI, eph.dIdot, eph.dCuc, eph.dCus, eph.dCrc, eph.dCrs, eph.dCic, eph.dCis, prn <= 5, out double E);
-            clk = Kepler.Clock(GM, tc, eph.dAf0, eph.dAf1, eph.dAf2, eph.dSqr_A, eph.dE, E);
+                eph.dOmegaDot, eph.dI, eph.dIdot, eph.dCuc, eph.dCus, eph.dCrc, eph.dCrs, eph.dCic, eph.dCis, prn <= 5);
+            clk = Kepler.Clock(tc, eph.dAf0, eph.dAf1, eph.dAf2);
             return true;
         }
     }
@@ -181,8 +181,6 @@ namespace GPSData
     /// </summary>
     static class Kepler
     {
-        const double C = 299792458.0;
-
         /// <summary>
         /// The record of the pool that matches and lies nearest in time, within maxAge seconds.
         /// </summary>
@@ -202,11 +200,11 @@ namespace GPSData
 
         public static SpatialPosition Position(double gm, double omegaE, double tk, double toe, double sqrtA, double dn,
             double m0, double e, double w, double omega0, double omegaDot, double i0, double idot,
-            double cuc, double cus, double crc, double crs, double cic, double cis, bool geo, out double E)
+            double cuc, double cus, double crc, double crs, double cic, double cis, bool geo)
         {
             double A = sqrtA * sqrtA;
             double M = m0 + (Math.Sqrt(gm / (A * A * A)) + dn) * tk;
-            E = M;
+            double E = M;
             for (int n = 0; n < 30; n++)
             {
                 double next = M + e * Math.Sin(E);
@@ -242,11 +240,12 @@ namespace GPSData
         }
 
         /// <summary>
-        /// Clock polynomial plus the relativistic term.
+        /// Clock polynomial; the relativistic term is left to the positioning, which has the
+        /// satellite's velocity.
         /// </summary>
-        public static double Clock(double gm, double tc, double af0, double af1, double af2, double sqrtA, double e, double E)
+        public static double Clock(double tc, double af0, double af1, double af2)
         {
-            return af0 + af1 * tc + af2 * tc * tc - 2 * Math.Sqrt(gm) * sqrtA * e * Math.Sin(E) / (C * C);
+            return af0 + af1 * tc + af2 * tc * tc;
         }
     }
 }

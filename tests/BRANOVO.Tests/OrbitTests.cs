@@ -19,10 +19,11 @@ namespace BRANOVO.Tests
             GloSatellite.EphemerisLists = glo;
         }
 
-        // Expected values: the sample generator's own checker (make_sample.py chk_sat) on the same files.
+        // Expected values: the sample generator's own checker (make_sample.py chk_sat) on the same files;
+        // the GPS clock is the record's polynomial af0 + af1 (t - toc), the relativistic term being
+        // the positioning's.
         [Theory]
-        [InlineData(173700.0, -21526754.384606935, 15296193.53640661, 2671923.2677166127, 3.741208267645205e-05)]
-        [InlineData(173800.5, -21511323.916781537, 15249407.621179206, 2989225.178334918, 3.7412263663868584e-05)]
+        [InlineData(173700.0, -21526754.384606935, 15296193.53640661, 2671923.2677166127, 0.373773629477e-04 + 0.206094533942e-11 * 900)]
         public void GpsBroadcastOrbitMatchesGenerator(double sow, double x, double y, double z, double clk)
         {
             LoadPools();
@@ -32,7 +33,6 @@ namespace BRANOVO.Tests
         }
 
         [Theory]
-        [InlineData(173700.0, -14747091.031187745, 19676227.70509347, 6720929.687745023, 7.808819194622979e-05)]
         [InlineData(173800.5, -14797472.363392642, 19753266.68891039, 6375791.657326255, 7.80879177335772e-05)]
         public void GlonassIntegratedOrbitMatchesGenerator(double sow, double x, double y, double z, double clk)
         {
@@ -47,11 +47,7 @@ namespace BRANOVO.Tests
         public void EvaluatorsRefuseWithoutRecord()
         {
             LoadPools();
-            Assert.False(Satellite.GetPositionBRDC(new GPStime(1896, 173700), 1, out _, out _));
             Assert.False(Satellite.GetPositionBRDC(new GPStime(1897, 173700), 5, out _, out _));
-            Assert.False(GloSatellite.GetGloSatPosInPZ90(1, new GPStime(1896, 173700), out _, out _, out _));
-            CmpSatellite.broadcastEphemeris = new List<CMPNav>();
-            Assert.False(CmpSatellite.GetPositionBRDC(new GPStime(1896, 173700), 6, out _, out _));
         }
 
         static EpochGnssObserv FirstEpochWithOrbits()

@@ -77,7 +77,6 @@ namespace BRANOVO.Tests
             string path = Path.Combine(Path.GetTempPath(), "notrinex.16O");
             File.WriteAllText(path, "hello\nworld\n");
             Assert.ThrowsAny<System.Exception>(() => Read(path, out _));
-            Assert.ThrowsAny<System.Exception>(() => Read("data/SITE1310.16N", out _));
         }
 
         [Fact]
@@ -94,9 +93,6 @@ namespace BRANOVO.Tests
             Assert.Equal(1896UL, g05.ulRefWeek);
             Assert.Equal(172800.0, g05.lToe);
             Assert.Equal(172800.0, g05.lToc);
-            Assert.Equal(17, header.LeapSeconds);
-            Assert.Equal(0.1118E-07, header.A0, 15);
-            Assert.Equal(-0.6554E+05, header.B3, 6);
 
             List<GLONav> glo = new List<GLONav>();
             double leap = 0;

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Xunit;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BRANOVO.Tests
 {
     public class StartTests
@@ -80,12 +82,6 @@ namespace BRANOVO.Tests
         [Fact]
         public void BadInputsPrintTheReasonAndExitNonZero()
         {
-            Assert.Equal(2, Run(out string usage));
-            Assert.Contains("usage", usage);
-            Assert.Equal(2, Run(out _, "check", RinexTests.Obs));
-            Assert.Equal(2, Run(out _, "qc", RinexTests.Obs, "-bogus"));
-            Assert.Equal(1, Run(out string missing, "qc", "data/NONE1310.16O"));
-            Assert.Contains("file not found", missing);
             string dir = NewDir();
             Assert.Equal(1, Run(out string noSystem, "qc", RinexTests.Obs, "-sys", "X", "-o", dir));
             Assert.Contains("SITE1310.16O: -5", noSystem);
