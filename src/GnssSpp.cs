@@ -102,6 +102,7 @@ namespace BRANOVO
             int dof = 0;
             bool converged = false;
             staPos.epochTime = epochData.epochTime.Clone();
+            double[] relative = new double[epochData.obsnum];
 
             for (int iter = 0; iter < 10 && !converged; iter++)
             {
@@ -138,15 +139,15 @@ namespace BRANOVO
                         delay = TropAndIon.TropDelay.GetTropDelay(TropAndIon.TropType.Hopfield, pos, ele)
                             + TropAndIon.IonDelay.GetIon(pos, epochData.epochTime.Second, ele, GPSData.Constant.GetAziRad(neu.n, neu.e));
                     }
-                    // 相对论改正 2r·v/c：GPS、北斗广播钟差只有多项式（GLONASS钟差已含此项），r·v 取 |r|²/2 在10 ms内的变化率
-                    double relative = 0;
-                    if (satSys != 1 && General.GetSingleEpochSatPos(epochData.epochTime - obs.C1 / Constant.C - 0.01, obs.Prn, out SpatialPosition before, out _))
+                    // 相对论改正 2r·v/c：GPS、北斗广播钟差只有多项式（GLONASS钟差已含此项），r·v 取 |r|²/2 在10 ms内的变化率；
+                    // 与测站位置无关，第一次迭代（尚无截止高度角筛选）时每颗卫星算一次
+                    if (iter == 0 && satSys != 1 && General.GetSingleEpochSatPos(epochData.epochTime - obs.C1 / Constant.C - 0.01, obs.Prn, out SpatialPosition before, out _))
                     {
-                        SpatialPosition origin = new SpatialPosition();
-                        relative = (Math.Pow(SpatialPosition.Distance(origin, obs.satXYZ), 2) - Math.Pow(SpatialPosition.Distance(origin, before), 2)) / (Constant.C * 0.01);
+                        SpatialPosition r = obs.satXYZ;
+                        relative[i] = (r.x * r.x + r.y * r.y + r.z * r.z - before.x * before.x - before.y * before.y - before.z * before.z) / (Constant.C * 0.01);
                     }
                     rows.Add(new double[] { (pos.x - sat.x) / range, (pos.y - sat.y) / range, (pos.z - sat.z) / range });
-                    misclosure.Add(code - (range + sysClk[satSys] - Constant.C * obs.satClk + relative + delay));
+                    misclosure.Add(code - (range + sysClk[satSys] - Constant.C * obs.satClk + relative[i] + delay));
                     systems.Add(satSys);
                     sysMark[satSys] = 1;
                 }
