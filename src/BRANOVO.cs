@@ -120,10 +120,9 @@ namespace BRANOVO
         public static double RealtimedegElevationMask = 1;
 
         /// <summary>
-        /// minSNR is initialised from RealtimedegElevationMask, so it starts at 1 rather than a
-        /// signal-to-noise figure; changing the mask value also changes this default.
+        /// Lowest signal-to-noise value (S1, S2, S5) of a complete observation; starts at the default limit.
         /// </summary>
-        public static double minSNR = Param.RealtimedegElevationMask;
+        public static double minSNR = DefaultParam.minSNR;
         public static int dataGap = 5;
 
         public static double msecTolerance = 1500.0;
@@ -254,6 +253,44 @@ namespace BRANOVO
         public short cmpFreqNum;
 
 
+
+        public ArchiveParam()
+        {
+        }
+
+        /// <summary>
+        /// Restores what GetObjectData wrote.
+        /// </summary>
+        public ArchiveParam(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext ctxt)
+        {
+            degElevationMask = info.GetDouble("degElevationMask");
+            minSNR = info.GetSingle("minSNR");
+            dataGap = info.GetInt32("dataGap");
+            msecTolerance = info.GetDouble("msecTolerance");
+            moveAvePnts = info.GetInt32("moveAvePnts");
+            expectedMp1Rms = info.GetDouble("expectedMp1Rms");
+            expectedMp2Rms = info.GetDouble("expectedMp2Rms");
+            maxMp1Rms = info.GetDouble("maxMp1Rms");
+            maxMp2Rms = info.GetDouble("maxMp2Rms");
+            slipSigma = info.GetDouble("slipSigma");
+            mp1SlipThreshold = info.GetDouble("mp1SlipThreshold");
+            mp2SlipThreshold = info.GetDouble("mp2SlipThreshold");
+            dataComThreshold = info.GetDouble("dataComThreshold");
+            slipThreshold = info.GetInt32("slipThreshold");
+            minEpoch = info.GetInt32("minEpoch");
+            iodThreshold = info.GetDouble("iodThreshold");
+            interpolationDt = info.GetInt32("interpolationDt");
+            satSystems = (int[])info.GetValue("satSystems", typeof(int[]));
+            autoSaveHtmlReport = info.GetBoolean("autoSaveHtmlReport");
+            autoSaveSReport = info.GetBoolean("autoSaveSReport");
+            showExtendInfo = info.GetBoolean("showExtendInfo");
+            maxMp3Rms = info.GetDouble("maxMp3Rms");
+            expectedMp3Rms = info.GetDouble("expectedMp3Rms");
+            autoDetectFreq = info.GetBoolean("autoDetectFreq");
+            gpsFreqNum = info.GetInt16("gpsFreqNum");
+            gloFreqNum = info.GetInt16("gloFreqNum");
+            cmpFreqNum = info.GetInt16("cmpFreqNum");
+        }
 
         #region ISerializable 成员
         /// <summary>

@@ -678,10 +678,9 @@ namespace BRANOVO
             sData.systemMark[0] = (short)sysMark[0];
             sData.systemMark[1] = (short)sysMark[1];
             sData.systemMark[2] = (short)sysMark[2];
-            // Shorter masks mean Galileo is off in the result, but the ephemeris selection below
-            // still reads sysMark[3].
+            // Shorter masks mean Galileo is off, and are widened for the steps below.
             if (sysMark.Length >= 4) { sData.systemMark[3] = (short)sysMark[3]; }
-            else { sData.systemMark[3] = 0; }
+            else { sData.systemMark[3] = 0; Array.Resize(ref sysMark, 4); }
             
             if (obsData == null || obsData.Count == 0)
             {
@@ -736,7 +735,8 @@ namespace BRANOVO
                 sData.errCode = -5;
                 Param.degElevationMask = -0.01;
                 // Unlike InnerQC, this method stops here when no selected system has an ephemeris,
-                // and the elevation mask stays at -0.01.
+                // and the elevation mask is restored for later checks.
+                Param.degElevationMask = sData_ElevationMask;
                 return -5;
             }
 
@@ -1041,6 +1041,7 @@ namespace BRANOVO
                 sData.errMsg = Resources.d5upDqbMgQ;
                 sData.errCode = -5;
                 Param.degElevationMask = -0.01;
+                Param.degElevationMask = sData_ElevationMask;
                 return -5;
             }
 
@@ -1321,7 +1322,8 @@ namespace BRANOVO
 
             const bool CalMean = true;    //为TRUE时单点定位系统，剔除钟跳才能得到较好的结果，且只能进行单点定位计算；为FALSE时，选择前多少历元单点定位下的质检结果用于后继的质检（GPS单点定位计算）
 
-            var finished_Coor = true;
+            // An empty batch has no epoch to position.
+            var finished_Coor = obsData != null && obsData.Count > 0;
             var sta_Coor = new Position.SpatialPosition(100.0, 100.0, 100.0);
             sta_Coor.x = qcpar.MeanCoor.x;
             sta_Coor.y = qcpar.MeanCoor.y;
@@ -1330,7 +1332,7 @@ namespace BRANOVO
 
             var CP_Value = 0.0; //计算BDS码观测值的Cp值
 
-            if (CalMean)
+            if (CalMean && finished_Coor)
             {
                 // The positioning run always uses the first and third systems and never the
                 // second, whatever the caller selected.
@@ -1417,8 +1419,7 @@ namespace BRANOVO
                 }
 
                 // The realtime mask is saved here and restored at the end of each loop pass,
-                // because a missing ephemeris lowers it to -0.01 for that pass only. A pass that
-                // leaves early through continue skips the restore.
+                // because a missing ephemeris lowers it to -0.01 for that pass only.
                 var sData_ElevationMask = Param.RealtimedegElevationMask;
 
                 if (GPSData.Satellite.broadcastEphemeris.Count == 0 &&
@@ -1430,6 +1431,7 @@ namespace BRANOVO
                     sData[i].errCode = -5;
                     Param.RealtimedegElevationMask = -0.01;
                     Result[i] = -5;
+                    Param.RealtimedegElevationMask = sData_ElevationMask;
                     continue;
                 }
 
@@ -1580,9 +1582,7 @@ namespace BRANOVO
             }
             try
             {
-                // If the report writer throws, the stream is not closed and the file stays open
-                // until the writer is collected.
-                var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
+                using var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
                 var strDispaly = FileOperation.writeHtmlReportFile(sData);
                 sw.Write(strDispaly);
                 sw.Close();
@@ -1681,7 +1681,7 @@ namespace BRANOVO
 
             try
             {
-                var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
+                using var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
                 var strDispaly = FileOperation.writeHtmlReportFile(listSData);
                 sw.Write(strDispaly);
                 sw.Close();
@@ -1713,7 +1713,7 @@ namespace BRANOVO
                     System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(sPath));
                 }
 
-                var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
+                using var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
                 var strDispaly = FileOperation.writeTriHtmlReportFile(listSData);
                 sw.Write(strDispaly);
                 sw.Close();

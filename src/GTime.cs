@@ -447,12 +447,10 @@ namespace BRANOVO
             utc[2] = ep.dateTime.Day;
             utc[3] = ep.dateTime.Hour;
             utc[4] = ep.dateTime.Minute;
-            // Only the adding of ep.sec into utc[5] feeds Time2Epoch, but time and sec are then
-            // taken back from ep, so the result keeps ep's own time fields.
+            // The fraction ep.sec is added into utc[5] and kept as the result's fraction.
             utc[5] = ep.dateTime.Second+ep.sec;
             ep1 = Time2Epoch(utc);
             ep1.dateTime = ep.dateTime;
-            ep1.time = ep.time;
             ep1.sec = ep.sec;
             return ep1;
         }

@@ -9,9 +9,6 @@ namespace BRANOVO
     [Serializable]
     public class SFileData : ISerializable
     {
-        /// <summary>
-        /// This field is not written by GetObjectData, so its value is lost on save and restore.
-        /// </summary>
         public int MissedEpochs;
         //Sv number with observation in the file
         public short numOfSvsWithObs;
@@ -80,18 +77,14 @@ namespace BRANOVO
         public short gpsFrequencyNum = 2;
         public short gloFrequencyNum = 2;
         public short cmpFrequencyNum = 2;
-        /// <summary>
-        /// This field is absent from both GetObjectData and the restore constructor. It survives a
-        /// round trip only through its initializer.
-        /// </summary>
         public short galFrequencyNum = 2;
         public int slipThreshold = 3;
         public bool showExtendInfo = true;
         //Initiate class members
         public SFileData()
         {
-            // These assignments repeat the field initializers, and the deserialization catch block
-            // uses the same values.
+            // These assignments repeat the field initializers, and the restore constructor sets
+            // the same values before its guarded reads.
             mp3limit = 0.65f;
             gpsFrequencyNum = 2;
             gloFrequencyNum = 2;
@@ -154,12 +147,13 @@ namespace BRANOVO
             info.AddValue("cmpFrequencyNum", cmpFrequencyNum);
             info.AddValue("slipThreshold", slipThreshold);
             info.AddValue("showExtendInfo", showExtendInfo);
+            info.AddValue("galFrequencyNum", galFrequencyNum);
+            info.AddValue("MissedEpochs", MissedEpochs);
         }
 
         /// <summary>
         /// Field initializers also run before this constructor body, so any field that is not read
-        /// here keeps its initializer value. galFrequencyNum and MissedEpochs are never saved, so
-        /// after a restore they are always 2 and 0.
+        /// here keeps its initializer value.
         /// </summary>
         public SFileData(SerializationInfo info, StreamingContext ctxt)
         {
@@ -211,8 +205,17 @@ namespace BRANOVO
             dataComThreshold = info.GetSingle("dataComThreshold");
             // Every field read inside this try was added to the saved form later. A missing key
             // makes the Get call throw, so the reads stop at the first absent field. Fields read
-            // before that point keep their restored values. Fields after it keep their initializer
-            // values, then the catch sets some of them again.
+            // before that point keep their restored values. Fields after it keep the values set
+            // here, which must stay the same as the field initializers and the default
+            // constructor. Otherwise older saved data and new objects start from different
+            // defaults. snr, meanRmsMp3 and moveAveMp3 are not set here, so if they are not
+            // read they keep their initializer values (a new SnrInfo, -1 and 0).
+            mp3limit = 0.65f;
+            gpsFrequencyNum = 2;
+            gloFrequencyNum = 2;
+            cmpFrequencyNum = 2;
+            slipThreshold = 3;
+            showExtendInfo = true;
             try
             {
                 snr = (SnrInfo)info.GetValue("snr", typeof(SnrInfo));
@@ -224,19 +227,12 @@ namespace BRANOVO
                 cmpFrequencyNum = info.GetInt16("cmpFrequencyNum");
                 slipThreshold = info.GetInt32("slipThreshold");
                 showExtendInfo = info.GetBoolean("showExtendInfo");
+                galFrequencyNum = info.GetInt16("galFrequencyNum");
+                MissedEpochs = info.GetInt32("MissedEpochs");
             }
             catch (Exception)
             {
-                // These values must stay the same as the field initializers and the default
-                // constructor. Otherwise older saved data and new objects start from different
-                // defaults. snr, meanRmsMp3 and moveAveMp3 are not reset here, so if they were not
-                // read they keep their initializer values (a new SnrInfo, -1 and 0).
-                mp3limit = 0.65f;
-                gpsFrequencyNum = 2;
-                gloFrequencyNum = 2;
-                cmpFrequencyNum = 2;
-                slipThreshold = 3;
-                showExtendInfo = true;
+                // The fields not read keep the values set above.
             }
         }
     }

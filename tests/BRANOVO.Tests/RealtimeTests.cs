@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using GPSData;
 using Xunit;
@@ -47,6 +48,28 @@ namespace BRANOVO.Tests
             StartTests.Run(out _, "realtime", RinexTests.Obs, "-o", first);
             StartTests.Run(out _, "realtime", RinexTests.Obs, "-o", second);
             Assert.Equal(File.ReadAllText(Path.Combine(first, "realtime.S")), File.ReadAllText(Path.Combine(second, "realtime.S")));
+        }
+
+        [Fact]
+        public void EpochWithoutEphemerisKeepsTheMaskAndAnEmptyBatchGivesMinus4()
+        {
+            List<EpochObserv> obs = RinexTests.Read(RinexTests.Obs, out _);
+            List<NavData> nav = RawFrames.ReadNav("data/SITE1310.16N");
+            GloSatellite.EphemerisLists = new List<GLONav>();
+            CmpSatellite.broadcastEphemeris = new List<CMPNav>();
+            Real_TimeQC qc = new Real_TimeQC(2, 2, 2);
+            short[] gps = { 1, 0, 0, 0 };
+            int[] status = new int[4];
+            SFileData[] results = null;
+            for (int i = 0; i < obs.Count; i++)
+            {
+                // The GPS ephemerides are away for epoch 10 only.
+                Satellite.broadcastEphemeris = i == 10 ? new List<NavData>() : nav;
+                results = qc.BeginQulityCheck(ref status, obs[i], gps, 30);
+                Assert.Equal(i == 10 ? -5 : 1, status[0]);
+            }
+            Assert.Equal(10f, results[0].degElevationMask);
+            Assert.Equal(-4, qc.branovo.InnerTriQCToRealTime(new List<EpochObserv>(), ref qc.qcresult, new[] { 1, 0, 0, 0 }, 2, 2, 2, 30, qc.qcpar)[0]);
         }
 
         [Fact]

@@ -91,6 +91,12 @@ namespace BRANOVO.Tests
             File.WriteAllText(notRinex, "not rinex\n");
             Assert.Equal(1, Run(out string unreadable, "qc", notRinex, "-o", dir));
             Assert.Contains("TEXT1310.16O: -7", unreadable);
+            // A file with no navigation beside it stops at -5 and leaves the mask to the next file.
+            string noNav = Path.Combine(dir, "NONV1310.16O");
+            File.Copy(RinexTests.Obs, noNav);
+            Assert.Equal(1, Run(out string both, "qc", noNav, RinexTests.Obs, "-mask", "10", "-o", dir));
+            Assert.Contains("NONV1310.16O: -5", both);
+            Assert.Contains("G24  35  0", File.ReadAllText(Path.Combine(dir, "SITE1310.16S")));
         }
     }
 }
