@@ -349,9 +349,7 @@ namespace BRANOVO
             // lookup.
             BINEX_systimeheader_tmp.number_n = (byte)((k & 0xf0) >> 4);
             BINEX_systimeheader_tmp.referenced_time_Satellite_system_ID = (byte)(k & 0x0f);
-            // The fixed suffix is appended to whatever name get_Satellite_System_IDs returns,
-            // including its default for unknown ids.
-            BINEX_systimeheader_tmp.referenced_time_Satellite_bianhao = get_Satellite_System_IDs(BINEX_systimeheader_tmp.referenced_time_Satellite_system_ID) + "_qcafter0.204_003";
+            BINEX_systimeheader_tmp.referenced_time_Satellite_bianhao = get_Satellite_System_IDs(BINEX_systimeheader_tmp.referenced_time_Satellite_system_ID);
             return BINEX_systimeheader_tmp;
         }
 

@@ -211,22 +211,7 @@ namespace BRANOVO
                 // carries all 8 bits.
                 case 4:
                 {
-                    if ((bb[2] & 1) == 1)
-                    {
-                        bb[3] += 128;
-                    }
-                    bb[2] = (bb[2] - 128) >> 1;
-                    if ((bb[1] & 3) >= 1)
-                    {
-                        bb[2] += (bb[1] & 3) << 6;
-                    }
-                    bb[1] = (bb[1] - 128) >> 2;
-                    if ((bb[0] & 7) >= 1)
-                    {
-                        bb[1] += (bb[0] & 7) << 5;
-                    }
-                    bb[0] = (bb[0] - 128) >> 3;
-                    ll = (bb[0] << 24) + (bb[1] << 16) + (bb[2] << 8) + bb[3];
+                    ll = ((bb[0] - 128) << 22) + ((bb[1] - 128) << 15) + ((bb[2] - 128) << 8) + bb[3];
                     break;
                 }
             }
@@ -377,7 +362,7 @@ namespace BRANOVO
         [MethodImpl(MethodImplOptions.NoInlining)]
         public byte[] md5(byte[] haha)
         {
-            MD5 md5 = MD5.Create();//实例化一个md5对像 
+            using MD5 md5 = MD5.Create();//实例化一个md5对像 
             byte[] encryptdata = md5.ComputeHash(haha);
             return encryptdata;
         }

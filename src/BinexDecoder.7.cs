@@ -162,9 +162,9 @@ namespace BRANOVO
             ba_length += 4;
 
             // Both group delays come from one 32-bit word; bits 4 to 13 give TGD in units of 1e-10
-            // and bits 16 to 23 give TGD2 in units of 1e-9.
+            // and bits 14 to 23 give TGD2 in units of 1e-9.
             navCompass.dTGD = ((tempValue & 0x00003FF0) >> 4) * Math.Pow(10, -10);
-            navCompass.dTGD2 = ((tempValue & 0x00FFC000) >> 16) * Math.Pow(10, -9);
+            navCompass.dTGD2 = ((tempValue & 0x00FFC000) >> 14) * Math.Pow(10, -9);
 
             navCompass.referenceTime = new GPSData.GPStime((int)navCompass.lWeek, navCompass.lToc);
 

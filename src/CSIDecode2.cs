@@ -102,13 +102,13 @@ namespace BRANOVO
             buffer_raw[count_raw++] = ReadByt; //数据
 
             // When more than 4800 bytes pile up without a complete frame, only the newest 1000
-            // (offsets 3800..4799 plus the one just written sits at 4800 and is lost) are kept to
-            // stay inside the 6000-byte buffer.
+            // (offsets 3801..4800, the one just written last) are kept to stay inside the
+            // 6000-byte buffer.
             if (count_raw > 4800)
             {
                 for (i = 0; i < 1000; i++)
                 {
-                    buffer_raw[i] = buffer_raw[3800 + i];
+                    buffer_raw[i] = buffer_raw[count_raw - 1000 + i];
                 }
                 count_raw = 1000;
                 head = 0;
@@ -146,7 +146,7 @@ namespace BRANOVO
             {
                 for (len = 0; len < 1000; len++)
                 {
-                    buffer_raw[len] = buffer_raw[3800 + len];
+                    buffer_raw[len] = buffer_raw[count_raw - 1000 + len];
                 }
                 count_raw = 1000;
                 head = 0;
@@ -223,11 +223,11 @@ namespace BRANOVO
             ushort msgID = BitConverter.ToUInt16(buffer_raw, index + 4);
             ushort msgLength = BitConverter.ToUInt16(buffer_raw, index + 6);
             // Checksum follows the payload; it is compared against the byte sum of the payload
-            // only, as an int against a ushort, so a sum above 65535 never matches.
+            // only, kept to 16 bits.
             ushort checkSum = BitConverter.ToUInt16(buffer_raw, index + 8 + msgLength);
             byte[] buffer = new byte[msgLength];
             Array.Copy(buffer_raw, index + 8, buffer, 0, msgLength);
-            if (CSIcheckSum(buffer) != checkSum)
+            if ((ushort)CSIcheckSum(buffer) != checkSum)
             {
                 return false;
             }
@@ -392,9 +392,8 @@ namespace BRANOVO
                             double carrierPhase = BitConverter.ToDouble(buffer, 12 + n * 24 + 16) / 0.190293672798365;
                             double doppler = 0d;
                             // Raw strength is scaled by 0.8192 and converted to dB-Hz, e.g. raw
-                            // 100 gives 10*log10(81.92) ≈ 19. A raw 0 gives log of 0, which is
-                            // negative infinity before the int cast.
-                            cn0 = (int)(10d * Math.Log(0.8192 * cn0) / Math.Log(10d));
+                            // 100 gives 10*log10(81.92) ≈ 19. A raw 0 stays 0.
+                            cn0 = cn0 > 0 ? (int)(10d * Math.Log(0.8192 * cn0) / Math.Log(10d)) : 0;
 
                             GpsObsev GPSobsev = new GpsObsev();
                             GPSobsev.Prn = prn;

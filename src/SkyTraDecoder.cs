@@ -163,11 +163,11 @@ public class SkyTraDecoder
 		_dataLen++;
 		if (_dataLen > 50000)
 		{
-			for (i = 0; i < _dataLen - 29998 - 1; ++i)
+			for (i = 0; i < _dataLen - 30000; ++i)
 			{
 				_theBytes[i] = _theBytes[30000 + i];
 			}
-			_dataLen -= 29998;
+			_dataLen -= 30000;
 		}
 		ParseFrames();
 	}
@@ -176,6 +176,12 @@ public class SkyTraDecoder
 	{
 		Int32 i;
 		Int32 j;
+		// A chunk is taken in slices of at most 10000 bytes, each parsed before the next is
+		// buffered, so the 60000-byte buffer never overflows.
+		for (; length > 10000; start += 10000, length -= 10000)
+		{
+			ParseByteArray(ReadByts, start, 10000);
+		}
 		for (j = 0; j < length; j++)
 		{
 			_theBytes[_dataLen] = ReadByts[start + j];
@@ -183,11 +189,11 @@ public class SkyTraDecoder
 		}
 		if (_dataLen > 50000)
 		{
-			for (i = 0; i < _dataLen - 29998 - 1; ++i)
+			for (i = 0; i < _dataLen - 30000; ++i)
 			{
 				_theBytes[i] = _theBytes[30000 + i];
 			}
-			_dataLen -= 29998;
+			_dataLen -= 30000;
 		}
 		ParseFrames();
 	}
@@ -1037,7 +1043,7 @@ public class SkyTraDecoder
 			cmpephdatas.lToc = TOC * TWO_P3;
 			cmpephdatas.lToe = toe * TWO_P3;
 			cmpephdatas.lWeek = week;
-			cmpephdatas.referenceTime = new GPSData.GPStime(week, cmpephdatas.lToc);
+			cmpephdatas.referenceTime = new GPSData.GPStime(week, cmpephdatas.lToe);
 			cmpephdatas.ulRefWeek = (ulong)week;
 
 			return cmpephdatas;

@@ -150,16 +150,22 @@ namespace BRANOVO
             WriteIndex++;
             if (WriteIndex > 50000)
             {
-                for (int i = 0; i < WriteIndex - 29999; i++)
+                for (int i = 0; i < WriteIndex - 30000; i++)
                 {
                     UbloxBuffer[i] = UbloxBuffer[30000 + i];
                 }
-                WriteIndex -= 29998;
+                WriteIndex -= 30000;
             }
             Type_B5_62();
         }
         public void ParseByteArray(byte[] ReadByts, int start, int length)
         {
+            // A chunk is taken in slices of at most 10000 bytes, each decoded before the next is
+            // buffered, so the 60000-byte buffer never overflows.
+            for (; length > 10000; start += 10000, length -= 10000)
+            {
+                ParseByteArray(ReadByts, start, 10000);
+            }
             for (int i = 0; i < length; i++)
             {
                 UbloxBuffer[WriteIndex] = ReadByts[start + i];
@@ -167,11 +173,11 @@ namespace BRANOVO
             }
             if (WriteIndex > 50000)
             {
-                for (int j = 0; j < WriteIndex - 29999; j++)
+                for (int j = 0; j < WriteIndex - 30000; j++)
                 {
                     UbloxBuffer[j] = UbloxBuffer[30000 + j];
                 }
-                WriteIndex -= 29998;
+                WriteIndex -= 30000;
             }
             Type_B5_62();
         }
@@ -535,7 +541,10 @@ namespace BRANOVO
             double deltan, cus, cuc, cis, cic, crs, crc;
             double M0, ecc, A, i0, w, omega, omegadot, polyaf0, polyaf1, polyaf2, dtgd, IDOT;
 
-            iweek = (int)GetBitUInt32(data[1][2], 21, 10) + 1024;
+            iweek = (int)GetBitUInt32(data[1][2], 21, 10);
+            // The 10-bit week is put in the 1024-week cycle nearest the receiver's week from
+            // RXM-RAWX; before any RXM-RAWX it is taken one cycle on.
+            iweek += ((week > 0 ? week : iweek + 1024) - iweek + 512) / 1024 * 1024;
             health = (int)GetBitUInt32(data[1][2], 9, 6);
             iodc = (int)GetBitUInt32(data[1][2], 7, 2);
             dtgd = (GetBitInt32(data[1][6], 7, 8)) * Gps_2N31;
@@ -895,6 +904,8 @@ namespace BRANOVO
             nav.GammaN = gamma;
             nav.prn = prn;
             nav.referenceTime = gps;
+            // referenceTime is on the UTC scale, so the GPS-UTC offset goes with it.
+            nav.leapseconds = (int)Math.Round(GTime.EpochDiff(epoch, GTime.Gpst2Utc(epoch)));
             nav.TauN = -check1;
             nav.status = status;
             nav.x = pos_x / 1000.0; nav.u = vel_x / 1000.0; nav.xls = acc_x / 1000.0;
