@@ -21,8 +21,8 @@ namespace BRANOVO
         /// <returns>恒返回1</returns>
         public static int AddSlip(int prn, GPStime epochTime, int slipNum,List<EpochObserv> gnssObs,int freq, int[] sysMark, out List<EpochObserv> addGnssObs)
         {
-            // Builds a new list so the input epochs are not altered; only the GPS Prn, C1, L1 and
-            // P1 are copied over.
+            // Builds a new list so the input epochs are not altered; of each GPS, GLONASS and Cmp
+            // observation the Prn, the codes and the phases are copied over.
             addGnssObs = new List<EpochObserv>();
             for (int i = 0; i < gnssObs.Count; i++)//第i个历元
             {
@@ -40,6 +40,25 @@ namespace BRANOVO
                     obs.Gps.GpsObsevN[j].C1 = gnssObs[i].Gps.GpsObsevN[j].C1;
                     obs.Gps.GpsObsevN[j].L1 = gnssObs[i].Gps.GpsObsevN[j].L1;
                     obs.Gps.GpsObsevN[j].P1 = gnssObs[i].Gps.GpsObsevN[j].P1;
+                    obs.Gps.GpsObsevN[j].P2 = gnssObs[i].Gps.GpsObsevN[j].P2;
+                    obs.Gps.GpsObsevN[j].L2 = gnssObs[i].Gps.GpsObsevN[j].L2;
+                    obs.Gps.GpsObsevN[j].P5 = gnssObs[i].Gps.GpsObsevN[j].P5;
+                    obs.Gps.GpsObsevN[j].L5 = gnssObs[i].Gps.GpsObsevN[j].L5;
+                }
+                obs.Glo.GlonassObsevN = new GlonassObsev[gnssObs[i].Glo.obsnum];
+                obs.Glo.obsnum = gnssObs[i].Glo.obsnum;
+                for (int j = 0; j < gnssObs[i].Glo.obsnum; j++)
+                {
+                    GlonassObsev o = gnssObs[i].Glo.GlonassObsevN[j];
+                    obs.Glo.GlonassObsevN[j] = new GlonassObsev { Prn = o.Prn, channel = o.channel, C1 = o.C1, L1 = o.L1, P1 = o.P1, P2 = o.P2, L2 = o.L2, P5 = o.P5, L5 = o.L5 };
+                }
+                obs.Cmp.CmpObsevN = new CmpObsev[gnssObs[i].Cmp.obsnum];
+                obs.Cmp.Gpstime = gnssObs[i].Cmp.Gpstime;
+                obs.Cmp.obsnum = gnssObs[i].Cmp.obsnum;
+                for (int j = 0; j < gnssObs[i].Cmp.obsnum; j++)
+                {
+                    CmpObsev o = gnssObs[i].Cmp.CmpObsevN[j];
+                    obs.Cmp.CmpObsevN[j] = new CmpObsev { Prn = o.Prn, C1 = o.C1, L1 = o.L1, P1 = o.P1, P2 = o.P2, L2 = o.L2, P5 = o.P5, L5 = o.L5 };
                 }
                 addGnssObs.Add(obs);
             }
@@ -47,7 +66,7 @@ namespace BRANOVO
             for (int i = 0; i < addGnssObs.Count; i++)//第i个历元
             {
                 // Every epoch at or after epochTime gets the same offset, which makes a single
-                // step in L1 starting at that epoch.
+                // step in the phase of band freq starting at that epoch.
                 if (addGnssObs[i].EpochTime >= epochTime)
                 {
                     // sysMark indices 0, 1 and 2 select GPS, GLONASS and the Cmp system; it needs
@@ -58,21 +77,19 @@ namespace BRANOVO
                         {
                             if (addGnssObs[i].Gps.GpsObsevN[j].Prn == prn)
                             {
-                                // slipNum is added straight to L1, so the step is slipNum in
-                                // whatever units L1 holds; freq is not used.
-                                addGnssObs[i].Gps.GpsObsevN[j].L1 = addGnssObs[i].Gps.GpsObsevN[j].L1 + slipNum;
+                                // slipNum is added straight to the phase, so the step is slipNum
+                                // in whatever units it holds.
+                                AddToPhase(addGnssObs[i].Gps.GpsObsevN[j], freq, slipNum);
                             }
                         }
                     }
                     if(sysMark[1] ==1)
                     {
-                        // The GLONASS and Cmp observation arrays are not built in the copy loop
-                        // above, so these loops depend on what EpochObserv's constructor provides.
                         for (int j = 0; j < addGnssObs[i].Glo.obsnum; j++)
                         {
                             if (addGnssObs[i].Glo.GlonassObsevN[j].Prn == prn)
                             {
-                                addGnssObs[i].Glo.GlonassObsevN[j].L1 = addGnssObs[i].Glo.GlonassObsevN[j].L1 + slipNum;
+                                AddToPhase(addGnssObs[i].Glo.GlonassObsevN[j], freq, slipNum);
                             }
                         }
                     }
@@ -82,13 +99,23 @@ namespace BRANOVO
                         {
                             if (addGnssObs[i].Cmp.CmpObsevN[j].Prn == prn)
                             {
-                                addGnssObs[i].Cmp.CmpObsevN[j].L1 = addGnssObs[i].Cmp.CmpObsevN[j].L1 + slipNum;
+                                AddToPhase(addGnssObs[i].Cmp.CmpObsevN[j], freq, slipNum);
                             }
                         }
                     }
                 }
             }
             return 1;
+        }
+
+        /// <summary>
+        /// Adds slipNum to the phase of band freq: 1 L1, 2 L2, 3 L5.
+        /// </summary>
+        static void AddToPhase(GpsObsev obs, int freq, int slipNum)
+        {
+            if (freq == 2) obs.L2 += slipNum;
+            else if (freq == 3) obs.L5 += slipNum;
+            else obs.L1 += slipNum;
         }
     }
 }

@@ -1603,10 +1603,11 @@ namespace BRANOVO
 
             UsedObsData = new List<EpochObserv>();
 
-            // Fractional rates are truncated, so any rate below 1 s fails here.
+            // Fractional rates are truncated, so any rate below 1 s fails here, as does a list
+            // with no epochs.
             int obsdt = (int)dt;         //观测值采样频率
 
-            if (obsdt == 0)
+            if (obsdt == 0 || epochNum == 0)
             {
                 return false;
             }
@@ -1664,7 +1665,7 @@ namespace BRANOVO
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetWaveLength(int prn, int freq, out double wl)
         {
-            int sys = 0, status = 0, channel = -99;
+            int sys = -1, status = 0, channel = -99;
 
             wl = 0;
             status = 0;
@@ -1696,10 +1697,13 @@ namespace BRANOVO
                     }
                     break;
                 case 1:
-                    // GLONASS wavelengths depend on the frequency channel. The channel lookup
-                    // result is not checked before use.
+                    // GLONASS wavelengths depend on the frequency channel; a satellite without a
+                    // channel gives status 0.
                     prn = prn - Constant.PRN_GLONASS_START + 1;
-                    GLO_CHANNEL(prn, out channel);
+                    if (GLO_CHANNEL(prn, out channel) != 1)
+                    {
+                        break;
+                    }
 
                     if (freq == 1)
                     {

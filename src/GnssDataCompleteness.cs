@@ -541,6 +541,17 @@ namespace BRANOVO
             int numOfPossObsEpoch;//卫星历元的个数
             int numOfMissedObsAboveEM;//卫星历元失去历元个数
             int numOfDelObsAboveEM;
+            // The records in qcpar hold the present counts of the last call; they are turned back
+            // into missing counts, to which this call adds its own.
+            foreach (SvData sv in qcpar.tempSvDataToRealTime)
+            {
+                if (sv != null)
+                {
+                    sv.numOfActualL1 = sv.numOfPossL1 - sv.numOfActualL1;
+                    sv.numOfActualL2 = sv.numOfPossL2 - sv.numOfActualL2;
+                    sv.numOfActualL3 = sv.numOfPossL3 - sv.numOfActualL3;
+                }
+            }
             GetTriPossObsToRealTime(endTime, startTime, dt, meanCoor, out sData.svData,
                 out numOfPossObsAboveEM, out numOfPossObsAboveZero, out numOfCompleteObsEpoch,
                 out numOfCompleteObsAboveEM, out numOfPossObsEpoch, out numOfMissedObsAboveEM, out numOfDelObsAboveEM,
@@ -573,7 +584,7 @@ namespace BRANOVO
                 sData.svData[i3].numOfPossL2 = sData.svData[i3].greaterEMNum;
                 sData.svData[i3].numOfPossL3 = sData.svData[i3].greaterEMNum;
                 // This is the same missing-to-present conversion as in the file path. It uses the
-                // per-satellite totals that accumulate in qcpar across calls.
+                // per-satellite missing totals that accumulate in qcpar across calls.
                 sData.svData[i3].numOfActualL1 = sData.svData[i3].numOfPossL1 - sData.svData[i3].numOfActualL1;
                 sData.svData[i3].numOfActualL2 = sData.svData[i3].numOfPossL2 - sData.svData[i3].numOfActualL2;
                 sData.svData[i3].numOfActualL3 = sData.svData[i3].numOfPossL3 - sData.svData[i3].numOfActualL3;
@@ -1308,6 +1319,11 @@ namespace BRANOVO
             int maxSats = Constant.GNSS_MAXSATS;
             possEpochNum = System.Convert.ToInt32(Math.Abs((EndT - StartT) / dt)) + 1;
             int withNumOfEpoch = withNavObs.Count;
+            // With no epochs there is nothing to count, and the expected epoch stays.
+            if (withNumOfEpoch == 0)
+            {
+                return 1;
+            }
 
             GPStime bgTime;
             // The next expected epoch comes from the stored start time of the first enabled

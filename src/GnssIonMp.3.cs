@@ -46,12 +46,6 @@ namespace BRANOVO
 
             floatMp = new FloatMp();
 
-            /* 超出移动窗口时剔除最早的记录 */
-            if (floatMpList.Count >= Param.moveAvePnts)
-            {
-                floatMpList.RemoveAt(0);
-            }
-
             mpData.epochTime = new GPStime(epochTime.Week, epochTime.Second);
 
             /* 求电离层残差 */
@@ -59,8 +53,7 @@ namespace BRANOVO
             flag2 = GetAbsoluteMp(prn, P2, L1, L2, 2, ref mp2_abs);
 
             // Both residuals are computed before either result is checked. On failure the method
-            // returns before anything is added, so the window keeps its old entries, but one may
-            // already have been removed above.
+            // returns before anything is added or removed, so the window keeps its old entries.
             if (flag1 != 1)
             {
                 return -1;
@@ -69,6 +62,12 @@ namespace BRANOVO
             if (flag2 != 1)
             {
                 return -1;
+            }
+
+            /* 超出移动窗口时剔除最早的记录 */
+            if (floatMpList.Count >= Param.moveAvePnts)
+            {
+                floatMpList.RemoveAt(0);
             }
 
             floatMp.absoluteMp1 = mp1_abs;

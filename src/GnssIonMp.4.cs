@@ -43,6 +43,19 @@ namespace BRANOVO
 
             FloatMp floatMpInstance = new FloatMp();
 
+            // The epoch time is copied into a new object, so later changes to epochTime do not
+            // reach mpData.
+            mpData.epochTime = new GPSData.GPStime(epochTime.Week, epochTime.Second);
+
+            // calc absolute mp1, absolute mp2
+            int retC1 = GetAbsoluteMp(prn, P1, L1, L2, 1, ref absMp1);
+            int retC2 = GetAbsoluteMp(prn, P2, L1, L2, 2, ref absMp2);
+            // Both absolute values are computed before either is tested, so a failure on the
+            // second frequency also returns -1. Nothing has been added to or removed from the
+            // window at that point.
+            if (retC1 != 1) return -1;
+            if (retC2 != 1) return -1;
+
             // keep a moving window of the last epochs
             if (qcpar.floatMpListToRealTime[prn] != null)
             {
@@ -57,19 +70,6 @@ namespace BRANOVO
             {
                 qcpar.floatMpListToRealTime[prn] = new List<FloatMp>();
             }
-
-            // The epoch time is copied into a new object, so later changes to epochTime do not
-            // reach mpData.
-            mpData.epochTime = new GPSData.GPStime(epochTime.Week, epochTime.Second);
-
-            // calc absolute mp1, absolute mp2
-            int retC1 = GetAbsoluteMp(prn, P1, L1, L2, 1, ref absMp1);
-            int retC2 = GetAbsoluteMp(prn, P2, L1, L2, 2, ref absMp2);
-            // Both absolute values are computed before either is tested, so a failure on the
-            // second frequency also returns -1. Nothing has been added to the window at that
-            // point.
-            if (retC1 != 1) return -1;
-            if (retC2 != 1) return -1;
 
             floatMpInstance.absoluteMp1 = absMp1;
             floatMpInstance.absoluteMp2 = absMp2;

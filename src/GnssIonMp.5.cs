@@ -30,17 +30,6 @@ namespace BRANOVO
             #endregion
 
             #region --- 将该PRN移动平均粘贴到电离层、多路径列表中 --- 
-            // The window is trimmed before the new epoch is added, so after the Add below it holds
-            // at most Param.moveAvePnts entries. With a window of 50 and 50 stored entries, the
-            // oldest is dropped and the new one becomes the 50th.
-            if (qcpar.floatMpListToRealTime[prn] == null)
-            {
-                qcpar.floatMpListToRealTime[prn] = new List<FloatMp>();
-            }
-            else if (qcpar.floatMpListToRealTime[prn].Count >= Param.moveAvePnts)
-            {
-                qcpar.floatMpListToRealTime[prn].RemoveAt(0);  // 移除最早的历元，保持移动平均窗口长度
-            }
             // The epoch time is copied into a new GPStime, so mpData does not share the caller's
             // instance.
             mpData.epochTime = new GPSData.GPStime(epochTime.Week, epochTime.Second);
@@ -52,14 +41,25 @@ namespace BRANOVO
             getMpOk3 = GetAbsoluteMp(prn, P5, L1, L5, 3, ref absMp3);
 
             // If any of the three combinations fails, the method returns before anything is
-            // appended. The window may already have lost its oldest entry by then, which shortens
-            // it for this PRN.
+            // appended or removed.
             if (getMpOk1 != 1)
                 return -1;
             if (getMpOk2 != 1)
                 return -1;
             if (getMpOk3 != 1)
                 return -1;
+
+            // The window is trimmed before the new epoch is added, so after the Add below it holds
+            // at most Param.moveAvePnts entries. With a window of 50 and 50 stored entries, the
+            // oldest is dropped and the new one becomes the 50th.
+            if (qcpar.floatMpListToRealTime[prn] == null)
+            {
+                qcpar.floatMpListToRealTime[prn] = new List<FloatMp>();
+            }
+            else if (qcpar.floatMpListToRealTime[prn].Count >= Param.moveAvePnts)
+            {
+                qcpar.floatMpListToRealTime[prn].RemoveAt(0);  // 移除最早的历元，保持移动平均窗口长度
+            }
             #endregion
 
             #region --- 求取相对多路径值 ---

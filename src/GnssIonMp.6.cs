@@ -131,8 +131,12 @@ namespace BRANOVO
             {
                 b = Constant.cl1;
             }
+            else if (IdentifyGalSys(prn))
+            {
+                b = Constant.gal1;
+            }
             // Single-frequency multipath subtracts the phase range and twice the supplied
-            // ionospheric delay. Galileo and other systems are left with b = 0.
+            // ionospheric delay. Other systems are left with b = 0.
             mp = P - L1 * b - 2.0 * ionDelay;
 
             return 1;

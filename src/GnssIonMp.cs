@@ -418,10 +418,10 @@ namespace BRANOVO
             {
                 //探测粗差
                 meanCoor = new Position.SpatialPosition();
-                Cdetect = new CPolyFit[Constant.GNSS_MAXSATS];
+                Cdetect = qcpar.CdetectToRealTime ??= new CPolyFit[Constant.GNSS_MAXSATS];
                 for (int i = 0; i < Constant.GNSS_MAXSATS; i++)
                 {
-                    Cdetect[i] = new CPolyFit();
+                    Cdetect[i] ??= new CPolyFit();
                 }
 
                 epochStaPos = new EpochStationPostion[gnssObs.Count];
@@ -429,12 +429,13 @@ namespace BRANOVO
                 {
                     epochStaPos[i] = new EpochStationPostion();
                     epochStaPos[i].epochTime = gnssObs[i].epochTime.Clone();
-                    // The caller supplies one fixed position and one clock, and these are used for
-                    // every epoch and every system instead of per-epoch fixes.
+                    // The caller supplies one fixed position and one clock (in metres, from the
+                    // single point position), and these are used for every epoch and every system
+                    // instead of per-epoch fixes; the clocks here are in seconds.
                     epochStaPos[i].coor = MeanCoor;
-                    epochStaPos[i].gpsClk = clk;
-                    epochStaPos[i].cmpClk = clk;
-                    epochStaPos[i].gloClk = clk;
+                    epochStaPos[i].gpsClk = clk / Constant.C;
+                    epochStaPos[i].cmpClk = clk / Constant.C;
+                    epochStaPos[i].gloClk = clk / Constant.C;
                     // Every epoch adds the same coordinate, so the average equals MeanCoor
                     // whenever gnssObs is nonempty. With no epochs it stays at the origin, and the
                     // conversion still runs.

@@ -18,6 +18,10 @@ namespace BRANOVO
         public int[] initialMark;
         public double[] referenceIon;
         public List<FloatMp>[] floatMpListToRealTime;
+        /// <summary>
+        /// The single-frequency slip detector of each satellite, kept from call to call.
+        /// </summary>
+        public CPolyFit[] CdetectToRealTime;
         public double[,] MP123;
         public int[] MpCount;
         public Dictionary<int, List<MpData>> mpDataAllSvsToRealTime;

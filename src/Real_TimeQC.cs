@@ -262,7 +262,7 @@ namespace BRANOVO
             Param.GloChannelLookUp.Add(14, -7);
             Param.GloChannelLookUp.Add(15, 0);
             Param.GloChannelLookUp.Add(16, -1);
-            Param.GloChannelLookUp.Add(17, -6);
+            Param.GloChannelLookUp.Add(17, 4);
             Param.GloChannelLookUp.Add(18, -3);
             Param.GloChannelLookUp.Add(19, 3);
             Param.GloChannelLookUp.Add(20, 2);

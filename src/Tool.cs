@@ -35,12 +35,12 @@ namespace BRANOVO
             // is expected to be non-negative. A negative D makes e NaN, every comparison fails,
             // and the final branch returns 1.
             e = Math.Sqrt(D);
-            // There are three zones. Below e the full weight of 1 is kept. Between e and 3e the
-            // weight shrinks as e / (|dL| + K). Above 3e the weight is 0, which removes the
+            // There are three zones. Up to e the full weight of 1 is kept. Above e and up to 3e
+            // the weight shrinks as e / (|dL| + K). Above 3e the weight is 0, which removes the
             // observation.
             if (Math.Abs(dL) < e)
                 return 1;
-            else if (Math.Abs(dL) > e && Math.Abs(dL) < 3 * e)
+            else if (Math.Abs(dL) > e && Math.Abs(dL) <= 3 * e)
                 return e / (Math.Abs(dL) + K);
             else if (Math.Abs(dL) > 3 * e)
                 return 0;

@@ -44,28 +44,29 @@ namespace BRANOVO
             double[,] coef = new double[5, 10] {
                 { 0.0012769934, 0.0029153695, 0.062610505, 0, 0, 0, 0.00058021897, 0.0014275268, 0.043472961, 15 },
                 { 0.001268323, 0.0029152299, 0.062837393, 1.2709626e-05, 2.1414979e-05, 9.01284e-05, 0.00056794847, 0.0015138625, 0.04672951, 30 },
-                { 0.001245397, 0.0029288445, 0.063721774, 2.6523662e-05, 3.0160779e-05, 4.3497037e-05, 0.00058118019, 0.0014572752, 0.043908931, 45 },
+                { 0.0012465397, 0.0029288445, 0.063721774, 2.6523662e-05, 3.0160779e-05, 4.3497037e-05, 0.00058118019, 0.0014572752, 0.043908931, 45 },
                 { 0.0012196049, 0.0029022565, 0.063824265, 3.4000452e-05, 7.2562722e-05, 0.00084795348, 0.00059727542, 0.0015007428, 0.044626982, 60 },
                 { 0.0012045996, 0.0029024912, 0.064258455, 4.1202191e-05, 0.00011723375, 0.0017037206, 0.00061641693, 0.0017599082, 0.054736038, 75 } };
 
             mfh = 0;
             mfw = 0;
 
+            // Seasonal term is 1 on day 28 and -1 about half a year later (south of the equator
+            // half a year on); the amplitude columns are scaled by it and subtracted. Southern
+            // latitudes take the rows of their absolute value.
+            double season = Math.Cos((doy - 28 + (lat < 0 ? 365.25 / 2 : 0)) * 2 * Math.PI / 365.25);
+            lat = Math.Abs(lat);
             double latDeg = lat * 180d / Math.PI;
-            // Seasonal term is 1 on day 28 and -1 about half a year later; the amplitude columns
-            // are scaled by it.
-            double season = Math.Cos((doy - 28) * 2 * Math.PI / 365.25);
             double sinE = Math.Sin(eleArc);
             double n, o, t, u, v, w;
 
             // Below 15 or above 75 degrees the nearest row is used as is, with no extrapolation.
-            // Southern latitudes are negative and so always take the 15 degree row.
             if (latDeg <= 15 || latDeg > 75)
             {
                 int row = latDeg <= 15 ? 0 : 4;
-                n = coef[row, 0] + coef[row, 3] * season;
-                o = coef[row, 1] + coef[row, 4] * season;
-                t = coef[row, 2] + coef[row, 5] * season;
+                n = coef[row, 0] - coef[row, 3] * season;
+                o = coef[row, 1] - coef[row, 4] * season;
+                t = coef[row, 2] - coef[row, 5] * season;
                 u = coef[row, 6];
                 v = coef[row, 7];
                 w = coef[row, 8];
@@ -78,9 +79,9 @@ namespace BRANOVO
                 // Fraction of the way from this row's latitude to the next, using radians on both
                 // sides; e.g. lat 37.5 degrees gives row 1 and ratio 0.5.
                 double ratio = (lat - coef[row, 9] * Math.PI / 180) / ((coef[row + 1, 9] - coef[row, 9]) * Math.PI / 180);
-                n = Interpolate(coef, row, 0, ratio) + Interpolate(coef, row, 3, ratio) * season;
-                o = Interpolate(coef, row, 1, ratio) + Interpolate(coef, row, 4, ratio) * season;
-                t = Interpolate(coef, row, 2, ratio) + Interpolate(coef, row, 5, ratio) * season;
+                n = Interpolate(coef, row, 0, ratio) - Interpolate(coef, row, 3, ratio) * season;
+                o = Interpolate(coef, row, 1, ratio) - Interpolate(coef, row, 4, ratio) * season;
+                t = Interpolate(coef, row, 2, ratio) - Interpolate(coef, row, 5, ratio) * season;
                 u = Interpolate(coef, row, 6, ratio);
                 v = Interpolate(coef, row, 7, ratio);
                 w = Interpolate(coef, row, 8, ratio);

@@ -86,6 +86,23 @@ namespace BRANOVO.Tests
             BRANOVOCore.InnerTriQC2(clean, nav, null, null, null, null, ref before, gps, 1, 1, 1, 1);
             BRANOVOCore.InnerTriQC2(slipped, nav, null, null, null, null, ref after, gps, 1, 1, 1, 1);
             Assert.Equal(before.numOfIodSlipAboveEM + 1, after.numOfIodSlipAboveEM);
+
+            // A GLONASS slip on L2: counted by the dual-frequency check, not by the L1 check.
+            List<GPSData.GLONav> glo = new List<GPSData.GLONav>();
+            double leap = 0;
+            FileOperation.Load_GFile("data/SITE1310.16G", ref glo, ref leap);
+            int[] glonass = { 0, 1, 0, 0 };
+            CycleSlipTool.AddSlip(3, epochs[0].EpochTime, 0, epochs, 2, glonass, out clean);
+            CycleSlipTool.AddSlip(3, epochs[30].EpochTime, 200, epochs, 2, glonass, out slipped);
+            BRANOVOCore.SetDt(clean, 30, out _);
+            foreach (int bands in new[] { 1, 2 })
+            {
+                before = new SFileData();
+                after = new SFileData();
+                BRANOVOCore.InnerTriQC2(clean, null, glo, null, null, null, ref before, glonass, bands, bands, bands, bands);
+                BRANOVOCore.InnerTriQC2(slipped, null, glo, null, null, null, ref after, glonass, bands, bands, bands, bands);
+                Assert.Equal(before.numOfIodSlipAboveEM + bands - 1, after.numOfIodSlipAboveEM);
+            }
         }
     }
 }

@@ -73,6 +73,34 @@ namespace BRANOVO.Tests
         }
 
         [Fact]
+        public void SingleFrequencyStreamFindsItsSlipAndCountsEveryEpoch()
+        {
+            List<EpochObserv> obs = RinexTests.Read(RinexTests.Obs, out _);
+            for (int i = 30; i < obs.Count; i++)
+            {
+                System.Array.Find(obs[i].Gps.GpsObsevN, o => o.Prn == 2).L1 += 200;
+            }
+            Satellite.broadcastEphemeris = RawFrames.ReadNav("data/SITE1310.16N");
+            GloSatellite.EphemerisLists = new List<GLONav>();
+            CmpSatellite.broadcastEphemeris = new List<CMPNav>();
+            Real_TimeQC qc = new Real_TimeQC(1, 1, 1);
+            int[] status = new int[4];
+            SFileData[] results = null;
+            foreach (EpochObserv epoch in obs)
+            {
+                results = qc.BeginQulityCheck(ref status, epoch, new short[] { 1, 0, 0, 0 }, 30);
+            }
+            // Each satellite's detector spans the epochs, so the one slip of G02 is found.
+            Assert.Equal(1, results[0].numOfIodSlipAboveEM);
+            // Every epoch's L1 counts once.
+            Assert.Equal(60, results[0].svData.Find(sv => sv.prn == 2).numOfActualL1);
+            // GLONASS slot 17 has the channel of slot 21.
+            General.GetWaveLength(Constant.PRN_GLONASS_START + 16, 1, out double r17);
+            General.GetWaveLength(Constant.PRN_GLONASS_START + 20, 1, out double r21);
+            Assert.Equal(r21, r17);
+        }
+
+        [Fact]
         public void FrequencyCountFollowsTheBandsOfTheEpoch()
         {
             Real_TimeQC qc = new Real_TimeQC(0, 0, 0);

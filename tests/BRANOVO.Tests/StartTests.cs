@@ -91,6 +91,11 @@ namespace BRANOVO.Tests
             File.WriteAllText(notRinex, "not rinex\n");
             Assert.Equal(1, Run(out string unreadable, "qc", notRinex, "-o", dir));
             Assert.Contains("TEXT1310.16O: -7", unreadable);
+            string headerOnly = Path.Combine(dir, "HEAD1310.16O");
+            string[] lines = File.ReadAllLines(RinexTests.Obs);
+            File.WriteAllLines(headerOnly, lines[..(Array.FindIndex(lines, l => l.Contains("END OF HEADER")) + 1)]);
+            Assert.Equal(1, Run(out string noEpochs, "qc", headerOnly, "-o", dir));
+            Assert.Contains("HEAD1310.16O: -4", noEpochs);
             // A file with no navigation beside it stops at -5 and leaves the mask to the next file.
             string noNav = Path.Combine(dir, "NONV1310.16O");
             File.Copy(RinexTests.Obs, noNav);
