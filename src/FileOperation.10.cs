@@ -22,10 +22,10 @@ namespace BRANOVO
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void writeIonFile(string ionPath, string iodPath, global::System.Collections.Generic.List<global::System.Collections.Generic.List<IonData>> ionSvs)
         {
-            // Both files are opened up front and overwritten if present; an exception before Close
-            // leaves them unclosed and possibly partly written.
-            StreamWriter sw = File.CreateText(ionPath);
-            StreamWriter sw1 = File.CreateText(iodPath);
+            // Both files are opened up front and overwritten if present; an exception closes them
+            // as they stand.
+            using StreamWriter sw = File.CreateText(ionPath);
+            using StreamWriter sw1 = File.CreateText(iodPath);
 
             int size2 = ionSvs.Count;
             for (int i = 0; i < size2; i++)
@@ -64,7 +64,7 @@ namespace BRANOVO
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void writeIonAbFile(string ionPath, List<IonData> ion)
         {
-            StreamWriter sw = File.CreateText(ionPath);
+            using StreamWriter sw = File.CreateText(ionPath);
 
             int size2 = ion.Count;
             for (int j = 0; j < size2; j++)
@@ -86,8 +86,8 @@ namespace BRANOVO
         public static void writeMPFile(string mp1Path, string mp2Path, List<List<MpData>> MpSVs)
         {
 
-            StreamWriter sw = File.CreateText(mp1Path);
-            StreamWriter sw1 = File.CreateText(mp2Path);
+            using StreamWriter sw = File.CreateText(mp1Path);
+            using StreamWriter sw1 = File.CreateText(mp2Path);
             int size2 = MpSVs.Count;
             for (int i = 0; i < size2; i++)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 
@@ -15,9 +16,7 @@ namespace BRANOVO
             {
                 string line = "";
                 bool isFinished = false;
-                // The reader is closed only on the normal path; an exception jumps straight to the
-                // outer catch without closing it.
-                StreamReader sr1 = new StreamReader(FILESTRING);
+                using StreamReader sr1 = new StreamReader(FILESTRING);
                 int hf;
                 while (!isFinished)
                 {
@@ -34,17 +33,17 @@ namespace BRANOVO
                         // A0 spans 2–13, A1 14–25, A2 26–37, A3 38–49. Before parsing, one
                         // resource string is replaced with another in the field text; a line
                         // shorter than 50 characters throws and fails the whole load.
-                        ion.A0 = Convert.ToDouble(line.Substring(2, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                        ion.A1 = Convert.ToDouble(line.Substring(14, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                        ion.A2 = Convert.ToDouble(line.Substring(26, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                        ion.A3 = Convert.ToDouble(line.Substring(38, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                        ion.A0 = Convert.ToDouble(line.Substring(2, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                        ion.A1 = Convert.ToDouble(line.Substring(14, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                        ion.A2 = Convert.ToDouble(line.Substring(26, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                        ion.A3 = Convert.ToDouble(line.Substring(38, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1312")) != -1)
                     {
-                        ion.B0 = Convert.ToDouble(line.Substring(2, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                        ion.B1 = Convert.ToDouble(line.Substring(14, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                        ion.B2 = Convert.ToDouble(line.Substring(26, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                        ion.B3 = Convert.ToDouble(line.Substring(38, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                        ion.B0 = Convert.ToDouble(line.Substring(2, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                        ion.B1 = Convert.ToDouble(line.Substring(14, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                        ion.B2 = Convert.ToDouble(line.Substring(26, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                        ion.B3 = Convert.ToDouble(line.Substring(38, 12).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1332")) != -1)
                     {
@@ -63,9 +62,10 @@ namespace BRANOVO
                     gpsSatTemp = new GpsSat();
                     line = sr1.ReadLine();
                     // A record starts only where the first two characters parse as a short. Other
-                    // lines, such as continuation lines left after a skipped record, are passed
-                    // over one at a time until the next such line.
-                    if (short.TryParse(line.Substring(0, 2), out gpsSatTemp.Prn))
+                    // lines, such as continuation lines left after a skipped record or lines
+                    // shorter than two characters, are passed over one at a time until the next
+                    // such line.
+                    if (line.Length >= 2 && short.TryParse(line.Substring(0, 2), out gpsSatTemp.Prn))
                     {
                         int Year = Convert.ToInt32(line.Substring(2, 3));
                         // A two-digit year below 80 maps to the 2000s and 80 or above to the
@@ -80,11 +80,10 @@ namespace BRANOVO
                         int minute = Convert.ToInt32(line.Substring(14, 3));
                         // Seconds take 5 characters from column 17 and are later cut to a whole
                         // second, so 30.5 becomes 30.
-                        double second = Convert.ToDouble(line.Substring(17, 5));
+                        double second = Convert.ToDouble(line.Substring(17, 5), CultureInfo.InvariantCulture);
                         // DateTime rejects 60 seconds, 60 minutes and hour 24, so each overflow is
                         // carried into the next unit in order. For example, 23:59:60.0 becomes
-                        // 00:00:00 of the next day. A day carried past the end of the month is not
-                        // rolled into the next month, so DateTime throws and the whole load fails.
+                        // 00:00:00 of the next day, in the next month past the month's last day.
                         if (second == 60)
                         {
                             second = 0;
@@ -100,59 +99,59 @@ namespace BRANOVO
                             hour = 0;
                             day++;
                         }
-                        gpsSatTemp.TOC = new DateTime(Year, month, day, hour, minute, (int)second);
+                        gpsSatTemp.TOC = new DateTime(Year, month, 1, hour, minute, (int)second).AddDays(day - 1);
                         // The seven following lines each hold up to four 19-character fields at
                         // columns 3, 22, 41 and 60 (22, 41 and 60 on the first line, after the
                         // epoch). A field that cannot be converted drops only this satellite,
                         // leaving its remaining lines to the record-start check above.
                         try
                         {
-                            gpsSatTemp.Clockd = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Clockv = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Clocka = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.Clockd = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Clockv = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Clocka = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
 
                             // ReadLine returns null at end of file, so a truncated last record
                             // throws here and that record is dropped.
                             line = sr1.ReadLine();
-                            gpsSatTemp.IODE = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Crs = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.deltan = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.M0 = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.IODE = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Crs = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.deltan = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.M0 = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
 
                             line = sr1.ReadLine();
-                            gpsSatTemp.Cuc = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.E = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Cus = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.sA = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.Cuc = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.E = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Cus = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.sA = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
 
                             line = sr1.ReadLine();
-                            gpsSatTemp.TOE = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Cic = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Omega = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Cis = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.TOE = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Cic = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Omega = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Cis = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
 
                             line = sr1.ReadLine();
-                            gpsSatTemp.I0 = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Crc = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.W = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.Omegadot = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.I0 = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Crc = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.W = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.Omegadot = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
 
                             line = sr1.ReadLine();
-                            gpsSatTemp.Idot = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.L2 = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.GpsWeek = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.L2P = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.Idot = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.L2 = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.GpsWeek = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.L2P = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
 
                             line = sr1.ReadLine();
-                            gpsSatTemp.SateN = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.SateHealth = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.TGD = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
-                            gpsSatTemp.IODC = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.SateN = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.SateHealth = Convert.ToDouble(line.Substring(22, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.TGD = Convert.ToDouble(line.Substring(41, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
+                            gpsSatTemp.IODC = Convert.ToDouble(line.Substring(60, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
 
                             line = sr1.ReadLine();
                             // Only the first field of the last line is read; the rest of the line
                             // is ignored.
-                            gpsSatTemp.Tom = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")));
+                            gpsSatTemp.Tom = Convert.ToDouble(line.Substring(3, 19).Replace(BRANOVO.Properties.Resources.ResourceManager.GetString("str_1301"), BRANOVO.Properties.Resources.ResourceManager.GetString("str_1307")), CultureInfo.InvariantCulture);
                         }
                         catch (Exception)
                         {

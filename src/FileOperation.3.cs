@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 using System.Runtime.CompilerServices;
@@ -13,7 +14,8 @@ namespace BRANOVO
 		/// <summary>
 		/// Reads a GLONASS navigation file into listSat. Returns false and empties the list if
 		/// anything outside a single record's parameter lines throws; a record whose parameter
-		/// lines fail to parse is skipped and loading goes on.
+		/// lines fail to parse is skipped and loading goes on. Numbers are read with a dot
+		/// decimal separator whatever the culture.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool Load_GFile(string FILESTRING, ref List<GPSData.GLONav> listSat, ref double LeapSeconds)
@@ -22,7 +24,7 @@ namespace BRANOVO
 			{
 				string text = "";
 				bool flag = false;
-				StreamReader streamReader = new StreamReader(FILESTRING);
+				using StreamReader streamReader = new StreamReader(FILESTRING);
 				while (!flag)
 				{
 					text = streamReader.ReadLine();
@@ -53,8 +55,8 @@ namespace BRANOVO
 					gLONav.leapseconds = (int)LeapSeconds;
 					text = streamReader.ReadLine();
 					// A record starts only where the first two columns hold a number; lines that
-					// do not parse are passed over one at a time.
-					if (int.TryParse(text.Substring(0, 2), out gLONav.prn))
+					// do not parse, or are shorter, are passed over one at a time.
+					if (text.Length >= 2 && int.TryParse(text.Substring(0, 2), out gLONav.prn))
 					{
 						int num = Convert.ToInt32(text.Substring(2, 3));
 						// Two-digit years pivot at 80, so 79 becomes 2079 and 80 becomes 1980.
@@ -70,30 +72,30 @@ namespace BRANOVO
 						int num3 = Convert.ToInt32(text.Substring(8, 3));
 						int num4 = Convert.ToInt32(text.Substring(11, 3));
 						int num5 = Convert.ToInt32(text.Substring(14, 3));
-						double num6 = Convert.ToDouble(text.Substring(17, 5));
+						double num6 = Convert.ToDouble(text.Substring(17, 5), CultureInfo.InvariantCulture);
 						GPSData.GPStime gpstime = new GPSData.GPStime((double)num, (double)num2, (double)num3, (double)num4, (double)num5, num6);
 						gLONav.referenceTime = gpstime;
 						gLONav.Tb = Sysp2_Function.LeapTime2GPSTime(gpstime);
 						try
 						{
-							gLONav.TauN = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
-							gLONav.GammaN = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
-							gLONav.Tk = Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+							gLONav.TauN = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.GammaN = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.Tk = Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 							text = streamReader.ReadLine();
-							gLONav.x = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"));
-							gLONav.u = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
-							gLONav.xls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
-							gLONav.status = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+							gLONav.x = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.u = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.xls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.status = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 							text = streamReader.ReadLine();
-							gLONav.y = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"));
-							gLONav.v = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
-							gLONav.yls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
-							gLONav.channel = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+							gLONav.y = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.v = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.yls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.channel = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 							text = streamReader.ReadLine();
-							gLONav.z = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"));
-							gLONav.w = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"));
-							gLONav.zls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"));
-							gLONav.rundays = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"));
+							gLONav.z = Convert.ToDouble(text.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.w = Convert.ToDouble(text.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.zls = Convert.ToDouble(text.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+							gLONav.rundays = (int)Convert.ToDouble(text.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 						}
 						catch (Exception)
 						{

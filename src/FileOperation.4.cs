@@ -10,7 +10,6 @@ namespace BRANOVO
         /// </summary>
         public static void writeSFile(string sPath, SFileData sData)
         {
-            StreamWriter file;
             int i;
             int j;
             int k;
@@ -41,7 +40,7 @@ namespace BRANOVO
 
             // Passing false for append overwrites any existing summary file at sPath instead of
             // adding to it.
-            file = new StreamWriter(sPath, false, U.getUTF8WOBOM());
+            using StreamWriter file = new StreamWriter(sPath, false, U.getUTF8WOBOM());
 
             // 観測データのない衛星の一覧
             strSv = "";

@@ -16,7 +16,7 @@ namespace BRANOVO
         {
             // Encoding.Default is the system ANSI code page, so non-ASCII characters in input file
             // names depend on the machine that writes the report.
-            StreamWriter outfile = new StreamWriter(sPath, false, Encoding.Default);
+            using StreamWriter outfile = new StreamWriter(sPath, false, Encoding.Default);
 
             int numOfData;
             numOfData = listSData.Count;

@@ -16,7 +16,7 @@ namespace BRANOVO
         {
             // The file is overwritten rather than appended to, and text is written in the system's
             // ANSI code page, not UTF-8.
-            StreamWriter sw = new StreamWriter(sPath, false, Encoding.Default);
+            using StreamWriter sw = new StreamWriter(sPath, false, Encoding.Default);
             // Each entry in listSData produces one report block. An empty list leaves an empty
             // file.
             for (int k = 0, len = listSData.Count; k < len; k++)

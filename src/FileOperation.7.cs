@@ -546,6 +546,10 @@ namespace BRANOVO{
                             // example, 180 actual out of 200 possible gives "90.0".
                             s5 = ((double)(100.0 * (double)sData.svData[num1].numOfActualL2 / (double)sData.svData[num1].numOfPossL2)).ToString("0.0");
                         }
+                        // Under the L2 headers s3 carries the possible L2 count and s4 the actual
+                        // one, in place of the L1 percentage it held in the cells above.
+                        s4 = s3;
+                        s3 = sData.svData[num1].numOfPossL2.ToString();
                         // The slip count is turned into seconds by multiplying by the sampling
                         // interval. For example, 12 slips at a 30 s interval give "360.0".
                         s7 = ((double)sData.svData[num1].numOfSlipsAboveEM * sData.dt).ToString("0.0");
@@ -563,8 +567,6 @@ namespace BRANOVO{
                         // highlighted here.
                         if (((sData.svData[num1].prn <= Constant.PRN_GPS_START + Constant.PRN_GPS_NUM - 1 && ((double)sData.svData[num1].numOfCompleteEM / (double)sData.svData[num1].numOfPossEM < Param.dataComThreshold)) || (sData.svData[num1].prn <= Constant.PRN_GLONASS_START + Constant.PRN_GLONASS_NUM - 1 && ((double)sData.svData[num1].numOfCompleteEM / (double)sData.svData[num1].numOfPossEM < Param.dataComThreshold)) || (sData.svData[num1].prn <= Constant.PRN_COMPASS_START + Constant.PRN_COMPASS_NUM - 1 && ((double)sData.svData[num1].numOfCompleteEM / (double)sData.svData[num1].numOfPossEM < Param.dataComThreshold))))
                         {
-                            // s4 is the L1 percentage computed at the top of the loop. It is
-                            // reused here, under the L2 header columns.
                             sRtn = sRtn + "<td class=\"warningtd\">" + s3 + "</td>" + "  <td class=\"warningtd\">" + s4 + "</td>" + "  <td class=\"warningtd\">" + s5 + "</td>" + "  <td class=\"warningtd\">" + s7 + "</td>" + "  <td class=\"warningtd\">" + s8 + "</td>" + "  <td class=\"warningtd\">" + s9 + "</td>" + "  <td class=\"warningtd\">" + s10 + "</td>" + "  <td class=\"warningtd\">" + s11 + "</td>" + "</tr>" + "\r\n";
                         }
                         else

@@ -71,10 +71,10 @@ namespace BRANOVO
                     datetime = data.endEpoch.datetime;
                     string endEpochText = datetime.ToString();
                     string strDatumInterval = BRANOVO.Properties.Resources.strDatumInterval;
-                    // The span comes from the Second fields only, so it leaves out the Week
-                    // fields. Example: start 3600 and end 90000 give 86400 / 3600 = 24.0 hours.
-                    // Math.Abs keeps the value positive when end is below start.
-                    string intervalText = (Math.Abs((double) (data.endEpoch.Second - data.startEpoch.Second)) / 3600.0).ToString("0.0") + " " + BRANOVO.Properties.Resources.strHour;
+                    // The span counts weeks and seconds. Example: start 3600 and end 90000 of the
+                    // same week give 86400 / 3600 = 24.0 hours. Math.Abs keeps the value positive
+                    // when end is below start.
+                    string intervalText = (Math.Abs(data.endEpoch - data.startEpoch) / 3600.0).ToString("0.0") + " " + BRANOVO.Properties.Resources.strHour;
                     string strWeek = BRANOVO.Properties.Resources.strWeek;
                     // Week and day of week are both taken from the start epoch.
                     string weekText = data.startEpoch.Week.ToString() + "  " + BRANOVO.Properties.Resources.strDayofWeek + data.startEpoch.GetDayofWeek().ToString() + BRANOVO.Properties.Resources.strDayofWeek2;
@@ -139,7 +139,7 @@ namespace BRANOVO
                     {
                         dataUseColor = " red;";
                     }
-                    qualityHtml = qualityHtml + "<tr>" + strTheoreticalComplete + "<td>" + possObsEpochText + "</td>" + strActualComplete + "<td>" + completeObsEpochText + "</td>" + strActualCompleteAbove + "<td>" + possObsAboveText + "</td>" + strTheoreticalCompleteAbove + "<td>" + completeObsAboveText + "</td>" + strMissedNumAbove + "<td>" + missedObsAboveText + "</td>" + strDelObsAbove + "<td>" + delObsAboveText + "</td>" + strDataUseRatio + "<td' style=\"background-color:" + dataUseColor + "\";>" + dataUseRatioText + "</td></tr>";
+                    qualityHtml = qualityHtml + "<tr>" + strTheoreticalComplete + "<td>" + possObsEpochText + "</td>" + strActualComplete + "<td>" + completeObsEpochText + "</td>" + strTheoreticalCompleteAbove + "<td>" + possObsAboveText + "</td>" + strActualCompleteAbove + "<td>" + completeObsAboveText + "</td>" + strMissedNumAbove + "<td>" + missedObsAboveText + "</td>" + strDelObsAbove + "<td>" + delObsAboveText + "</td>" + strDataUseRatio + "<td' style=\"background-color:" + dataUseColor + "\";>" + dataUseRatioText + "</td></tr>";
                     slipHtml = "<table style=\"display:block;float:left;padding-left:15px\">" + BRANOVO.Properties.Resources.strSlipOverallQuality + "</table>";
                     string strSIPCounntAboveEM = BRANOVO.Properties.Resources.strSIPCounntAboveEM + data.degElevationMask.ToString() + "°/";
                     string iodSlipBelowText = data.numOfIodSlipBelowEM.ToString();
@@ -160,7 +160,7 @@ namespace BRANOVO
                     {
                         slipRatioColor = " red;";
                     }
-                    slipHtml = slipHtml + "<tr>" + strSIPCounntAboveEM + "<td>" + iodSlipBelowText + "</td>" + strMaskAngleSlipBelow + "<td>" + iodSlipAboveText + "</td>" + strMaskAngleCycSlipTitle + "<td>" + iodOrMpSlipBelowText + "</td>" + strMaskAngleCycSlipTitle2 + "<td>" + iodOrMpSlipAboveText + "</td>" + strSlipRatio + "<td' style=\"background-color:" + slipRatioColor + "\";>" + slipRatioText + "</td></tr>";
+                    slipHtml = slipHtml + "<tr>" + strSIPCounntAboveEM + "<td>" + iodSlipAboveText + "</td>" + strMaskAngleSlipBelow + "<td>" + iodSlipBelowText + "</td>" + strMaskAngleCycSlipTitle + "<td>" + iodOrMpSlipBelowText + "</td>" + strMaskAngleCycSlipTitle2 + "<td>" + iodOrMpSlipAboveText + "</td>" + strSlipRatio + "<td' style=\"background-color:" + slipRatioColor + "\";>" + slipRatioText + "</td></tr>";
                     multipathHtml = "<table style=\"display:block;float:left;padding-left:15px\">" + BRANOVO.Properties.Resources.strMPErrorQuality + "</table>";
                     string strMPRMS = BRANOVO.Properties.Resources.strMPRMS;
                     // Rounded to two decimals and printed with the current culture's decimal

@@ -92,10 +92,10 @@ namespace BRANOVO
                     sectItem_sum3 += "<td>" + Properties.Resources.tb1_end_time + "</td><td> " +
                      dct.endEpoch.datetime.ToString() + "</td>";
 
-                    // The span is the absolute difference of the two epoch Second values,
+                    // The span is the absolute difference of the two epochs, weeks included,
                     // converted to hours. For example, 0 to 86400 s gives 24.00 h. Abs keeps the
                     // value positive even if the end epoch comes before the start.
-                    double totalHours_observed = Math.Abs(dct.endEpoch.Second - dct.startEpoch.Second) / 3600.0;
+                    double totalHours_observed = Math.Abs(dct.endEpoch - dct.startEpoch) / 3600.0;
                     sectItem_sum3 += "<td> " + Properties.Resources.tb1_observed_timespan + "</td><td>" + totalHours_observed.ToString("f2") + " " +
                        Properties.Resources.tb1_hour + "</td>";
 
@@ -594,9 +594,8 @@ namespace BRANOVO
 
                         }// for Loop svData
 
-                        // The L1 table is appended directly after the completeness rows. No
-                        // </table> is written in between, so the earlier table is not closed at
-                        // this point.
+                        // The L1 table follows the completeness table, which is closed first.
+                        sectItem_sum6 += "</table>\n";
                         sectItem_sum6 += "<div class=\"title\">" + Properties.Resources.qc_result_desc5 +
                           dct.degElevationMask + "°)" + "</div>\n";
                         sectItem_sum6 += "<table width=\"1200px\" class=\"listcrxstyle\">\n";
@@ -681,6 +680,7 @@ namespace BRANOVO
                         // cannot hit zero.
                         if (f2FlagPre)
                         {
+                            sectItem_sum6 += "</table>\n";
                             sectItem_sum6 += "<div class=\"title\">" + Properties.Resources.qc_result_desc5_L2 +
                               dct.degElevationMask + "°)" + "</div>\n";
 
@@ -757,6 +757,7 @@ namespace BRANOVO
                         // possible L3 epochs, in the same way as L1 and L2.
                         if (f3FlagPre)
                         {
+                            sectItem_sum6 += "</table>\n";
                             sectItem_sum6 += "<div class=\"title\">" + Properties.Resources.qc_result_desc5_L3 +
                               dct.degElevationMask + "°)" + "</div>\n";
 
@@ -829,23 +830,22 @@ namespace BRANOVO
                             }//for Loop svData
                         }
 
+                        // This </table> closes the last table opened here.
+                        sectItem_sum6 += "</table>\n";
                     }//end of if isExtend
-                    // This single </table> closes only the last table opened. When extended output
-                    // is off it is appended to an otherwise empty sum6, so it has no matching
-                    // opening tag there.
-                    sectItem_sum6 += "</table>\n";
                 }
+                // This single </table> closes the files table of sum1, which holds the sections
+                // after it.
+                sectItem_sum6 += "</table>\n";
 
                 String sectItem_triFont = "</body>\n</html>\n";
                 // The iIndex checks are what decide where the prefix and the closing tags go.
                 // Reordering the loop or skipping an entry moves those tags with it.
                 if (iIndex == 0)
                 {
-                    // Only the first file writes the prefix, and that prefix holds the doctype
-                    // followed straight away by closing html, body and table tags. Every later
-                    // section is appended after these closing tags. Any change to the prefix
-                    // changes where each report section falls in the final string.
-                    reportStr = sectItem_doctype + sectItem_htmlEnd + sectItem_bodyEnd + sectItem_tableEnd;
+                    // Only the first file writes the prefix, the doctype; the closing body and html
+                    // tags come after the last file.
+                    reportStr = sectItem_doctype;
                 }
                 reportStr += (sectItem_begin + sectItem_sum1 + sectItem_sum2
                 + sectItem_sum3 + sectItem_sum4 + sectItem_sum5 + sectItem_sum6);

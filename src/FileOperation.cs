@@ -15,7 +15,7 @@ namespace BRANOVO
             {
                 string line = "";
                 bool flag = false;
-                StreamReader streamReader = new StreamReader(FILESTRING);
+                using StreamReader streamReader = new StreamReader(FILESTRING);
                 while (!flag)
                 {
                     line = streamReader.ReadLine();
@@ -67,7 +67,7 @@ namespace BRANOVO
                 {
                     gpsSat = new GpsSat();
                     line = streamReader.ReadLine();
-                    if (line.Length != 0)
+                    if (line.Length >= 2)
                     {
                         // A line starts a record only if its first two characters parse as a
                         // short. Other lines, including stray continuation lines, are skipped.
@@ -90,8 +90,8 @@ namespace BRANOVO
                             int minute = GPSBasicCalculation.Str2Digit(line.Substring(14, 3));
                             double num2 = GPSBasicCalculation.Str2Double(line.Substring(17, 5));
                             // A seconds field of exactly 60 is carried into the minute. That
-                            // minute can then carry into the hour, and the hour into the day. The
-                            // day is never carried into the month.
+                            // minute can then carry into the hour, the hour into the day, and a
+                            // day past the month's last into the next month.
                             if (num2 == 60.0)
                             {
                                 num2 = 0.0;
@@ -107,11 +107,9 @@ namespace BRANOVO
                                 hour = 0;
                                 day++;
                             }
-                            // An invalid date throws here, outside the inner try. For example, a
-                            // 60-second epoch on the last day of a month pushes day past the
-                            // month's length. The outer catch then clears the list and the whole
-                            // load returns false, not just this record.
-                            gpsSat.TOC = new DateTime(num, month, day, hour, minute, (int)num2);
+                            // An invalid date throws here, outside the inner try. The outer catch
+                            // then clears the list and the whole load returns false.
+                            gpsSat.TOC = new DateTime(num, month, 1, hour, minute, (int)num2).AddDays(day - 1);
                             // A record is one epoch line plus seven continuation lines. If any of
                             // them is too short, or the file ends early, this record is dropped.
                             // Lines already read are not re-read, so scanning resumes after them.

@@ -105,5 +105,42 @@ namespace BRANOVO.Tests
             Assert.Equal(5, r03.channel);
             Assert.Equal(17, r03.leapseconds);
         }
+
+        [Fact]
+        public void NavigationFilesReadUnderAnyCultureAndPastShortLines()
+        {
+            string dir = StartTests.NewDir();
+            // A GLONASS file ending in a one-character and a blank line, read where the decimal
+            // separator is a comma.
+            string gFile = Path.Combine(dir, "SITE1310.16G");
+            File.WriteAllText(gFile, File.ReadAllText("data/SITE1310.16G") + "x\n\n");
+            List<GLONav> glo = new List<GLONav>();
+            double leap = 0;
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.True(FileOperation.Load_GFile(gFile, ref glo, ref leap));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(15, glo.Count);
+            Assert.Equal(0.780881455620E-04, glo.Find(n => n.prn == 3 && n.referenceTime.Second == 2 * 86400 + 900).TauN, 15);
+
+            // A GPS record at 23:59:60 on the last day of May is one of 1 June 00:00:00, and a
+            // one-character line is passed over.
+            string[] lines = File.ReadAllLines("data/SITE1310.16N");
+            int first = System.Array.FindIndex(lines, l => l.Contains("END OF HEADER")) + 1;
+            lines[first] = lines[first].Substring(0, 2) + " 16  5 31 23 59 60.0" + lines[first].Substring(22);
+            string nFile = Path.Combine(dir, "SITE1310.16N");
+            File.WriteAllText(nFile, string.Join("\n", lines) + "\nx\n");
+            List<NavData> gps = new List<NavData>();
+            NFileHeader header = new NFileHeader();
+            Assert.True(FileOperation.Load_NFile(nFile, ref gps, ref header));
+            Assert.Equal(8, gps.Count);
+            Assert.Equal(3 * 86400.0, gps[0].lToc);
+        }
     }
 }

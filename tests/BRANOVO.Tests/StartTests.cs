@@ -77,6 +77,31 @@ namespace BRANOVO.Tests
             s = File.ReadAllText(Path.Combine(two, "qc2.S"));
             Assert.Contains("SITE1310.16O", s);
             Assert.Contains("SITF1310.16O", s);
+            // Each label stands by its own count.
+            string list = File.ReadAllText(Path.Combine(two, "qc2.html"));
+            Assert.Contains("Possible epochs above 10°/<td>755</td>Complete epochs above 10°/<td>689</td>", list);
+            Assert.Contains("IOD slips above mask</td>10°/<td>2</td><td>IOD slips below mask</td>10°/<td>0</td>", list);
+        }
+
+        [Fact]
+        public void ExtendedReportsCloseEachTableAndListTheL2Counts()
+        {
+            string dir = NewDir();
+            Param.showExtendInfo = true;
+            try
+            {
+                Run(out _, "qc", RinexTests.Obs, "-mask", "10", "-o", dir);
+                Run(out _, "qc2", RinexTests.Obs, "-mask", "10", "-o", dir);
+            }
+            finally
+            {
+                Param.showExtendInfo = false;
+            }
+            string html = File.ReadAllText(Path.Combine(dir, "qc.html"));
+            Assert.Equal(9, html.Split("<table").Length - 1);
+            Assert.Equal(9, html.Split("</table>").Length - 1);
+            // G20 has no second band: 60 possible L2 observations, none present.
+            Assert.Contains("<td class=\"warningtd\">60</td>  <td class=\"warningtd\">0</td>  <td class=\"warningtd\">0.0</td>", File.ReadAllText(Path.Combine(dir, "qc2.html")));
         }
 
         [Fact]
