@@ -733,10 +733,8 @@ namespace BRANOVO
                 sData.abNormal = false;
                 sData.errMsg = Resources.d5upDqbMgQ;
                 sData.errCode = -5;
-                Param.degElevationMask = -0.01;
                 // Unlike InnerQC, this method stops here when no selected system has an ephemeris,
-                // and the elevation mask is restored for later checks.
-                Param.degElevationMask = sData_ElevationMask;
+                // and leaves the elevation mask as it was for later checks.
                 return -5;
             }
 
@@ -1040,8 +1038,6 @@ namespace BRANOVO
                 sData.abNormal = false;
                 sData.errMsg = Resources.d5upDqbMgQ;
                 sData.errCode = -5;
-                Param.degElevationMask = -0.01;
-                Param.degElevationMask = sData_ElevationMask;
                 return -5;
             }
 
@@ -1429,9 +1425,7 @@ namespace BRANOVO
                     sData[i].abNormal = false;
                     sData[i].errMsg = Resources.d5upDqbMgQ;
                     sData[i].errCode = -5;
-                    Param.RealtimedegElevationMask = -0.01;
                     Result[i] = -5;
-                    Param.RealtimedegElevationMask = sData_ElevationMask;
                     continue;
                 }
 

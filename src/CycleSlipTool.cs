@@ -35,30 +35,21 @@ namespace BRANOVO
                 obs.Gps.obsnum = gnssObs[i].Gps.obsnum;
                 for (int j = 0; j < gnssObs[i].Gps.obsnum; j++)
                 {
-                    obs.Gps.GpsObsevN[j] = new GpsObsev();
-                    obs.Gps.GpsObsevN[j].Prn = gnssObs[i].Gps.GpsObsevN[j].Prn;
-                    obs.Gps.GpsObsevN[j].C1 = gnssObs[i].Gps.GpsObsevN[j].C1;
-                    obs.Gps.GpsObsevN[j].L1 = gnssObs[i].Gps.GpsObsevN[j].L1;
-                    obs.Gps.GpsObsevN[j].P1 = gnssObs[i].Gps.GpsObsevN[j].P1;
-                    obs.Gps.GpsObsevN[j].P2 = gnssObs[i].Gps.GpsObsevN[j].P2;
-                    obs.Gps.GpsObsevN[j].L2 = gnssObs[i].Gps.GpsObsevN[j].L2;
-                    obs.Gps.GpsObsevN[j].P5 = gnssObs[i].Gps.GpsObsevN[j].P5;
-                    obs.Gps.GpsObsevN[j].L5 = gnssObs[i].Gps.GpsObsevN[j].L5;
+                    obs.Gps.GpsObsevN[j] = CopyObs(gnssObs[i].Gps.GpsObsevN[j]);
                 }
                 obs.Glo.GlonassObsevN = new GlonassObsev[gnssObs[i].Glo.obsnum];
                 obs.Glo.obsnum = gnssObs[i].Glo.obsnum;
                 for (int j = 0; j < gnssObs[i].Glo.obsnum; j++)
                 {
-                    GlonassObsev o = gnssObs[i].Glo.GlonassObsevN[j];
-                    obs.Glo.GlonassObsevN[j] = new GlonassObsev { Prn = o.Prn, channel = o.channel, C1 = o.C1, L1 = o.L1, P1 = o.P1, P2 = o.P2, L2 = o.L2, P5 = o.P5, L5 = o.L5 };
+                    obs.Glo.GlonassObsevN[j] = CopyObs(gnssObs[i].Glo.GlonassObsevN[j]);
+                    obs.Glo.GlonassObsevN[j].channel = gnssObs[i].Glo.GlonassObsevN[j].channel;
                 }
                 obs.Cmp.CmpObsevN = new CmpObsev[gnssObs[i].Cmp.obsnum];
                 obs.Cmp.Gpstime = gnssObs[i].Cmp.Gpstime;
                 obs.Cmp.obsnum = gnssObs[i].Cmp.obsnum;
                 for (int j = 0; j < gnssObs[i].Cmp.obsnum; j++)
                 {
-                    CmpObsev o = gnssObs[i].Cmp.CmpObsevN[j];
-                    obs.Cmp.CmpObsevN[j] = new CmpObsev { Prn = o.Prn, C1 = o.C1, L1 = o.L1, P1 = o.P1, P2 = o.P2, L2 = o.L2, P5 = o.P5, L5 = o.L5 };
+                    obs.Cmp.CmpObsevN[j] = CopyObs(gnssObs[i].Cmp.CmpObsevN[j]);
                 }
                 addGnssObs.Add(obs);
             }
@@ -106,6 +97,14 @@ namespace BRANOVO
                 }
             }
             return 1;
+        }
+
+        /// <summary>
+        /// A copy of the Prn, the codes and the phases of one observation.
+        /// </summary>
+        static T CopyObs<T>(T obs) where T : GpsObsev, new()
+        {
+            return new T { Prn = obs.Prn, C1 = obs.C1, L1 = obs.L1, P1 = obs.P1, P2 = obs.P2, L2 = obs.L2, P5 = obs.P5, L5 = obs.L5 };
         }
 
         /// <summary>

@@ -16,9 +16,6 @@ namespace BRANOVO
         {
             String reportStr = "";
             String sectItem_doctype = "<!doctype html>\n";
-            String sectItem_htmlEnd = "</html>\n";
-            String sectItem_bodyEnd = "</body>\n";
-            String sectItem_tableEnd = "</table>\n";
             int iIndex = 0;
             for (int iCount = listSData.Count; iIndex < iCount; ++iIndex)
             {

@@ -83,8 +83,8 @@ namespace BRANOVO
         //Initiate class members
         public SFileData()
         {
-            // These assignments repeat the field initializers, and the restore constructor sets
-            // the same values before its guarded reads.
+            // These assignments repeat the field initializers; the restore constructor runs them
+            // before its reads.
             mp3limit = 0.65f;
             gpsFrequencyNum = 2;
             gloFrequencyNum = 2;
@@ -152,10 +152,10 @@ namespace BRANOVO
         }
 
         /// <summary>
-        /// Field initializers also run before this constructor body, so any field that is not read
-        /// here keeps its initializer value.
+        /// The default constructor runs first, so any field that is not read here keeps its
+        /// default value.
         /// </summary>
-        public SFileData(SerializationInfo info, StreamingContext ctxt)
+        public SFileData(SerializationInfo info, StreamingContext ctxt) : this()
         {
             // Each key and Get type must match what GetObjectData writes. Renaming a key or
             // changing a field's type breaks reading of already saved data, unless the read is
@@ -205,17 +205,8 @@ namespace BRANOVO
             dataComThreshold = info.GetSingle("dataComThreshold");
             // Every field read inside this try was added to the saved form later. A missing key
             // makes the Get call throw, so the reads stop at the first absent field. Fields read
-            // before that point keep their restored values. Fields after it keep the values set
-            // here, which must stay the same as the field initializers and the default
-            // constructor. Otherwise older saved data and new objects start from different
-            // defaults. snr, meanRmsMp3 and moveAveMp3 are not set here, so if they are not
-            // read they keep their initializer values (a new SnrInfo, -1 and 0).
-            mp3limit = 0.65f;
-            gpsFrequencyNum = 2;
-            gloFrequencyNum = 2;
-            cmpFrequencyNum = 2;
-            slipThreshold = 3;
-            showExtendInfo = true;
+            // before that point keep their restored values, and fields after it keep the defaults
+            // of the default constructor, as new objects have them.
             try
             {
                 snr = (SnrInfo)info.GetValue("snr", typeof(SnrInfo));
@@ -232,7 +223,7 @@ namespace BRANOVO
             }
             catch (Exception)
             {
-                // The fields not read keep the values set above.
+                // The fields not read keep their defaults.
             }
         }
     }
