@@ -511,7 +511,6 @@ namespace BRANOVO
             GPSNdataLst = new List<NavData>();
 
             GLONdataLst = new List<GLONav>();
-            VvCG9mxjS5hwJA3mIN5(this);
         }
         static CSIDecode2()
         {

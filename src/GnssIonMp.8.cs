@@ -11,9 +11,6 @@ namespace BRANOVO
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] static GnssIonMp()
         {
-            // InitializeRuntime runs before the shared lists are created, so the lists do not
-            // exist yet while that call runs.
-            InitializeRuntime();
             // These three lists are static, so all users of GnssIonMp share one set of
             // per-satellite series for the whole process.
             floatMpList = new List<FloatMp>();
@@ -157,11 +154,6 @@ namespace BRANOVO
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal static double CallMax(double a1, double a2)
         {
             return max(a1 , a2);
-        }
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal static void InitializeRuntime()
-        {
-            VwjxYi8hSBYYn5trQ5.hVGpcgrmfeTuIQIfNA.VCdjKUnzMkVx7();
         }
     }
 }
