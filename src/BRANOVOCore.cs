@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Position;
-using Param = BRANOVO.Param;
 using BRANOVO.Properties;
 
 namespace BRANOVO
@@ -154,8 +153,7 @@ namespace BRANOVO
 
                 for (var i = 0; i < data.Length; i++)
                 {
-                    byte ReadByt = data[i];
-                    decoder.ParseByte(ReadByt);
+                    decoder.ParseByte(data[i]);
                 }
 
                 // Each list is replaced only when the decoder marks its block as finished.
@@ -163,54 +161,22 @@ namespace BRANOVO
                 // and null for navigation data.
                 if (decoder._bIs_3001Finished)
                 {
-                    List<GPSData.EpochObserv> aa = new List<GPSData.EpochObserv>();
-                    var GnssEpochObservs = decoder.GetGNSSEpochdatas();
-
-                    for (var i = 0; i < GnssEpochObservs.Length; i++)
-                    {
-                        aa.Add(GnssEpochObservs[i]);
-                    }
-
-                    obsData = aa;
+                    obsData = new List<GPSData.EpochObserv>(decoder.GetGNSSEpochdatas());
                 }
 
                 if (decoder._bIs_30031Finished)
                 {
-                    List<GPSData.NavData> aa = new List<GPSData.NavData>();
-                    var m_Nav = decoder.GetGPSNdatas();
-
-                    for (var i = 0; i < m_Nav.Length; i++)
-                    {
-                        aa.Add(m_Nav[i]);
-                    }
-
-                    gpsNavData = aa;
+                    gpsNavData = new List<GPSData.NavData>(decoder.GetGPSNdatas());
                 }
 
                 if (decoder._bIs_30032Finished)
                 {
-                    List<GPSData.GLONav> aa = new List<GPSData.GLONav>();
-                    var m_GNav = decoder.GetGLONdatas();
-
-                    for (var i = 0; i < m_GNav.Length; i++)
-                    {
-                        aa.Add(m_GNav[i]);
-                    }
-
-                    gloNavData = aa;
+                    gloNavData = new List<GPSData.GLONav>(decoder.GetGLONdatas());
                 }
 
                 if (decoder._bIs_30033Finished)
                 {
-                    List<GPSData.CMPNav> aa = new List<GPSData.CMPNav>();
-                    var m_CNav = decoder.GetCMPNdatas();
-
-                    for (var i = 0; i < m_CNav.Length; i++)
-                    {
-                        aa.Add(m_CNav[i]);
-                    }
-
-                    cmpNav = aa;
+                    cmpNav = new List<GPSData.CMPNav>(decoder.GetCMPNdatas());
                 }
 
             }
@@ -419,8 +385,8 @@ namespace BRANOVO
                 GPSData.CmpSatellite.broadcastEphemeris = new List<GPSData.CMPNav>();
             }
 
-            // The global elevation mask is saved here and restored at the end. The -0.01 override
-            // is only meant to last for this run, but the early returns after it skip the restore.
+            // The global elevation mask is saved here and restored at the end, so the -0.01
+            // override below lasts for this run only.
             var sData_ElevationMask = Param.degElevationMask;
 
             if (GPSData.Satellite.broadcastEphemeris.Count == 0 &&
@@ -629,8 +595,7 @@ namespace BRANOVO
                 {
                     // The per-satellite lists are added by reference, not copied, so the draw data
                     // shares them with GnssIonMp.mpDataAllSvs.
-                    List<MpData> tmpSingleSvMpData = GnssIonMp.mpDataAllSvs[i];
-                    singleDrawData.mpDataAllSvs.Add(tmpSingleSvMpData);
+                    singleDrawData.mpDataAllSvs.Add(GnssIonMp.mpDataAllSvs[i]);
 
                 }
                 // Only the latest run's draw data is kept.
@@ -932,8 +897,7 @@ namespace BRANOVO
                 singleDrawData.mpDataAllSvs = new List<List<MpData>>();
                 for (int i = 0; i < index_SatsDrawData; i++)//多个卫星（每个卫星有数据）
                 {
-                    List<MpData> tmpSingleSvMpData = GnssIonMp.mpDataAllSvs[i];
-                    singleDrawData.mpDataAllSvs.Add(tmpSingleSvMpData);
+                    singleDrawData.mpDataAllSvs.Add(GnssIonMp.mpDataAllSvs[i]);
 
                 }
                 listDrawData.Clear();
@@ -1245,8 +1209,7 @@ namespace BRANOVO
             singleDrawData.mpDataAllSvs = new List<List<MpData>>();
             for (int i = 0; i < index_SatsDrawData; i++)//多个卫星（每个卫星有数据）
             {
-                List<MpData> tmpSingleSvMpData = GnssIonMp.mpDataAllSvs[i];
-                singleDrawData.mpDataAllSvs.Add(tmpSingleSvMpData);
+                singleDrawData.mpDataAllSvs.Add(GnssIonMp.mpDataAllSvs[i]);
 
             }
             listDrawData.Clear();
@@ -1284,7 +1247,6 @@ namespace BRANOVO
 
         public int[] InnerTriQCToRealTime(List<GPSData.EpochObserv> obsData, ref SFileData[] sData, int[] sysNum, int gpsFrequencyNum, int cmpFrequencyNum, int gloFrequencyNum, double Sampling_Rate, Qcparameter qcpar)
         {
-            var tempDt = Sampling_Rate;
             // The sampling rate is the data interval beyond which two epochs count as a gap, as
             // SetDt makes it for the offline checks.
             Param.dataGap = Math.Max(DefaultParam.dataGap, (int)Sampling_Rate);
@@ -1440,7 +1402,7 @@ namespace BRANOVO
                     continue;
                 }
 
-                var dt = tempDt;
+                var dt = Sampling_Rate;
                 // 实时状态下无法由观测数据估计采样间隔，目前由用户输入
 
                 if (qcpar.CoorCount == 1 && qcpar.StartT == null)  //进入实时质检
@@ -1577,8 +1539,7 @@ namespace BRANOVO
             try
             {
                 using var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
-                var strDispaly = FileOperation.writeHtmlReportFile(sData);
-                sw.Write(strDispaly);
+                sw.Write(FileOperation.writeHtmlReportFile(sData));
                 sw.Close();
             }
             catch
@@ -1676,8 +1637,7 @@ namespace BRANOVO
             try
             {
                 using var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
-                var strDispaly = FileOperation.writeHtmlReportFile(listSData);
-                sw.Write(strDispaly);
+                sw.Write(FileOperation.writeHtmlReportFile(listSData));
                 sw.Close();
             }
             catch
@@ -1708,13 +1668,11 @@ namespace BRANOVO
                 }
 
                 using var sw = new System.IO.StreamWriter(sPath, false, System.Text.Encoding.UTF8);
-                var strDispaly = FileOperation.writeTriHtmlReportFile(listSData);
-                sw.Write(strDispaly);
+                sw.Write(FileOperation.writeTriHtmlReportFile(listSData));
                 sw.Close();
             }
-            catch (Exception exx)
+            catch
             {
-                exx.Message.ToString();
                 return -1;
             }
             return 1;

@@ -37,13 +37,13 @@ namespace BRANOVO
             prnForL1AboveCutAngle = new List<int>();
             prnForL2AboveCutAngle = new List<int>();
             prnForL1L2AboveCutAngle = new List<int>();       
-            // All five arrays share length 135, so any index valid for one is valid for the
-            // others; an index of 135 or more throws IndexOutOfRangeException.
-            CA = new double[135];
-            CY = new double[135];
-            L1 = new double[135];
-            L2 = new double[135];
-            channel = new short[135];
+            // All five arrays share length GNSS_MAXSATS, so any index valid for one is valid for
+            // the others.
+            CA = new double[Constant.GNSS_MAXSATS];
+            CY = new double[Constant.GNSS_MAXSATS];
+            L1 = new double[Constant.GNSS_MAXSATS];
+            L2 = new double[Constant.GNSS_MAXSATS];
+            channel = new short[Constant.GNSS_MAXSATS];
         }
     }
 }

@@ -1,4 +1,3 @@
-using BRANOVO;
 using System;
 
 namespace BRANOVO

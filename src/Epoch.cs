@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 
 namespace BRANOVO
 {
@@ -12,8 +11,7 @@ namespace BRANOVO
         public int time;
         public double sec;
         public DateTime dateTime;
-        [MethodImpl(MethodImplOptions.NoInlining)]
-public static bool operator ==(Epoch ep1, Epoch ep2)
+        public static bool operator ==(Epoch ep1, Epoch ep2)
         {
             // Seconds are compared exactly as doubles, so values differing by rounding never
             // match.
@@ -24,8 +22,7 @@ public static bool operator ==(Epoch ep1, Epoch ep2)
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-public static bool operator !=(Epoch ep1, Epoch ep2)
+        public static bool operator !=(Epoch ep1, Epoch ep2)
         {
             if(ep1.time!=ep2.time||ep1.sec!=ep2.sec)
             {

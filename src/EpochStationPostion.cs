@@ -21,11 +21,8 @@ namespace BRANOVO
         /// </summary>
         public EpochStationPostion()
         {
-            if (true)
-            {
-                sysMark = new int[3];
-                coor = new Position.SpatialPosition();
-            }
+            sysMark = new int[3];
+            coor = new Position.SpatialPosition();
         }
     }
 }

@@ -34,10 +34,7 @@ namespace BRANOVO
         /// </summary>
         public GnssObserv()
         {
-            if (true)
-            {
-                satXYZ = new SpatialPosition();
-            }
+            satXYZ = new SpatialPosition();
         }
     }
 }

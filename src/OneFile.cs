@@ -32,13 +32,10 @@ namespace BRANOVO
         /// </summary>
         public OneFile()
         {
-            if (true)
-            {
-                obsFile = "";
-                gpsNavFile = "";
-                gloNavFile = "";
-                cmpNavFile = "";
-            }
+            obsFile = "";
+            gpsNavFile = "";
+            gloNavFile = "";
+            cmpNavFile = "";
         }
     }
 

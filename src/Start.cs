@@ -112,7 +112,7 @@ namespace BRANOVO
         /// <summary>
         /// Hands the threshold options to the checker; absent ones keep their current values.
         /// </summary>
-        static void Thresholds2(Dictionary<string, string> opt, bool qc2)
+        static void SetThresholds(Dictionary<string, string> opt, bool qc2)
         {
             if (!Array.Exists(Thresholds, opt.ContainsKey))
             {
@@ -140,7 +140,7 @@ namespace BRANOVO
         static int Qc(List<string> files, Dictionary<string, string> opt, string dir)
         {
             int[] sysMark = Systems(opt);
-            Thresholds2(opt, false);
+            SetThresholds(opt, false);
             int[] freq = Array.ConvertAll((opt.ContainsKey("-freq") ? opt["-freq"] : "0,0,0").Split(','), int.Parse);
             List<SFileData> results = new List<SFileData>();
             int exit = 0;
@@ -180,7 +180,7 @@ namespace BRANOVO
         static int Qc2(List<string> files, Dictionary<string, string> opt, string dir)
         {
             int[] sysMark = Systems(opt);
-            Thresholds2(opt, true);
+            SetThresholds(opt, true);
             BatchProcessFiles batch = new BatchProcessFiles();
             foreach (string file in files)
             {
@@ -244,7 +244,7 @@ namespace BRANOVO
             int nfgps, nfcmp, nfglo;
             new Real_TimeQC(0, 0, 0).DetectFrequencyNum(obs[0], out nfgps, out nfcmp, out nfglo);
             Real_TimeQC qc = new Real_TimeQC(nfgps, nfcmp, nfglo);
-            Thresholds2(opt, false);
+            SetThresholds(opt, false);
             int[] sysMark = Systems(opt);
             short[] usedSystem = Array.ConvertAll(sysMark, s => (short)s);
             double rate = Number(opt, "-rate", General.GetDt(obs));
