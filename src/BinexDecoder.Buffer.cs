@@ -1,10 +1,8 @@
-using BRANOVO;
 namespace BRANOVO
 {
     public partial class BinexDecoder
     {
         //解析主要函数...
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void DecodeBinexBuffer()
         {
 			//-----------原始数据-----------------
@@ -288,15 +286,10 @@ namespace BRANOVO
 					}
 				}
 
-				// The array built here is replaced on the next line by ToArray, which sets the
-				// length to the list count.
-				epochobs.Gps.GpsObsevN = new GPSData.GpsObsev[_gpsdata.Count];
 				epochobs.Gps.GpsObsevN = _gpsdata.ToArray();
 				epochobs.Gps.obsnum = _gpsdata.Count;
-				epochobs.Glo.GlonassObsevN = new GPSData.GlonassObsev[_glodata.Count];
 				epochobs.Glo.GlonassObsevN = _glodata.ToArray();
 				epochobs.Glo.obsnum = _glodata.Count;
-				epochobs.Cmp.CmpObsevN = new GPSData.CmpObsev[_cmpdata.Count];
 				epochobs.Cmp.CmpObsevN = _cmpdata.ToArray();
 				epochobs.Cmp.obsnum = _cmpdata.Count;
 				_epochdatas.Add(epochobs);
@@ -330,9 +323,9 @@ namespace BRANOVO
 				case 7: channel = (GPSData.Channel)12; return 1;
 				case 11: channel = (GPSData.Channel)1; return 2;
 				case 12: channel = (GPSData.Channel)0; return 2;
-				case 13: channel = (GPSData.Channel)10; return 2;
+				case 13: channel = GPSData.Channel.L2C; return 2;
 				case 14: channel = (GPSData.Channel)11; return 2;
-				case 15: channel = (GPSData.Channel)9; return 2;
+				case 15: channel = GPSData.Channel.BLENDING; return 2;
 				case 16: channel = (GPSData.Channel)2; return 2;
 				case 17: channel = (GPSData.Channel)3; return 2;
 				case 18: channel = (GPSData.Channel)4; return 2;

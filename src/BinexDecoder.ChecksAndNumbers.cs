@@ -1,10 +1,7 @@
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
 	public partial class BinexDecoder
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool regular_crc_check(uint mess_length, uint i, byte[] data)
 		{
 			uint crc = 0U;
@@ -53,20 +50,20 @@ namespace BRANOVO
 			{
 				return false;
 			}
-			byte[] array = new byte[mess_length];
+			byte[] message = new byte[mess_length];
 			uint index = 0U;
 			// The MD5 digest covers only the message bytes. The 16 bytes after them are compared
 			// one by one against the digest.
 			for (uint pos = i + 1U; pos <= i + mess_length; pos++)
 			{
-				array[index] = data[pos];
+				message[index] = data[pos];
 				index++;
 			}
-			byte[] array2 = md5(array);
+			byte[] digest = md5(message);
 			index = 0U;
 			for (uint pos = i + 1U + mess_length; pos <= i + 16U + mess_length; pos++)
 			{
-				if (array2[index++] != data[pos])
+				if (digest[index++] != data[pos])
 				{
 					return false;
 				}
@@ -74,7 +71,6 @@ namespace BRANOVO
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool enhanced_crc_check(uint mess_length, uint i, byte[] data)
 		{
 			uint crc = 0U;
@@ -106,18 +102,18 @@ namespace BRANOVO
 			{
 				return false;
 			}
-			byte[] array = new byte[mess_length];
+			byte[] message = new byte[mess_length];
 			uint index = 0U;
 			for (uint pos = i + 1U; pos <= i + mess_length; pos++)
 			{
-				array[index] = data[pos];
+				message[index] = data[pos];
 				index++;
 			}
-			byte[] array2 = md5(array);
+			byte[] digest = md5(message);
 			index = 0U;
 			for (uint pos = i + 1U + mess_length; pos <= i + 16U + mess_length; pos++)
 			{
-				if (array2[index++] != data[pos])
+				if (digest[index++] != data[pos])
 				{
 					return false;
 				}
@@ -125,49 +121,47 @@ namespace BRANOVO
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int link_sint(byte[] shuju, int ww, int shu)
 		{
-			int num2 = 0;
-			for (int num = 0; num < shu; num++)
+			int value = 0;
+			for (int n = 0; n < shu; n++)
 			{
-				num2 += (int)shuju[ww++];
+				value += shuju[ww++];
 				// Shifts between bytes but not after the last, so the bytes are read big-endian.
-				if (num != shu - 1)
+				if (n != shu - 1)
 				{
-					num2 <<= 8;
+					value <<= 8;
 				}
 			}
 			// Sign-extends from shu * 8 bits, so shu must be between 1 and 4 to fit an int.
-			return (int)get_buma(num2, (uint)(shu * 8));
+			return (int)get_buma(value, (uint)(shu * 8));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public double link_real(byte[] shuju, int ww, int shu)
 		{
-			long num3 = 0L;
+			long bits = 0L;
 			double result = 0.0;
 			if (shu == 8)
 			{
-				for (int num = 0; num < shu; num++)
+				for (int n = 0; n < shu; n++)
 				{
-					num3 += (long)((ulong)shuju[ww++]);
-					if (num != shu - 1)
+					bits += shuju[ww++];
+					if (n != shu - 1)
 					{
-						num3 <<= 8;
+						bits <<= 8;
 					}
 				}
-				result = System.BitConverter.Int64BitsToDouble(num3);
+				result = System.BitConverter.Int64BitsToDouble(bits);
 			}
 			if (shu == 4)
 			{
-				byte[] array = new byte[4];
+				byte[] bytes = new byte[4];
 				// Reverses the four bytes before conversion.
 				for (int i = 3; i >= 0; i--)
 				{
-					array[i] = shuju[ww++];
+					bytes[i] = shuju[ww++];
 				}
-				result = System.BitConverter.ToSingle(array, 0);
+				result = System.BitConverter.ToSingle(bytes, 0);
 			}
 			return result;
 		}

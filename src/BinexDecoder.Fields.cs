@@ -1,6 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class BinexDecoder
@@ -10,16 +8,11 @@ namespace BRANOVO
         /// 将相位观测值换算为周
         /// </summary>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public phase get_zhou(phase c1, byte guangcezhi_id, byte xitong_id, sbyte frequency_channel_number)
         {
             // Each branch divides phase_range by a per-signal divisor to turn it into cycles. Any
             // system or observation id not listed leaves phase_range as it came in, and the value
             // is still returned.
-            double Clight;
-            //光速
-
-            Clight = 299792458.0;
             // Only systems 0, 1 and 4 are converted. Every other system id falls through with the
             // value unchanged.
             switch (xitong_id)
@@ -64,16 +57,16 @@ namespace BRANOVO
                     {
                         case 1:
                         case 2:
-                            // For GLONASS the divisor depends on the channel, computed as Clight
+                            // For GLONASS the divisor depends on the channel, computed as Constant.C
                             // divided by the frequency in Hz. For example, channel -7 gives 1602 -
                             // 3.9375 = 1598.0625 MHz, and channel 0 gives 1602 MHz.
-                            c1.phase_range = c1.phase_range / (Clight / ((1602.0 + frequency_channel_number * 0.5625) * Math.Pow(10, 6)));
+                            c1.phase_range = c1.phase_range / (Constant.C / ((1602.0 + frequency_channel_number * 0.5625) * Math.Pow(10, 6)));
                             break;
                         case 11:
                         case 12:
                             // Same form as the first GLONASS band, but with a 1246 MHz base and a
                             // 0.4375 MHz step per channel. Channel 1 gives 1246.4375 MHz.
-                            c1.phase_range = c1.phase_range / (Clight / ((1246.0 + frequency_channel_number * 0.4375) * Math.Pow(10, 6)));
+                            c1.phase_range = c1.phase_range / (Constant.C / ((1246.0 + frequency_channel_number * 0.4375) * Math.Pow(10, 6)));
                             break;
                         case 14:
                         case 15:
@@ -120,7 +113,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="bianhao">卫星系统编号</param>
         /// <returns>卫星系统名称</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string get_Satellite_System_IDs(byte bianhao)
         {
             // Ids above 5 all map to the same default string.
@@ -152,14 +144,11 @@ namespace BRANOVO
         /// <param name="system_bianhao">卫星系统编号</param>
         /// <param name="obs_bianhao">观测值code编号</param>
         /// <returns>具体观测值编码</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string get_Observation_Code_IDs(byte system_bianhao, byte obs_bianhao)
         {
-            byte guance_system;
-            guance_system = system_bianhao;
             // Systems other than 0, 1 and 4, and ids missing from their table, fall through to the
             // default string below.
-            switch (guance_system)
+            switch (system_bianhao)
             {
                 //GPS系统
                 case 0:
@@ -274,7 +263,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="time">需要转化的时间（6字节）</param>
         /// <returns>标准时间（秒）</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public double get_time(byte[] time)
         {
             double millsecond;
@@ -299,7 +287,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="nsv">nsv对应的原始数据</param>
         /// <returns>NSV标志位</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public nsv_flags get_nsv_flags(byte nsv)
         {
             nsv_flags BineXNSV_tmp;
@@ -318,7 +305,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="y">rxclkoff后面的四个字节</param>
         /// <returns>rxclkoff标志位</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public rxclkoff get_from_rxclkoff(int y)
         {
             rxclkoff BinexRxxlkoff_tmp;
@@ -340,7 +326,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="k">order中的一个子字符：k</param>
         /// <returns>systimeheader中的几个参数</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public systimeheader get_from_systimeheader(byte k)
         {
             systimeheader BINEX_systimeheader_tmp;
@@ -359,7 +344,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="y">systimeoffset之后的原始数据</param>
         /// <returns>相关参数</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public systimeoffset[] get_systimeoffset(byte[] y)
         {
             systimeoffset[] BINEX_systimeoffset_tmp;
@@ -401,7 +385,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="k">order后面的k</param>
         /// <returns>相关参数</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public svid get_svid_and_obsnumber(byte k)
         {
             svid BINEX_svid_tmp;
@@ -422,7 +405,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="k">obs_codes之后一个字符</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public obs_code get_obscode(byte k, byte system_bianma)
         {
             obs_code BINEX_OBS_CODE_tmp;
@@ -446,7 +428,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="k">obsflag后的一个字节</param>
         /// <returns>obsflag的相关参数</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public obsflag0 get_obsflag0(byte k)
         {
             obsflag0 BINEX_OBSFLAGS_tmp;
@@ -471,7 +452,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="k">obsflag后面的字节</param>
         /// <returns>obsflag的相关参数</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public obsflag1 get_obsflag1(byte k)
         {
             obsflag1 BINEX_OBSFLAG_TMP;
@@ -491,7 +471,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="k">obsflag2后面的字节</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public obsflag2 get_obsflag2(byte k)
         {
             obsflag2 BINEX_OBSFLAG_tmp;

@@ -1,10 +1,8 @@
 using System;
-using System.Runtime.CompilerServices;
 namespace BRANOVO
 {
     public partial class BinexDecoder
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool gps_Ephemeris_decode(uint mess_length, uint jishu, uint i, Byte[] shuju)
         {
             GPSData.NavData temp_navdataGPS_Week = new GPSData.NavData();
@@ -87,7 +85,6 @@ namespace BRANOVO
             _bIs_30031Finished = true;
             return true;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool f_05_decode(uint mess_length, uint jishu, uint i, Byte[] shuju)
         {
             obs_zhi chaogui = default(obs_zhi);

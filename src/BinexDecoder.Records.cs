@@ -28,16 +28,15 @@ namespace BRANOVO
         public byte[] ReadBytes(string fPath)
         {
             // Whole file is loaded at once, so its length must fit in an int.
-            FileStream mysteama = new FileStream(fPath, FileMode.Open, FileAccess.Read);
-            BinaryReader binDec = new BinaryReader(mysteama, Encoding.Default);
-            byte[] bytFileBuffer = new byte[mysteama.Length];
-            binDec.Read(bytFileBuffer, 0, (int)mysteama.Length);
-            mysteama.Close();
+            FileStream stream = new FileStream(fPath, FileMode.Open, FileAccess.Read);
+            BinaryReader binDec = new BinaryReader(stream, Encoding.Default);
+            byte[] bytFileBuffer = new byte[stream.Length];
+            binDec.Read(bytFileBuffer, 0, (int)stream.Length);
+            stream.Close();
             binDec.Close();
             return bytFileBuffer;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool jiemawenjian_bigendian(uint mess_length, uint jishu, uint i, byte[] shuju)
         {
             byte m;
@@ -67,7 +66,6 @@ namespace BRANOVO
             return false;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool compass_Ephemeris_decode(uint mess_length, uint jishu, uint i, byte[] shuju)
         {
             CMPNav navCompass = new CMPNav();
@@ -179,7 +177,6 @@ namespace BRANOVO
             return true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool GLONASS_Ephemeris_decode(uint mess_length, uint jishu, uint i, byte[] shuju)
         {
             byte status_m, status_p, status_n, n;

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 
 namespace BRANOVO
@@ -9,13 +8,12 @@ namespace BRANOVO
         /// <summary>
         /// Bits 0-1 hold the auxiliary block id and bit 7 holds the follows flag.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public obsflag3 get_obsflag3(byte k)
         {
-            obsflag3 jj = new obsflag3();
-            jj.aux_block_id = (byte)(k & 3);
-            jj.follows_flag = (byte)((k & 128) >> 7);
-            return jj;
+            obsflag3 result = new obsflag3();
+            result.aux_block_id = (byte)(k & 3);
+            result.follows_flag = (byte)((k & 128) >> 7);
+            return result;
         }
 
         /// <summary>
@@ -23,36 +21,34 @@ namespace BRANOVO
         /// 1/1000 and added to chankao_rang. Five bytes give an absolute 38-bit value scaled by
         /// 1/1000. Any other length leaves weiju at its default.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public rang get_rang(byte[] k, double chankao_rang)
         {
-            rang jj = new rang();
-            int bb = k.Length;
-            switch (bb)
+            rang result = new rang();
+            switch (k.Length)
             {
                 case 2:
                 {
-                    jj.range_and_reference_range_2bit = get_buma((k[0] << 8) + k[1], 16);
-                    jj.weiju = jj.range_and_reference_range_2bit / 1000.0 + chankao_rang;
+                    result.range_and_reference_range_2bit = get_buma((k[0] << 8) + k[1], 16);
+                    result.weiju = result.range_and_reference_range_2bit / 1000.0 + chankao_rang;
                     break;
                 }
                 case 3:
                 {
                     // Only the low 4 bits of the first byte belong to the 20-bit value. Its top
                     // two bits are the cno low bits.
-                    jj.range_and_reference_range_3bit = get_buma(((k[0] & 15) << 16) + (k[1] << 8) + k[2], 20);
-                    jj.weiju = jj.range_and_reference_range_3bit / 1000.0 + chankao_rang;
-                    jj.cno_ls = (k[0] & 192) >> 6;
+                    result.range_and_reference_range_3bit = get_buma(((k[0] & 15) << 16) + (k[1] << 8) + k[2], 20);
+                    result.weiju = result.range_and_reference_range_3bit / 1000.0 + chankao_rang;
+                    result.cno_ls = (k[0] & 192) >> 6;
                     break;
                 }
                 case 5:
                 {
-                    jj.weiju = (k[4] + (k[3] << 8) + (k[2] << 16) + ((long)k[1] << 24) + ((long)(k[0] & 63) << 32)) / 1000.0;
-                    jj.cno_ls = (k[0] & 192) >> 6;
+                    result.weiju = (k[4] + (k[3] << 8) + (k[2] << 16) + ((long)k[1] << 24) + ((long)(k[0] & 63) << 32)) / 1000.0;
+                    result.cno_ls = (k[0] & 192) >> 6;
                     break;
                 }
             }
-            return jj;
+            return result;
         }
 
         /// <summary>
@@ -60,39 +56,38 @@ namespace BRANOVO
         /// divided by 1000. A bit6 value other than 0 or 1 leaves phase_range unset, but get_zhou
         /// still runs.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public phase get_phase(byte[] k, byte bit6, byte bit5, double weiju, byte guangcezhi_id, byte xitong_id, sbyte frequency_channel_number)
         {
-            phase jj = new phase();
+            phase result = new phase();
             if (bit6 == 0)
             {
                 // In this form the first byte gives 6 value bits and the cno low bits, so the
                 // value is 22 bits wide.
-                jj.phase_range_bit6_0 = get_buma((k[1] << 8) + ((k[0] & 63) << 16) + k[2], 22);
-                jj.cno_lsb_bit6_0 = (k[0] & 192) >> 6;
+                result.phase_range_bit6_0 = get_buma((k[1] << 8) + ((k[0] & 63) << 16) + k[2], 22);
+                result.cno_lsb_bit6_0 = (k[0] & 192) >> 6;
                 if (bit5 != 0)
                 {
-                    jj.phase_range = jj.phase_range_bit6_0 * 0.1 / 1000.0 + weiju;
+                    result.phase_range = result.phase_range_bit6_0 * 0.1 / 1000.0 + weiju;
                 }
                 else
                 {
-                    jj.phase_range = jj.phase_range_bit6_0 * 0.02 / 1000.0 + weiju;
+                    result.phase_range = result.phase_range_bit6_0 * 0.02 / 1000.0 + weiju;
                 }
             }
             else if (bit6 == 1)
             {
-                jj.phase_range_bit6_1 = get_buma(k[2] + (k[1] << 8) + (k[0] << 16), 24);
+                result.phase_range_bit6_1 = get_buma(k[2] + (k[1] << 8) + (k[0] << 16), 24);
                 if (bit5 != 0)
                 {
-                    jj.phase_range = jj.phase_range_bit6_1 * 0.1 / 1000.0 + weiju;
+                    result.phase_range = result.phase_range_bit6_1 * 0.1 / 1000.0 + weiju;
                 }
                 else
                 {
-                    jj.phase_range = jj.phase_range_bit6_1 * 0.02 / 1000.0 + weiju;
+                    result.phase_range = result.phase_range_bit6_1 * 0.02 / 1000.0 + weiju;
                 }
             }
-            jj = get_zhou(jj, guangcezhi_id, xitong_id, frequency_channel_number);
-            return jj;
+            result = get_zhou(result, guangcezhi_id, xitong_id, frequency_channel_number);
+            return result;
         }
 
         /// <summary>
@@ -101,7 +96,6 @@ namespace BRANOVO
         /// subtracting one and inverting the lower bits. Example: 16 bits, 0xFFFF gives 0xFFFE, the
         /// inverted low 15 bits give 1, and the result is -1.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public long get_buma(long shu, uint bit_number)
         {
             long xx = 0L;
@@ -135,7 +129,6 @@ namespace BRANOVO
         /// Joins the two-bit low part onto the high part shifted left by 2. The shift pair on the
         /// return keeps only the low 10 bits. Example: msb 3 and lsb 1 give 13.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public double get_cno(byte cno_msb, byte cno_lsb)
         {
             uint msb = (uint)(cno_msb) << 2;
@@ -158,7 +151,6 @@ namespace BRANOVO
         /// the caller can step past the field. If all four bytes have the high bit set, shuju[i +
         /// 5] is read, and a shorter array throws.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public uint getlength_big_endian(byte[] shuju, uint i, out uint jishu)
         {
             uint ll = 0;
@@ -223,7 +215,6 @@ namespace BRANOVO
         /// The swaps put the bytes into big-endian order before the bits are merged. Example: 0x85
         /// 0x01 gives (1 &lt;&lt; 7) + 5 = 133.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public uint getlength_little_endian(byte[] shuju, uint i, out uint jishu)
         {
             uint ll = 0;
@@ -301,7 +292,6 @@ namespace BRANOVO
         /// <summary>
         /// The one-byte check is a running XOR of every byte.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public uint crc8(byte crc, uint reg)
         {
             reg = crc ^ reg;
@@ -313,7 +303,6 @@ namespace BRANOVO
         /// cast to ushort keeps the register at 16 bits. The caller passes the returned register
         /// into the next call.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public uint crc16(uint crc, uint reg)
         {
             uint xx;
@@ -338,7 +327,6 @@ namespace BRANOVO
         /// Same byte-at-a-time scheme with polynomial 0x04C11DB7 and no bit reflection. Bits
         /// shifted past bit 31 drop out of the uint.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public uint crc32(uint crc, uint reg)
         {
             uint xx;
@@ -359,12 +347,10 @@ namespace BRANOVO
             return reg;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public byte[] md5(byte[] haha)
+        public byte[] md5(byte[] data)
         {
             using MD5 md5 = MD5.Create();//实例化一个md5对像 
-            byte[] encryptdata = md5.ComputeHash(haha);
-            return encryptdata;
+            return md5.ComputeHash(data);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GPSData;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class BinexDecoder
@@ -35,7 +33,6 @@ namespace BRANOVO
         /// 逐字节解码
         /// </summary>
         /// <param name="ReadByt">当前字节</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ParseByte(byte ReadByt)
         {
             UInt32 j1, i4;
@@ -70,7 +67,6 @@ namespace BRANOVO
         /// <param name="ReadByts">字节流数组，每次传进来几个字节，这几个字节称为一个segment</param>
         /// <param name="start">传进来的字节流数组有效数据的起始坐标</param>
         /// <param name="length">传进来的字节流数组有效数据的长度</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ParseByteArray(byte[] ReadByts, int start, int length)
         {
             uint k1, j1;
@@ -114,7 +110,6 @@ namespace BRANOVO
         /// 获取观测数据
         /// </summary>
         /// <returns>返回伪距载波观测相关数据</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public EpochObserv[] GetGNSSEpochdatas()
         {
             EpochObserv[] epochObservs = null;
@@ -135,7 +130,6 @@ namespace BRANOVO
         /// 获取GPS星历数据
         /// </summary>
         /// <returns>返回GPS星历数据</returns>         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public NavData[] GetGPSNdatas()
         {
             NavData[] tempndata = null;
@@ -155,7 +149,6 @@ namespace BRANOVO
         /// 获取格洛纳数据
         /// </summary>
         /// <returns>返回格洛纳数据</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public GLONav[] GetGLONdatas()
         {
             GLONav[] obsvp = null;
@@ -173,7 +166,6 @@ namespace BRANOVO
         /// 获取北斗数据
         /// </summary>
         /// <returns>返回北斗数据</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public CMPNav[] GetCMPNdatas()
         {
             CMPNav[] cmpNavData = null;

@@ -65,7 +65,7 @@ namespace BRANOVO
             EpochObserv[] tmpE = null;
             if (EpochDatasLst != null)
             {
-                tmpE = (EpochObserv[])EpochDatasLst.ToArray();
+                tmpE = EpochDatasLst.ToArray();
                 EpochDatasLst.Clear();
             }
             _bIs_1004Finished = false;
@@ -77,7 +77,7 @@ namespace BRANOVO
             NavData[] tmpN = null;
             if (GPSNdataLst != null)
             {
-                tmpN = (NavData[])GPSNdataLst.ToArray();
+                tmpN = GPSNdataLst.ToArray();
                 GPSNdataLst.Clear();
             }
             _bIs_1019Finished = false;
@@ -88,7 +88,7 @@ namespace BRANOVO
             GLONav[] tmpN = null;
             if (GLONdataLst != null)
             {
-                tmpN = (GLONav[])GLONdataLst.ToArray();
+                tmpN = GLONdataLst.ToArray();
                 GLONdataLst.Clear();
             }
             _bIs_1020Finished = false;
@@ -273,13 +273,13 @@ namespace BRANOVO
                         double iode = word;
 
                         double crs = Change(buffer, 56, 2) / Math.Pow(2d, 5d);
-                        double deltaN = Change(buffer, 61, 2) / Math.Pow(2d, 43d) * 3.141592653589793;
+                        double deltaN = Change(buffer, 61, 2) / Math.Pow(2d, 43d) * Math.PI;
 
                         // Each 32-bit parameter is split: top 8 bits from the byte read here, low
                         // 24 from the next word via Change(...,3).
                         hiPart = Change(buffer, 60, 1) << 24;
                         loPart = Change(buffer, 64, 3);
-                        double m0 = (hiPart + loPart) / Math.Pow(2d, 31d) * 3.141592653589793;
+                        double m0 = (hiPart + loPart) / Math.Pow(2d, 31d) * Math.PI;
 
                         double cuc = Change(buffer, 69, 2) / Math.Pow(2d, 29d);
 
@@ -307,30 +307,30 @@ namespace BRANOVO
 
                         hiPart = Change(buffer, 96, 1) << 24;
                         loPart = Change(buffer, 100, 3);
-                        double omega0 = (hiPart + loPart) / Math.Pow(2d, 31d) * 3.141592653589793;
+                        double omega0 = (hiPart + loPart) / Math.Pow(2d, 31d) * Math.PI;
 
                         double cis = Change(buffer, 105, 2) / Math.Pow(2d, 29d);
 
                         hiPart = Change(buffer, 104, 1) << 24;
                         loPart = Change(buffer, 108, 3);
-                        double i0 = (hiPart + loPart) / Math.Pow(2d, 31d) * 3.141592653589793;
+                        double i0 = (hiPart + loPart) / Math.Pow(2d, 31d) * Math.PI;
 
                         double crc = Change(buffer, 113, 2) / 32d;
 
                         hiPart = Change(buffer, 112, 1) << 24;
                         loPart = Change(buffer, 116, 3);
-                        double perigee = (hiPart + loPart) / Math.Pow(2d, 31d) * 3.141592653589793;
+                        double perigee = (hiPart + loPart) / Math.Pow(2d, 31d) * Math.PI;
 
                         hiByte = (sbyte)buffer[123];
                         value = BitConverter.ToInt32(buffer, 120);
                         value = (value & 0xFFFFC0) >> 6;
                         hiByte = (sbyte)((hiByte & 63) << 2);
-                        double omegaDot = (hiByte * 256 * 256 + value) / Math.Pow(2d, 43d) * 3.141592653589793;
+                        double omegaDot = (hiByte * 256 * 256 + value) / Math.Pow(2d, 43d) * Math.PI;
 
                         hiByte = (sbyte)buffer[126];
                         ushort idotLo = buffer[125];
                         hiByte = (sbyte)((hiByte & 63) << 2);
-                        double idot = (hiByte * 64 + idotLo) / Math.Pow(2d, 43d) * 3.141592653589793;
+                        double idot = (hiByte * 64 + idotLo) / Math.Pow(2d, 43d) * Math.PI;
 
                         NavData gpsdata = new NavData();
                         gpsdata.ulPRN = prn;
@@ -405,7 +405,7 @@ namespace BRANOVO
                         }
 
                         Observ gpsepoch = new Observ();
-                        gpsepoch.Gpstime = new GPStime((int)week, tow);
+                        gpsepoch.Gpstime = new GPStime(week, tow);
                         gpsepoch.GpsObsevN = obsnumlst.ToArray();
                         gpsepoch.obsnum = gpsepoch.GpsObsevN.Length;
                         // An epoch with no valid satellites is consumed as a good frame but not
@@ -543,8 +543,8 @@ namespace BRANOVO
             TWOP16 = TWOP14 * 4.0;
             TWOP12_INTEGER = 4096.0;
             TWOP16_INTEGER = 65536.0;
-            PITWOM31 = (3.141592653589793 * TWOM31);
-            PITWOM43 = (3.141592653589793 * TWOM43);
+            PITWOM31 = (Math.PI * TWOM31);
+            PITWOM43 = (Math.PI * TWOM43);
             RootGM = 1.996498054094e7;
             OMEGA = 7.2921151467e-5;
             GPSWeek = 0;

@@ -27,8 +27,7 @@ namespace BRANOVO {
         private static double TwoM55 = 2.7755575615628914E-17;
 
         /// <summary>
-        /// This is the pi value used to turn semicircle fields into radians. omegaDot and idot use
-        /// the same value as a literal.
+        /// This is the pi value used to turn semicircle fields into radians.
         /// </summary>
         private static double GpsPi = 3.141592653589793;
         #endregion
@@ -49,7 +48,7 @@ namespace BRANOVO {
 
             #region Get PRN number
             bytes = new byte[4];
-            Array.Copy((Array)dat, 0, (Array)bytes, 0, bytes.Length);
+            Array.Copy(dat, 0, bytes, 0, bytes.Length);
 
             iac = 0;
             i = 3;
@@ -69,7 +68,7 @@ namespace BRANOVO {
             // Each subframe is eight 4-byte words at dat offsets 8, 40 and 72. Each word is stored
             // low byte first, and the loop below takes byte 3 first. So bit 0 of each 32-bit slot
             // is the word's most significant bit, and field offsets count from there.
-            Array.Copy((Array)dat, 8, (Array)bytes, 0, 32);
+            Array.Copy(dat, 8, bytes, 0, 32);
             bits = new bool[bytes.Length * 8];
 
             for (j = 0; j < words.Length; j++)
@@ -108,7 +107,7 @@ namespace BRANOVO {
             bytes = new byte[words.Length * 4];
             // This reuses the 256-entry bit array from subframe 1. Every entry is overwritten
             // because the copy length and loop bounds are the same.
-            Array.Copy((Array)dat, 40, (Array)bytes, 0, 32);
+            Array.Copy(dat, 40, bytes, 0, 32);
 
             for (j = 0; j < words.Length; j++)
             {
@@ -144,7 +143,7 @@ namespace BRANOVO {
             #region Subframe 3
             words = new int[8];
             bytes = new byte[words.Length * 4];
-            Array.Copy((Array)dat, 72, (Array)bytes, 0, 32);
+            Array.Copy(dat, 72, bytes, 0, 32);
 
             for (j = 0; j < words.Length; j++)
             {
@@ -165,9 +164,9 @@ namespace BRANOVO {
             double i0 = Bits.bitsTwoComplement(Bits.concat(Bits.subset(bits, 88, 8), Bits.subset(bits, 104, 24))) * GpsPi * TwoM31;
             double crc = Bits.bitsTwoComplement(Bits.subset(bits, 136, 16)) * TwoM5;
             double omega = Bits.bitsTwoComplement(Bits.concat(Bits.subset(bits, 152, 8), Bits.subset(bits, 168, 24))) * GpsPi * TwoM31;
-            double omegaDot = Bits.bitsTwoComplement(Bits.subset(bits, 200, 24)) * TwoM43 * 3.141592653589793;
+            double omegaDot = Bits.bitsTwoComplement(Bits.subset(bits, 200, 24)) * TwoM43 * GpsPi;
             int iode3 = (int)Bits.bitsToUInt(Bits.subset(bits, 232, 8));
-            double idot = Bits.bitsTwoComplement(Bits.subset(bits, 240, 14)) * TwoM43 * 3.141592653589793;
+            double idot = Bits.bitsTwoComplement(Bits.subset(bits, 240, 14)) * TwoM43 * GpsPi;
             #endregion
 
             #region Fill navigation data
@@ -308,12 +307,12 @@ namespace BRANOVO {
             {
                 // Two empty arrays compare as unequal. The loop stops at the first differing
                 // element.
-                bool aa = b1.Length != 0 && b1.Length == b2.Length;
-                for (int i = 0; aa && i < b1.Length; i++)
+                bool equal = b1.Length != 0 && b1.Length == b2.Length;
+                for (int i = 0; equal && i < b1.Length; i++)
                 {
-                    aa = b1[i] == b2[i];
+                    equal = b1[i] == b2[i];
                 }
-                return aa;
+                return equal;
             }
             #endregion
             #region concat

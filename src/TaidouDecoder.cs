@@ -2,7 +2,6 @@ using GPSData;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace BRANOVO
@@ -98,7 +97,6 @@ namespace BRANOVO
         private byte[] _data;
         private GPSData.GPStime LastEpochTime;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ParseByte(byte ReadByt)
         {
             // When the buffer is nearly full, the bytes already scanned past (before FirstIndex)
@@ -120,7 +118,6 @@ namespace BRANOVO
             ParseAllFrame();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ParseAllFrame()
         {
             FrameIndex = FirstIndex;
@@ -191,7 +188,6 @@ namespace BRANOVO
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool DecodeFrame()
         {
             bool result = false;
@@ -214,7 +210,6 @@ namespace BRANOVO
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int DecodeObs()
         {
             // The bit string starts at the payload, so bits 0 to 11 are the message type that has
@@ -346,7 +341,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public int DecodeEphemeris()
         {
             string BitData = GetRawBitString(PackData, FrameIndex + 3, FrameLen);
@@ -496,7 +490,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetRawBitString(byte[] raw_data, int startIndex, int length)
         {
             StringBuilder BitString = new StringBuilder();
@@ -523,7 +516,6 @@ namespace BRANOVO
         /// <summary>
         /// 读取二进制文件
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public byte[] ReadBytes(string fPath)
         {
             FileStream stream = new FileStream(fPath, FileMode.Open, FileAccess.Read);
@@ -541,18 +533,15 @@ namespace BRANOVO
         /// <param name="crc1"></param>
         /// <param name="crc2"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool isCRCValid(byte[] crc1, byte[] crc2)
         {
             bool isValid = true;
-            int num1 = crc1.Length;
-            int num2 = crc2.Length;
             // Both arrays must be exactly 3 bytes long. Any other length counts as a mismatch.
-            if (num1 != 3)
+            if (crc1.Length != 3)
             {
                 return false;
             }
-            if (num2 != 3)
+            if (crc2.Length != 3)
             {
                 return false;
             }
@@ -567,7 +556,6 @@ namespace BRANOVO
             return isValid;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void InitCRC24Table(ulong[] crcTable)
         {
             // The table is built by doubling. Entry i+j is entry j XOR the reduced value for bit
@@ -591,7 +579,6 @@ namespace BRANOVO
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static byte[] CalcCRC24(byte[] data, int length)
         {
             ulong[] crcTable = new ulong[256];
@@ -617,7 +604,6 @@ namespace BRANOVO
             return ret;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public GPSData.EpochObserv[] GetGNSSEpochdatas()
         {
             GPSData.EpochObserv[] GNSSEpochN = GNSSEpochObserv.ToArray();
@@ -628,7 +614,6 @@ namespace BRANOVO
             return GNSSEpochN;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public GPSData.NavData[] GetGPSNdatas()
         {
             GPSData.NavData[] GPSNdata = LstNavData.ToArray();
@@ -637,7 +622,6 @@ namespace BRANOVO
             return GPSNdata;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public GPSData.GLONav[] GetGLONdatas()
         {
             GPSData.GLONav[] GLONdata = LstGLONav.ToArray();
@@ -646,7 +630,6 @@ namespace BRANOVO
             return GLONdata;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public GPSData.CMPNav[] GetCMPNdatas()
         {
             GPSData.CMPNav[] CMPNdata = LstCMPNav.ToArray();
@@ -655,7 +638,6 @@ namespace BRANOVO
             return CMPNdata;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public TaidouDecoder()
         {
             GNSSEpochObserv = new List<GPSData.EpochObserv>();

@@ -120,10 +120,10 @@ namespace BRANOVO
         public List<double[]> GetStationBLH()
         {
             // The list is copied before Clear so the caller's result is not emptied with it.
-            List<double[]> aaa = new List<double[]>(stationBLHList);
+            List<double[]> stationBLH = new List<double[]>(stationBLHList);
             stationBLHList.Clear();
             _bIs_POSBLHFinished = false;
-            return aaa;
+            return stationBLH;
         }
 
         public byte[] ReadBytes(string fPath)
