@@ -1,6 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class GnssIonMp
@@ -15,7 +13,6 @@ namespace BRANOVO
         /// <param name="mark">Frequency combination (1, 2 or 3)</param>
         /// <param name="mp">Multipath</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetAbsoluteMp(int prn, double P, double L1, double L2, int mark, ref double mp)
         {
             double alpha = 0.0;
@@ -107,7 +104,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetSingleFreqAbsoluteMp(int prn, double P, double L1, double ionDelay, ref double mp)
         {
             double b = 0.0;
@@ -142,13 +138,11 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GetRelativeMp(double absoluteMp, double mean)
         {
             return absoluteMp - mean;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetAbsoluteIon(int prn, double L2, double L1, ref double absoluteIon)
         {
             double alpha = 0.0;
@@ -194,13 +188,11 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GetRelativeIon(double absoluteIon, double referenceIon)
         {
             return absoluteIon - referenceIon;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetIod(double relativeIon1, GPSData.GPStime t1, double relativeIon0, GPSData.GPStime t0, out double iod, out bool iodSlip)
         {
             iodSlip = false;
@@ -239,7 +231,6 @@ namespace BRANOVO
         /// <param name="sData"></param>
         /// <param name="ionData"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetIonIod(double L1, double L2, GPSData.GPStime epochTime, double arcEle, int initialMark, ref double referenceIon, GPSData.GPStime preEpochTime, double preRelativeIon, double preIod,
                 int prn, ref SFileData sData, ref IonData ionData)
         {

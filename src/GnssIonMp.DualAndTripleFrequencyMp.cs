@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GPSData;
-using System.Runtime.CompilerServices;
 using static BRANOVO.Param;
 
 namespace BRANOVO
@@ -25,7 +24,6 @@ namespace BRANOVO
         /// <param name="mIodSlip">MIOD方法是否检测出周跳标志</param>
         /// <param name="sData">周跳统计</param>
         /// <param name="mpData">粗差结果</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetMp(int prn, GPStime epochTime, double P1, double P2, double L1, double L2,
             double arcEle, int mpNum, bool mIodSlip, ref SFileData sData, ref MpData mpData)
         {
@@ -237,7 +235,6 @@ namespace BRANOVO
         /// 三频MP计算（事后处理），移动窗口为floatMpList，其余同GetTriMpToRealTime
         /// </summary>
         /// <returns>-1：该卫星历元内三个MP组合不全；1：成功</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetTriMp(int prn, GPStime epochTime, double P1, double P2, double P5, double L1, double L2, double L5,
             double arcEle, int mpNum, bool mIodSlip, ref SFileData sData, ref MpData mpData)
         {

@@ -26,7 +26,6 @@ namespace BRANOVO
         /// <param name="sData">S data.</param>
         /// <param name="mpData">Mp data.</param>
         /// <param name="qcpar">Qcpar.</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetMpToRealTime(int prn, GPSData.GPStime epochTime,
             double P1, double P2, double L1, double L2,
             double arcEle, int mpNum, bool mIodSlip,

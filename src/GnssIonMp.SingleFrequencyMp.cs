@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using GPSData;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class GnssIonMp
@@ -9,7 +7,6 @@ namespace BRANOVO
         /// <summary>
         /// 单频MP计算
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetSingleFreqMp(int prn, GPStime epochTime, double P1, double L1, double arcEle, int mpNum, bool mCycleSlip, ref SFileData sData, ref MpData mpData)
         {
             //单频码相位组合
@@ -153,7 +150,6 @@ namespace BRANOVO
         /// Real-time variant: same steps, but the window is held per satellite in
         /// qcpar.floatMpListToRealTime indexed by prn, so prn must be a valid index there.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetSingleFreqMpToRealTime(int prn, GPStime epochTime, double P1, double L1, double arcEle, int mpNum, bool mCycleSlip, ref SFileData sData, ref MpData mpData, Qcparameter qcpar)
         {
             //单频码相位组合

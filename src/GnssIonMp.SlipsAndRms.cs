@@ -2,16 +2,12 @@ using GPSData;
 using System;
 
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-
-
 namespace BRANOVO
 {
     public partial class GnssIonMp//GNSS电离层和MP相关函数
     {
         private const string iodSlipMark = "[slip]";
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetIonIodRealtime(double L1, double L2, GPStime epochTime, double arcEle, int initialMark, ref double referenceIon, GPStime preEpochTime, double preRelativeIon, double preIod, int prn, ref SFileData sData, ref IonData ionData)
         {
             ionData.epochTime = new GPStime(epochTime.Week, epochTime.Second);
@@ -77,7 +73,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Boolean IdentifyDataGap(GPStime time1, GPStime time0)
         {
             Boolean dataGap = false;
@@ -90,7 +85,6 @@ namespace BRANOVO
             return dataGap;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifySingleFreqMpSlip(List<FloatMp> floatMpList, Boolean mCycleSlip, ref Boolean mp1Slip)
         {
             int num = floatMpList.Count;
@@ -119,7 +113,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifyMpSlip(List<FloatMp> floatMpList, Boolean mIodSlip, ref Boolean mp1Slip, ref Boolean mp2Slip)
         {
             int num = floatMpList.Count;
@@ -155,7 +148,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifyTriMpSlip(List<FloatMp> floatMpList, Boolean mIodSlip, ref Boolean mp1Slip, ref Boolean mp2Slip, ref Boolean mp3Slip)
         {
             int num = floatMpList.Count;
@@ -200,7 +192,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifyMpSlipTrial(double currMp, double runRms, double runMean, 
             ref Boolean mpSlip,int mark)
         {
@@ -222,7 +213,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetMpRms(List<List<MpData>> MpSVs, ref SFileData sData)
         {
             int num = MpSVs.Count;
@@ -308,7 +298,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetTriMpRms(List<List<MpData>> MpSVs, ref SFileData sData)
         {
             int num = MpSVs.Count;
@@ -426,7 +415,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetTriMpRmsToRealTime(Dictionary<int, List<MpData>> MpSVs, ref SFileData sData,
                                     int[] satSystems, Boolean[] NewSateFlag, Qcparameter qcpar)
         {
@@ -579,7 +567,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double CalculateFloatMean(List<FloatMp> floatMpList, int mark)
         {
             //mark:1，absoluteMp1；2，absoluteMp2；3，absoluteMp3
@@ -616,7 +603,6 @@ namespace BRANOVO
             return means;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Boolean IdentifyGpsSys(int prn)
         {
             Boolean isGps = false;
@@ -628,7 +614,6 @@ namespace BRANOVO
             return isGps;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Boolean IdentifyGloSys(int prn)
         {
             Boolean isGlo = false;
@@ -639,7 +624,6 @@ namespace BRANOVO
             return isGlo;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Boolean IdentifyCmpSys(int prn)
         {
             Boolean isCmp = false;
@@ -649,7 +633,6 @@ namespace BRANOVO
             }
             return isCmp;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Boolean IdentifyGalSys(int prn)
         {
             Boolean isGal = false;

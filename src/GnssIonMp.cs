@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class GnssIonMp
@@ -10,7 +8,6 @@ namespace BRANOVO
         /// <summary>
         /// 获得电离层和MP值
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetIonTriMp(List<EpochGnssObserv> gnssObs, ref SFileData sData, int[] satSystems, int gpsFrequencyNum, int cmpFrequencyNum, int gloFrequencyNum, int galFrequencyNum)
         {
             int maxsats = Constant.GNSS_MAXSATS;
@@ -400,7 +397,6 @@ namespace BRANOVO
         /// <summary>
         /// 获得电离层和MP值
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetIonTriMpToRealTime(List<EpochGnssObserv> gnssObs, ref SFileData sData, int[] satSystems, int gpsFrequencyNum, int cmpFrequencyNum, int gloFrequencyNum, Position.SpatialPosition MeanCoor, double clk, Qcparameter qcpar)
         {
             int maxsats = Constant.GNSS_MAXSATS;
@@ -730,7 +726,6 @@ namespace BRANOVO
         /// <summary>
         /// 求MP和电离层（老文件HQC）
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetIonMp(List<EpochGnssObserv> gnssObs, ref SFileData sData, int[] satSystems)
         {
             // This is the dual-frequency-only path. It has no frequency count and no
@@ -849,7 +844,6 @@ namespace BRANOVO
             return 1;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double max(double a1, double a2)
         {
             double larger = 0;
@@ -866,7 +860,6 @@ namespace BRANOVO
             return larger;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         /// <summary>
         /// 计算均值和中误差
         /// </summary>

@@ -11,10 +11,9 @@ namespace BRANOVO
        /// </summary>
        public static int GetIonCorrBySingleMode(int hour, SpatialPosition staXYZ,GeoPosition staBLH,double eleArc,SpatialPosition satelliteXYZ,double f1,out double ion)
         {
-            double t, I, m, r, n, _a, _b, _e;
+            double t, I, m, r, n, _a, _b;
             double a = 1e+17;
             double b = 3e+17;
-            _e=3.141592653589793;
              _a = 37500;
 
             r = Math.Sqrt((satelliteXYZ.x - staXYZ.x) * (satelliteXYZ.x - staXYZ.x) +
@@ -22,7 +21,7 @@ namespace BRANOVO
             + (satelliteXYZ.z - staXYZ.z) * (satelliteXYZ.z - staXYZ.z));
             // Sine of the zenith angle at the 37500-unit shell height, scaled by Constant.a over
             // Constant.a plus _a; n is that shell zenith angle.
-            m = Constant.a * Math.Sin(_e / 2 - eleArc) / (Constant.a + _a);
+            m = Constant.a * Math.Sin(Math.PI / 2 - eleArc) / (Constant.a + _a);
             n = Math.Asin(m);
             I = Math.Cos(n);
             // Guards the later division by I.
@@ -30,13 +29,13 @@ namespace BRANOVO
             {
                 I = 1;
             }
-            _b = Constant.a * Math.Sin(_e - (_e / 2 - eleArc)) / (Constant.a + _a) * r;
+            _b = Constant.a * Math.Sin(Math.PI - (Math.PI / 2 - eleArc)) / (Constant.a + _a) * r;
 
-            var _x = staXYZ.x + Constant.a * Math.Sin(_e / 2 - eleArc - n) * (satelliteXYZ.x - staXYZ.x) / _b;
-            var _y = staXYZ.y + Constant.a * Math.Sin(_e / 2 - eleArc - n) * (satelliteXYZ.y - staXYZ.y) / _b;
+            var _x = staXYZ.x + Constant.a * Math.Sin(Math.PI / 2 - eleArc - n) * (satelliteXYZ.x - staXYZ.x) / _b;
+            var _y = staXYZ.y + Constant.a * Math.Sin(Math.PI / 2 - eleArc - n) * (satelliteXYZ.y - staXYZ.y) / _b;
 
             t = Math.Atan2(_y, _x);
-            t = t * 180 / _e - staBLH.l * 180 / _e;
+            t = t * 180 / Math.PI - staBLH.l * 180 / Math.PI;
             // Rounds the longitude offset to whole hours, 15 degrees each, before adding hour.
             t = Math.Round(t / 15);
             t += hour;
@@ -49,7 +48,7 @@ namespace BRANOVO
             // Day model peaks at t = 14, where the cosine is 1.
             if (t>=8&&t<=20)
             {
-                ion = 40.28*(a+b*Math.Cos((t - 14) * _e / 12))/(f1*f1*I);
+                ion = 40.28*(a+b*Math.Cos((t - 14) * Math.PI / 12))/(f1*f1*I);
             }
             else
             {

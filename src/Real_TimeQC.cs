@@ -39,8 +39,8 @@ namespace BRANOVO
             useRatiolimit = 95;
             // Cycle-slip threshold counted per 1000 observations.
             slipevery1000obs = 1000;
-            GetChanne();
-            // Must run after GetChanne so the channel table exists before the checker is
+            GetChannel();
+            // Must run after GetChannel so the channel table exists before the checker is
             // configured. The completeness limit is stored as a percentage (95) but passed as a
             // fraction (0.95).
             BRANOVOCore.SetParam2(eleMask, mp1limit, mp2limit, mp5limit, useRatiolimit / 100, slipevery1000obs);
@@ -242,7 +242,7 @@ namespace BRANOVO
 
 
 
-        public static void GetChanne()
+        public static void GetChannel()
         {
             // A new table replaces the shared static one every time a Real_TimeQC is built.
             // Hashtable.Add throws on a duplicate key, so each slot number may appear only once.
