@@ -471,20 +471,20 @@ namespace BRANOVO
         }
 
 
-        private static string[] Sep(object text)
+        private static string[] Sep(string text)
         {
             int i, j = 0, n = 0;
             string[] str = null;
-            for (i = 0; i < ((string)text).Length; i++)
+            for (i = 0; i < text.Length; i++)
             {
-                if (IsTimeChar(((string)text)[i])== true)
+                if (IsTimeChar(text[i])== true)
                 {
                     // Every occurrence of a separator is replaced at once, so the loop keeps
                     // scanning the changed string.
-                    text = ((string)text).Replace(((string)text)[i], ' ');
+                    text = text.Replace(text[i], ' ');
                 }
             }
-            str = ((string)text).Split(' ');
+            str = text.Split(' ');
             // Runs of separators give empty pieces; only non-blank pieces are counted and kept.
             for (i = 0; i < str.Length; i++)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using System.Runtime.CompilerServices;
 using Algorithm;
 using Position;
 
@@ -19,7 +18,6 @@ namespace BRANOVO
         /// <param name="prn">卫星标识号</param>
         /// <param name="satSys">卫星系统</param>
         /// <returns>-1：非法prn,1：合法的prn</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifySatSys(int prn, ref int satSys)
         {
             // The ranges are tested in this order, and the first match wins. On -1, satSys is left
@@ -57,7 +55,6 @@ namespace BRANOVO
         /// <param name="gnssObserv">格式转换之前之后的观测值</param>
         /// <param name="satSystems">输入数据集的有效卫星系统</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int ChangeFormat(List<EpochObserv> observData, ref List<EpochGnssObserv> gnssObserv, int[] satSystems)
         {
             // Return codes: -1 means no system is enabled, -2 means no input epochs, and -3 means
@@ -357,7 +354,6 @@ namespace BRANOVO
         /// <param name="withNavObs">格式转换之前之后的观测值(有星历可计算卫星位置)</param>
         /// <param name="noNavObs">格式转换之前之后的观测值(无星历无法计算卫星位置)</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetGnssSatPos(List<EpochGnssObserv> gnssObs, ref List<EpochGnssObserv> withNavObs, ref List<EpochGnssObserv> noNavObs)
         {
             // The method fails only when every ephemeris store is empty. A satellite without its
@@ -450,7 +446,6 @@ namespace BRANOVO
         /// <param name="withNavObs">格式转换之前之后的观测值(有星历可计算卫星位置)</param>
         /// <param name="noNavObs">格式转换之前之后的观测值(无星历无法计算卫星位置)</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetGnssSatPosRealTime(List<EpochGnssObserv> gnssObs, ref List<EpochGnssObserv> withNavObs, ref List<EpochGnssObserv> noNavObs)
         {
             // Galileo ephemerides are not checked here, and the real-time position lookup has no
@@ -539,7 +534,6 @@ namespace BRANOVO
         /// <param name="satPos">GPS和BDS系统卫星位置为返回值，GLONASS系统卫星位置为观测时的地固系坐标</param>
         /// <param name="satClk">卫星钟差</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool GetSingleEpochSatPos(GPStime satTime, int prn, out SpatialPosition satPos, out double satClk)
         {
             bool statusPos = false;
@@ -616,7 +610,6 @@ namespace BRANOVO
         /// <param name="satPos">GPS和BDS系统卫星位置为返回值，GLONASS系统卫星位置为观测时的地固系坐标</param>
         /// <param name="satClk">卫星钟差</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool GetSingleEpochSatPosRealTime(GPStime satTime, int prn, out SpatialPosition satPos, out double satClk)
         {
             bool statusPos = false;
@@ -678,7 +671,6 @@ namespace BRANOVO
         /// <param name="pz90XYZ">PZ90系下的ECEF坐标</param>
         /// <param name="wgs84XYZ">WGS系下的ECEF坐标</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int PZ90TOWGS84(SpatialPosition pz90XYZ, out SpatialPosition wgs84XYZ)
         {
             Matrix t = new Matrix(3, 1);
@@ -726,7 +718,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="channel">频道数</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GLO_WAVELENGTH_L1(int channel)
         {
             return Constant.C / (Constant.GLO_FREQU_L1_BASE + Constant.GLO_FREQU_L1_STEP * channel);
@@ -737,7 +728,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="channel">频道数</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GLO_WAVELENGTH_L2(int channel)
         {
             return Constant.C / (Constant.GLO_FREQU_L2_BASE + Constant.GLO_FREQU_L2_STEP * channel);
@@ -748,7 +738,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="channel">频道数</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GLO_FREQU_L1(int channel)
         {
             return Constant.GLO_FREQU_L1_BASE + Constant.GLO_FREQU_L1_STEP * channel;
@@ -759,7 +748,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="channel">频道数</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GLO_FREQU_L2(int channel)
         {
             return Constant.GLO_FREQU_L2_BASE + Constant.GLO_FREQU_L2_STEP * channel;
@@ -770,7 +758,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="channel">频道数</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GLO_ALPHA(int channel)
         {
             return Math.Pow(GLO_FREQU_L1(channel), 2) / Math.Pow(GLO_FREQU_L2(channel), 2);
@@ -782,7 +769,6 @@ namespace BRANOVO
         /// <param name="prn">GLONASS卫星标识</param>
         /// <param name="channel">频道数</param>
         /// <returns>-2：频道表为空，0：非法prn，-1：未找到频道，1：成功</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GLO_CHANNEL(int prn, out int channel)
         {
             // -99 marks the channel as not found. It stays -99 unless the lookup table holds this
@@ -826,7 +812,6 @@ namespace BRANOVO
         /// <param name="elevation">高度角</param>
         /// <param name="azimuth">方位角</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetArcEleAndAzi(SpatialPosition satPos, SpatialPosition staCoorXYZ, ref double elevation, ref double azimuth)
         {
             elevation = 0;
@@ -861,7 +846,6 @@ namespace BRANOVO
         /// <param name="gnssObs">观测数据</param>
         /// <param name="dt">采样频率，浮点型数据</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetDt(List<EpochGnssObserv> gnssObs, ref double dt)
         {
             int epochs = gnssObs.Count;
@@ -913,7 +897,6 @@ namespace BRANOVO
         /// <param name="gnssObs">观测数据</param>
         /// <param name="dt">采样频率，浮点型数据</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetDt(List<EpochObserv> gnssObs, ref double dt)
         {
             int epochs = gnssObs.Count;
@@ -958,7 +941,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="gnssObs">观测数据</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GetDt(List<EpochObserv> gnssObs)
         {
             int epochs = gnssObs.Count;
@@ -1006,7 +988,6 @@ namespace BRANOVO
         /// <param name="obsEndT">观测数据截止时间</param>
         /// <param name="channelLookUp">GLONASS卫星的频道表</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int FillGLOEphemerides(int prn, List<GLONav> originalNav, GPStime obsStartT, GPStime obsEndT, ref Hashtable channelLookUp)
         {
             FillGloNav tempFillGloNav = new FillGloNav();
@@ -1152,7 +1133,6 @@ namespace BRANOVO
         /// <param name="obsStartT">观测数据起始时间</param>
         /// <param name="obsEndT">观测数据截止时间</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int FillGLOEphemeridesToRealTime(int prn, List<GLONav> originalNav, GPStime obsStartT, GPStime obsEndT)
         {
             FillGloNav tempFillGloNav = new FillGloNav();
@@ -1260,7 +1240,6 @@ namespace BRANOVO
         /// <param name="satClk">内插得的卫星钟差</param>
         /// <param name="channel">频道数</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool GetGLOSatXYZByInterpolation(int prn, GPStime epochTime, out SpatialPosition satXYZ, out double satClk, out short channel)
         {
             bool statusPos = false;
@@ -1399,7 +1378,6 @@ namespace BRANOVO
         /// <param name="X">ECEF下的XYZ坐标</param>
         /// <param name="BLH">W84椭球下的纬度，经度，高程</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetBLH(double[,] X, ref double[,] BLH)
         {
             double a = 6.378137e6;
@@ -1436,7 +1414,6 @@ namespace BRANOVO
         /// <param name="Z"></param>
         /// <param name="BLH">测站的纬度，经度，高程</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Matrix XYZ2NEU(double X, double Y, double Z, double[,] BLH)
         {
             Matrix R = new Matrix(3, 3);
@@ -1474,7 +1451,6 @@ namespace BRANOVO
         /// <param name="BLH"></param>
         /// <param name="EAP">高度角和方位角</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetSatEAP(double x, double y, double z, double[,] BLH, ref double[,] EAP)
         {
             double[,] res = new double[3, 1];
@@ -1501,7 +1477,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="arcElevation"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool TestAboveElevation(double arcElevation)
         {
             bool statusArc = false;
@@ -1522,7 +1497,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="arcElevation"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool TestAboveElevationRealtime(double arcElevation)
         {
             bool statusArc = false;
@@ -1543,7 +1517,6 @@ namespace BRANOVO
         /// <param name="dt">设定的采样频率</param>
         /// <param name="DilutionObsData">稀释之后的观测值</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool DiluteObs(List<EpochObserv> obsData, double dt, out List<EpochObserv> DilutionObsData)
         {
             int epochNum = obsData.Count;
@@ -1586,7 +1559,6 @@ namespace BRANOVO
         /// <param name="dt">设定的采样频率</param>
         /// <param name="UsedObsData">稀释之后的观测值</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool GetUsedObs(List<EpochObserv> obsData, double dt, out List<EpochObserv> UsedObsData)
         {
             double dtNew = 0;
@@ -1662,7 +1634,6 @@ namespace BRANOVO
         /// <param name="freq">频率</param>
         /// <param name="wl">波长</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetWaveLength(int prn, int freq, out double wl)
         {
             int sys = -1, status = 0, channel = -99;

@@ -19,7 +19,6 @@ namespace BRANOVO
         /// <param name="satSystems">卫星系统分类</param>
         /// <param name="frequencyNum">频率</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetDataUseRatio(List<EpochGnssObserv> withNavObs, List<EpochGnssObserv> noNavObs, 
             GPStime StartT, GPStime EndT, double dt, SpatialPosition meanCoor, ref SFileData sData, int[] satSystems, int frequencyNum)
         {
@@ -209,7 +208,6 @@ namespace BRANOVO
         /// <param name="sData">测站质量信息存储</param>
         /// <param name="satSystems">卫星系统分类</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetTriDataUseRatio(List<EpochGnssObserv> withNavObs, List<EpochGnssObserv> noNavObs,
             GPStime StartT, GPStime EndT, double dt, SpatialPosition meanCoor, ref SFileData sData, int[] satSystems,
             int gpsFrequencyNum, int cmpFrequencyNum, int gloFrequencyNum, int galFrequencyNum)
@@ -418,7 +416,6 @@ namespace BRANOVO
         /// <param name="sData">测站质量信息存储</param>
         /// <param name="satSystems">卫星系统分类</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetTriDataUseRatioToRealTime(List<EpochGnssObserv> withNavObs, List<EpochGnssObserv> noNavObs,
             GPStime StartT, GPStime EndT, double dt, SpatialPosition meanCoor, ref SFileData sData, int[] satSystems,
             int gpsFrequencyNum, int cmpFrequencyNum, int gloFrequencyNum, Qcparameter qcpar)
@@ -650,7 +647,6 @@ namespace BRANOVO
         /// <param name="isAt">为true时高度角等于截止高度角也算在截止高度角之上</param>
         /// <param name="frequencyNum">频率个数</param>
         /// <returns>[0]:观测值完整且在截止高度角之上；[1]:观测值完整但在截止高度角之下</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool[] TestCompleteOfObsFull(GnssObserv testObs, bool isAt, int frequencyNum)
         {
             bool[] isCopResult = new bool[2] { false, false };
@@ -709,7 +705,6 @@ namespace BRANOVO
         /// <param name="isAt">为true时高度角等于截止高度角也算在截止高度角之上</param>
         /// <param name="frequencyNum">频率个数</param>
         /// <returns>[0]:观测值完整且在截止高度角之上；[1]:观测值完整但在截止高度角之下</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool[] TestCompleteOfObsFullRealtime(GnssObserv testObs, bool isAt, int frequencyNum)
         {
             bool[] isCopResult = new bool[2] { false, false };
@@ -761,7 +756,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="testObs">一颗卫星的观测值数据</param>
         /// <returns>TRUE:GPS双频数据；FALSE:其他</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool TestCompleteOfObsLite(GnssObserv testObs)
         {
             bool isCopResult = false;
@@ -794,7 +788,6 @@ namespace BRANOVO
         /// <param name="frequencyNum">频率</param>
         /// <param name="satSystems">卫星系统分类</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetPossObs(GPStime StartT, GPStime EndT, double dt, SpatialPosition meanCoor, out List<SvData> svDataList,
             out int possObsEM, out int possObsAboveZero, out int numOfCompleteObsEpoch, out int numOfCompleteObsAboveEM,
             out int possEpochNum,out int missednum,out int greaterEMNumT, List<EpochGnssObserv> withNavObs, int frequencyNum, int[] satSystems)
@@ -1053,7 +1046,6 @@ namespace BRANOVO
         /// <param name="galFrequencyNum">Galileo系统频率</param>
         /// <param name="satSystems">卫星系统分类</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetTriPossObs(GPStime StartT, GPStime EndT, double dt, SpatialPosition meanCoor, out List<SvData> svDataList,
             out int possObsEM, out int possObsAboveZero, out int numOfCompleteObsEpoch, out int numOfCompleteObsAboveEM,
             out int possEpochNum,out int missednum,out int greaterEMNumT, List<EpochGnssObserv> withNavObs,
@@ -1301,7 +1293,6 @@ namespace BRANOVO
         /// <param name="satSystems">卫星系统分类</param>
         /// <param name="qcpar">存储已经处理过的历元个数等信息</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetTriPossObsToRealTime(GPStime StartT, GPStime EndT, double dt, SpatialPosition meanCoor, out List<SvData> svDataList,
             out int possObsEM, out int possObsAboveZero, out int numOfCompleteObsEpoch, out int numOfCompleteObsAboveEM,
             out int possEpochNum, out int missednum,out int greaterEMNumT, List<EpochGnssObserv> withNavObs,
@@ -1622,7 +1613,6 @@ namespace BRANOVO
         /// <param name="snr">SNR信息</param>
         /// <param name="satSystems">卫星系统分类</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetSNR(List<EpochGnssObserv> withNavObs, out SnrInfo snr, int[] satSystems)
         {
             int num = withNavObs.Count;//历元个数
@@ -1763,7 +1753,6 @@ namespace BRANOVO
         /// <param name="snr">SNR信息</param>
         /// <param name="satSystems">卫星系统分类</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetTriSNR(List<EpochGnssObserv> withNavObs, out SnrInfo snr, int[] satSystems)
         {
             int num = withNavObs.Count;//历元个数
@@ -1933,7 +1922,6 @@ namespace BRANOVO
         /// <param name="snr">SNR信息</param>
         /// <param name="satSystems">卫星系统分类</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetTriSNRToRealTime(List<EpochGnssObserv> withNavObs, ref SnrInfo snr, int[] satSystems)
         {
             int num = withNavObs.Count;//历元个数
@@ -2116,7 +2104,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="prn">序列PRN</param>
         /// <returns>是GPS卫星，返回TRUE；不是，返回FALSE</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IdentifyGpsSys(int prn)
         {
             // The inclusive range limits come from Constant. The system checks do not rule out
@@ -2129,7 +2116,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="prn">序列PRN</param>
         /// <returns>是GLONASS卫星，返回TRUE；不是，返回FALSE</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IdentifyGloSys(int prn)
         {
             return prn >= Constant.PRN_GLONASS_START && prn <= Constant.PRN_GLONASS_END;
@@ -2140,7 +2126,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="prn">序列PRN</param>
         /// <returns>是Galileo卫星，返回TRUE；不是，返回FALSE</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IdentifyGalSys(int prn)
         {
             return prn >= Constant.PRN_GALILEO_START && prn <= Constant.PRN_GALILEO_END;
@@ -2151,7 +2136,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="prn">序列PRN</param>
         /// <returns>是BDS卫星，返回TRUE；不是，返回FALSE</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IdentifyCmpSys(int prn)
         {
             return prn >= Constant.PRN_COMPASS_START && prn <= Constant.PRN_COMPASS_END;

@@ -2,13 +2,10 @@ using System;
 using Algorithm;
 using Position;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class GnssSpp
     {       
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetStationMeanCoor(List<EpochGnssObserv> obsData, ref SpatialPosition meanCoor)
         {
             int obsNum = obsData.Count;
@@ -93,7 +90,6 @@ namespace BRANOVO
         /// 每个卫星系统一个接收机钟差参数；位置已知后才使用截止高度角和对流层、电离层改正。
         /// </summary>
         /// <returns>1：成功；-1：卫星数少于未知数个数加1；-2：法方程奇异；-3：迭代不收敛；0：验后方差未通过卡方检验</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int LS(EpochGnssObserv epochData, ref EpochStationPostion staPos)
         {
             SpatialPosition pos = new SpatialPosition();
@@ -210,7 +206,6 @@ namespace BRANOVO
             return ChiSquareTest(sigma2, dof, 25.0, dof * Math.Pow(1 - w + z * Math.Sqrt(w), 3));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int ChiSquareTest(double sampleVariance, int DOF, double priorVariance, double XaDOF2)
         {
             int ret = 0;
@@ -228,7 +223,6 @@ namespace BRANOVO
             return ret;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifySatSys(int prn, ref int satSys)
         {
             if (prn >= Constant.PRN_GPS_START && prn <= Constant.PRN_GPS_END)
@@ -248,7 +242,6 @@ namespace BRANOVO
             }
             return -1;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifySatSysDBD(int prn, ref int satSys)
         {
             if (prn >= Constant.PRN_GPS_START && prn <= Constant.PRN_GPS_END)
@@ -274,67 +267,6 @@ namespace BRANOVO
             }
             return -1;
         }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitializeArray(object array, RuntimeFieldHandle field)
-        {
-            RuntimeHelpers.InitializeArray((Array)array, field);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static double Power(double x, double y)
-        {
-            return Math.Pow(x, y);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static double SquareRoot(double value)
-        {
-            return Math.Sqrt(value);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetMatrixElement(object matrix, int row, int col, double value)
-        {
-            ((Matrix)matrix)[row, col] = value;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object TransposeMatrix(object matrix)
-        {
-            return ((Matrix)matrix).Transpose();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object MultiplyMatrix(object left, object right)
-        {
-            return (Matrix)left * (Matrix)right;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object InvertMatrix(object matrix)
-        {
-            return ((Matrix)matrix).InvertGaussJordan();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static double GetMatrixElement(object matrix, int row, int col)
-        {
-            return ((Matrix)matrix)[row, col];
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object SubtractMatrix(object left, object right)
-        {
-            return (Matrix)left - (Matrix)right;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int RunChiSquareTest(double sampleVariance, int DOF, double priorVariance, double XaDOF2)
-        {
-            return ChiSquareTest(sampleVariance, DOF, priorVariance, XaDOF2);
-        }
-
     }
 
 }

@@ -89,18 +89,15 @@ namespace BRANOVO
             {
                 // The factor runs from 1 at |VStd| = k0 down to 0 at |VStd| = k1. For example, k0
                 // = 1.5, k1 = 3 and |VStd| = 2 give 0.75 * (1/1.5)^2 ≈ 0.333.
-                double a = (1 * k0 / Math.Abs(VStd)) * (Math.Pow((k1 - Math.Abs(VStd)) / (k1 - k0), 2));
-                return a;
+                return (1 * k0 / Math.Abs(VStd)) * (Math.Pow((k1 - Math.Abs(VStd)) / (k1 - k0), 2));
             }
             else if (Math.Abs(VStd) <= k0)
             {
-                double a = 1;
-                return a;
+                return 1;
             }
             else
             {
-                double a = 0;
-                return a;
+                return 0;
             }
         }
 
@@ -113,16 +110,14 @@ namespace BRANOVO
         {
 
             double d = 0;
-            double num;
             // The length is held as a double, so an empty array yields 0/0 = NaN rather than
             // throwing. A null array throws.
-            double num2 = values.Length;
-            for (int i = 0; i < num2; i++)
+            double n = values.Length;
+            for (int i = 0; i < n; i++)
             {
                 d += values[i];
             }
-            num = d / num2;
-            return num;
+            return d / n;
         }
 
         /// <summary>
@@ -134,14 +129,12 @@ namespace BRANOVO
         {
 
             double e = 0;
-            double e2;
             double e1 = values.Length;
-            double num = CalE(values);
+            double mean = CalE(values);
             for (int i = 0; i < e1; i++)
-                e += Math.Pow(values[i] - num, 2);
+                e += Math.Pow(values[i] - mean, 2);
             // Dividing by n gives the population variance, not the n-1 sample variance.
-            e2 = (e / e1);
-            return e2;
+            return e / e1;
         }
         /// <summary>
         /// 中误差
@@ -152,9 +145,9 @@ namespace BRANOVO
         {
             double e = 0;
             double e1 = values.Length;
-            double num2 = CalE(values);
+            double mean = CalE(values);
             for (int i = 0; i < e1; i++)
-                e += Math.Pow(values[i] - num2, 2);
+                e += Math.Pow(values[i] - mean, 2);
             // This is the square root of CalD, which is the spread about the mean, not the root of
             // the raw squares.
             return Math.Sqrt(e / e1);

@@ -36,7 +36,6 @@ namespace BRANOVO
         /// <param name="mfh">hydrostatic mapping factor</param>
         /// <param name="mfw">wet mapping factor</param>
         /// <returns>always 1</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static int NiellMapping(int doy, double lat, double height, double eleArc, out double mfh, out double mfw)
         {
             // rows: latitude 15, 30, 45, 60, 75

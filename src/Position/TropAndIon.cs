@@ -67,7 +67,7 @@ namespace Position
                 per = Math.Max(per, 72000);
                 double x = 2 * Math.PI * (t - 50400) / per;
                 double delay = Math.Abs(x) < 1.57 ? 5e-9 + amp * (1 - x * x / 2 + x * x * x * x / 24) : 5e-9;
-                return 299792458.0 * f * delay;
+                return BRANOVO.Constant.C * f * delay;
             }
         }
     }
