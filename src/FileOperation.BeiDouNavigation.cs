@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
 using System.IO;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class FileOperation
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Load_CFile(string FILESTRING, ref List<GPSData.CMPNav> list, ref NFileHeader ion)
         {
             try

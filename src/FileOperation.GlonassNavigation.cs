@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
-using System.Runtime.CompilerServices;
-
 using GPSData;
 
 namespace BRANOVO
@@ -17,7 +15,6 @@ namespace BRANOVO
 		/// lines fail to parse is skipped and loading goes on. Numbers are read with a dot
 		/// decimal separator whatever the culture.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool Load_GFile(string FILESTRING, ref List<GPSData.GLONav> listSat, ref double LeapSeconds)
 		{
 			try
@@ -38,13 +35,13 @@ namespace BRANOVO
 					}
 					else
 					{
-						int num;
+						int leapSeconds;
 						// Leap seconds are taken from the first six columns of the header line
 						// labelled LEAP SECONDS; if that line is absent or unparsable, the
 						// incoming value is kept.
-						if (text.IndexOf("LEAP SECONDS") != -1 && int.TryParse(text.Substring(0, 6), out num))
+						if (text.IndexOf("LEAP SECONDS") != -1 && int.TryParse(text.Substring(0, 6), out leapSeconds))
 						{
-							LeapSeconds = (double)num;
+							LeapSeconds = leapSeconds;
 						}
 					}
 				}
@@ -58,22 +55,22 @@ namespace BRANOVO
 					// do not parse, or are shorter, are passed over one at a time.
 					if (text.Length >= 2 && int.TryParse(text.Substring(0, 2), out gLONav.prn))
 					{
-						int num = Convert.ToInt32(text.Substring(2, 3));
+						int year = Convert.ToInt32(text.Substring(2, 3));
 						// Two-digit years pivot at 80, so 79 becomes 2079 and 80 becomes 1980.
-						if (num < 80)
+						if (year < 80)
 						{
-							num += 2000;
+							year += 2000;
 						}
 						else
 						{
-							num += 1900;
+							year += 1900;
 						}
-						int num2 = Convert.ToInt32(text.Substring(5, 3));
-						int num3 = Convert.ToInt32(text.Substring(8, 3));
-						int num4 = Convert.ToInt32(text.Substring(11, 3));
-						int num5 = Convert.ToInt32(text.Substring(14, 3));
-						double num6 = Convert.ToDouble(text.Substring(17, 5), CultureInfo.InvariantCulture);
-						GPSData.GPStime gpstime = new GPSData.GPStime((double)num, (double)num2, (double)num3, (double)num4, (double)num5, num6);
+						int month = Convert.ToInt32(text.Substring(5, 3));
+						int day = Convert.ToInt32(text.Substring(8, 3));
+						int hour = Convert.ToInt32(text.Substring(11, 3));
+						int minute = Convert.ToInt32(text.Substring(14, 3));
+						double second = Convert.ToDouble(text.Substring(17, 5), CultureInfo.InvariantCulture);
+						GPSData.GPStime gpstime = new GPSData.GPStime(year, month, day, hour, minute, second);
 						gLONav.referenceTime = gpstime;
 						gLONav.Tb = Sysp2_Function.LeapTime2GPSTime(gpstime);
 						try

@@ -10,7 +10,6 @@ namespace BRANOVO
         /// Builds one HTML string covering every entry of listSData in list order. An empty list
         /// returns an empty string, not even the page head.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string writeHtmlReportFile(List<SFileData> listSData)
         {
             string html = "";

@@ -11,7 +11,6 @@ namespace BRANOVO
         /// Writes one report block per station, each ending with an END line; an empty list
         /// produces an empty file. The target file is overwritten, not appended.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void writeSFile(string sPath, List<SFileData> listSData)
         {
             // Encoding.Default is the system ANSI code page, so non-ASCII characters in input file

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System;
-using System.Runtime.CompilerServices;
 using Code;
 
 namespace BRANOVO
@@ -19,8 +18,7 @@ namespace BRANOVO
         /// <param name="ionPath">电离层文件地址</param>
         /// <param name="iodPath">卫星位置、星历相关系数的数据文件地址</param>
         /// <param name="ionSvs">电离层和卫星位置、星历相关系数的数据List</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void writeIonFile(string ionPath, string iodPath, global::System.Collections.Generic.List<global::System.Collections.Generic.List<IonData>> ionSvs)
+        public static void writeIonFile(string ionPath, string iodPath, List<List<IonData>> ionSvs)
         {
             // Both files are opened up front and overwritten if present; an exception closes them
             // as they stand.
@@ -61,7 +59,6 @@ namespace BRANOVO
         /// </summary>
         /// <param name="ionPath">绝对电离层文件</param>
         /// <param name="ion">绝对电离层List</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void writeIonAbFile(string ionPath, List<IonData> ion)
         {
             using StreamWriter sw = File.CreateText(ionPath);
@@ -82,7 +79,6 @@ namespace BRANOVO
         /// <param name="mp1Path">机内符合伪距1路径</param>
         /// <param name="mp2Path">机内符合伪距2路径</param>
         /// <param name="MpSVs">机内符合伪距List</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void writeMPFile(string mp1Path, string mp2Path, List<List<MpData>> MpSVs)
         {
 
@@ -113,7 +109,6 @@ namespace BRANOVO
         }
 
         //RINEX第50-52列，以识别卫星系统  
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int IdentifySatSys(int prn, ref int satSys)
         {
             // The ranges are tested in order, so a PRN in overlapping ranges gets the first
@@ -149,7 +144,6 @@ namespace BRANOVO
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int WriteRinexOFile_L1Data(GPSData.EpochObserv[] obsData, string fullPath)
         {
             // An empty array returns -1 and no file is created.

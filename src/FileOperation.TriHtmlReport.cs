@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class FileOperation
@@ -11,7 +9,6 @@ namespace BRANOVO
         /// are appended in turn, and the closing body/html tags are added only after the last
         /// entry. An empty list never enters the loop, so the method returns an empty string.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static String writeTriHtmlReportFile(List<SFileData> listSData)
         {
             String reportStr = "";

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
 namespace BRANOVO
@@ -11,7 +10,6 @@ namespace BRANOVO
         /// <summary>
         /// 写三差分结果概要文本文件
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void writeTriSFile(string sPath, List<SFileData> listSData)
         {
             // The file is overwritten rather than appended to, and text is written in the system's

@@ -2,13 +2,10 @@ using GPSData;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
-
 namespace BRANOVO
 {
     public partial class FileOperation
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Load_NFile(string FILESTRING, ref List<NavData> list, ref NFileHeader ion)
         {
             try
@@ -61,7 +58,7 @@ namespace BRANOVO
                         }
                     }
                 }
-                List<GpsSat> list2 = new List<GpsSat>();
+                List<GpsSat> records = new List<GpsSat>();
                 GpsSat gpsSat = new GpsSat();
                 while (!streamReader.EndOfStream)
                 {
@@ -75,26 +72,26 @@ namespace BRANOVO
                         {
                             // Two-digit year: values below 80 map to the 2000s and the rest to the
                             // 1900s. For example, 05 becomes 2005 and 98 becomes 1998.
-                            int num = GPSBasicCalculation.Str2Digit(line.Substring(2, 3));
-                            if (num < 80)
+                            int year = GPSBasicCalculation.Str2Digit(line.Substring(2, 3));
+                            if (year < 80)
                             {
-                                num += 2000;
+                                year += 2000;
                             }
                             else
                             {
-                                num += 1900;
+                                year += 1900;
                             }
                             int month = GPSBasicCalculation.Str2Digit(line.Substring(5, 3));
                             int day = GPSBasicCalculation.Str2Digit(line.Substring(8, 3));
                             int hour = GPSBasicCalculation.Str2Digit(line.Substring(11, 3));
                             int minute = GPSBasicCalculation.Str2Digit(line.Substring(14, 3));
-                            double num2 = GPSBasicCalculation.Str2Double(line.Substring(17, 5));
+                            double second = GPSBasicCalculation.Str2Double(line.Substring(17, 5));
                             // A seconds field of exactly 60 is carried into the minute. That
                             // minute can then carry into the hour, the hour into the day, and a
                             // day past the month's last into the next month.
-                            if (num2 == 60.0)
+                            if (second == 60.0)
                             {
-                                num2 = 0.0;
+                                second = 0.0;
                                 minute++;
                             }
                             if (minute == 60)
@@ -109,7 +106,7 @@ namespace BRANOVO
                             }
                             // An invalid date throws here, outside the inner try. The outer catch
                             // then clears the list and the whole load returns false.
-                            gpsSat.TOC = new DateTime(num, month, 1, hour, minute, (int)num2).AddDays(day - 1);
+                            gpsSat.TOC = new DateTime(year, month, 1, hour, minute, (int)second).AddDays(day - 1);
                             // A record is one epoch line plus seven continuation lines. If any of
                             // them is too short, or the file ends early, this record is dropped.
                             // Lines already read are not re-read, so scanning resumes after them.
@@ -159,7 +156,7 @@ namespace BRANOVO
                             {
                                 continue;
                             }
-                            list2.Add(gpsSat);
+                            records.Add(gpsSat);
                         }
                     }
                 }
@@ -167,43 +164,43 @@ namespace BRANOVO
                 // The caller's list is replaced only after the file has been parsed. Header values
                 // already written to ion stay in place even if a later step fails.
                 list.Clear();
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < records.Count; i++)
                 {
                     NavData navData = new NavData();
-                    navData.ulPRN = (ulong)list2[i].Prn;
+                    navData.ulPRN = (ulong)records[i].Prn;
                     // Toc is turned into GPS week and seconds-of-week here. The reference time
                     // below is built from the record's own week number and Toe.
-                    GPStime gpstime = new GPStime(list2[i].TOC.Year, list2[i].TOC.Month, list2[i].TOC.Day, list2[i].TOC.Hour, list2[i].TOC.Minute, (double)list2[i].TOC.Second + (double)list2[i].TOC.Millisecond / 1000.0);
+                    GPStime gpstime = new GPStime(records[i].TOC.Year, records[i].TOC.Month, records[i].TOC.Day, records[i].TOC.Hour, records[i].TOC.Minute, (double)records[i].TOC.Second + (double)records[i].TOC.Millisecond / 1000.0);
                     navData.lToc = gpstime.Second;
                     navData.lWeek = gpstime.Week;
-                    navData.dAf2 = list2[i].Clocka;
-                    navData.dAf1 = list2[i].Clockv;
-                    navData.dAf0 = list2[i].Clockd;
+                    navData.dAf2 = records[i].Clocka;
+                    navData.dAf1 = records[i].Clockv;
+                    navData.dAf0 = records[i].Clockd;
                     // The casts to int or ulong drop any fractional part of these values.
-                    navData.iIODE = (int)list2[i].IODE;
-                    navData.dCrs = list2[i].Crs;
-                    navData.dDlta_N = list2[i].deltan;
-                    navData.dM0 = list2[i].M0;
-                    navData.dCuc = list2[i].Cuc;
-                    navData.dE = list2[i].E;
-                    navData.dCus = list2[i].Cus;
-                    navData.dSqr_A = list2[i].sA;
-                    navData.lToe = list2[i].TOE;
-                    navData.dCic = list2[i].Cic;
-                    navData.dOmega = list2[i].Omega;
-                    navData.dCis = list2[i].Cis;
-                    navData.dI = list2[i].I0;
-                    navData.dCrc = list2[i].Crc;
-                    navData.dW = list2[i].W;
-                    navData.dOmegaDot = list2[i].Omegadot;
-                    navData.dIdot = list2[i].Idot;
-                    navData.iL2 = (int)list2[i].L2;
-                    navData.ulRefWeek = (ulong)list2[i].GpsWeek;
-                    navData.iL2p = (int)list2[i].L2P;
-                    navData.dSatPrec = list2[i].SateN;
-                    navData.iSatHealth = (int)list2[i].SateHealth;
-                    navData.dTGD = list2[i].TGD;
-                    navData.dIODC = (int)list2[i].IODC;
+                    navData.iIODE = (int)records[i].IODE;
+                    navData.dCrs = records[i].Crs;
+                    navData.dDlta_N = records[i].deltan;
+                    navData.dM0 = records[i].M0;
+                    navData.dCuc = records[i].Cuc;
+                    navData.dE = records[i].E;
+                    navData.dCus = records[i].Cus;
+                    navData.dSqr_A = records[i].sA;
+                    navData.lToe = records[i].TOE;
+                    navData.dCic = records[i].Cic;
+                    navData.dOmega = records[i].Omega;
+                    navData.dCis = records[i].Cis;
+                    navData.dI = records[i].I0;
+                    navData.dCrc = records[i].Crc;
+                    navData.dW = records[i].W;
+                    navData.dOmegaDot = records[i].Omegadot;
+                    navData.dIdot = records[i].Idot;
+                    navData.iL2 = (int)records[i].L2;
+                    navData.ulRefWeek = (ulong)records[i].GpsWeek;
+                    navData.iL2p = (int)records[i].L2P;
+                    navData.dSatPrec = records[i].SateN;
+                    navData.iSatHealth = (int)records[i].SateHealth;
+                    navData.dTGD = records[i].TGD;
+                    navData.dIODC = (int)records[i].IODC;
                     navData.referenceTime = new GPStime((int)navData.ulRefWeek, navData.lToe);
                     list.Add(navData);
                 }
