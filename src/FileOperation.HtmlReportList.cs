@@ -2,7 +2,6 @@ namespace BRANOVO
 {
     using System;
     using System.Collections.Generic;
-    using System.Runtime.CompilerServices;
 
     public partial class FileOperation
     {

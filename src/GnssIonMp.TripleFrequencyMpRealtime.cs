@@ -13,8 +13,6 @@ namespace BRANOVO
         /// <returns> 
         /// 返回-1：该卫星历元内P1、P2、L1、L2、L5数据不全  /返回1：该卫星成功被计算
         /// </returns> 
-        [System.Runtime.CompilerServices.MethodImpl(
-            System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetTriMpToRealTime(int prn, GPSData.GPStime epochTime, double P1, double P2, double P5, double L1, double L2, double L5, double arcEle, int mpNum, bool mIodSlip, ref SFileData sData, ref MpData mpData, Qcparameter qcpar)
         {
             #region 求3路径值
